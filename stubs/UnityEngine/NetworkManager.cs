@@ -1,0 +1,166 @@
+// Stand-in for Unity's UNet networking (NetworkManager): not Unity; host mode in one process, no sockets; only the
+// members this game calls.
+using UnityEngine.Networking.Match;
+using UnityEngine.Networking.Types;
+
+namespace UnityEngine.Networking
+{
+    public class NetworkManager : MonoBehaviour
+    {
+        public static NetworkManager singleton;
+
+        public string onlineScene = "";
+        public string offlineScene = "";
+        public GameObject playerPrefab;
+        public NetworkClient client;
+        public NetworkMatch matchMaker;
+
+        string m_NetworkAddress = "localhost";
+        int m_NetworkPort = 7777;
+        NetworkID m_HostedMatch = NetworkID.Invalid;
+
+        static NetworkManager()
+        {
+            NetworkServer.EnsureHooks();
+        }
+
+        public string networkAddress
+        {
+            get { return m_NetworkAddress; }
+            set { m_NetworkAddress = value; }
+        }
+
+        public int networkPort
+        {
+            get { return m_NetworkPort; }
+            set { m_NetworkPort = value; }
+        }
+
+        public int numPlayers => NetworkServer.numPlayers;
+
+        // One manager persists across scenes; a second one arriving with a scene destroys itself, as UNet's does.
+        void Awake()
+        {
+            if (singleton != null && singleton != this)
+            {
+                Object.DestroyNow(gameObject);
+                return;
+            }
+            singleton = this;
+            Object.DontDestroyOnLoad(gameObject);
+        }
+
+        // Server and local client in this process; the online scene loads unless it is already the current one.
+        public NetworkClient StartHost()
+        {
+            if (NetworkServer.active)
+            {
+                return client;
+            }
+            NetworkServer.Listen();
+            client = new NetworkClient("localhost", networkPort, new NetworkConnection("localServer"), true);
+            NetworkServer.localClient = client;
+            ClientScene.Ready(client.connection);
+            if (!string.IsNullOrEmpty(onlineScene) && onlineScene != Application.loadedLevelName && onlineScene != offlineScene)
+            {
+                Host.RequestLoad(onlineScene);
+            }
+            else
+            {
+                NetworkServer.SpawnSceneObjects();
+            }
+            return client;
+        }
+
+        // There is no remote server in this process: the client records where it would connect and stays
+        // unconnected (not ready, no scene change). No socket is opened.
+        public NetworkClient StartClient() => StartClient(networkAddress, networkPort);
+
+        NetworkClient StartClient(string address, int port)
+        {
+            string ip = address == "localhost" ? "127.0.0.1" : address;
+            client = new NetworkClient(ip, port, new NetworkConnection(ip), false);
+            return client;
+        }
+
+        public void StopHost()
+        {
+            StopServer();
+            StopClient();
+        }
+
+        void StopServer()
+        {
+            if (!NetworkServer.active)
+            {
+                return;
+            }
+            if (m_HostedMatch != NetworkID.Invalid)
+            {
+                NetworkMatch.DropMatch(m_HostedMatch);
+                m_HostedMatch = NetworkID.Invalid;
+            }
+            NetworkServer.Shutdown();
+            LoadOfflineScene();
+        }
+
+        public void StopClient()
+        {
+            client = null;
+            NetworkServer.localClient = null;
+            NetworkClient.ShutdownAll();
+            ClientScene.Reset();
+            LoadOfflineScene();
+        }
+
+        // UNet skips reloading the scene it is already in; a second stop in the same frame asks for the same
+        // pending load, which the host runs once.
+        void LoadOfflineScene()
+        {
+            if (!string.IsNullOrEmpty(offlineScene) && offlineScene != Application.loadedLevelName)
+            {
+                Host.RequestLoad(offlineScene);
+            }
+        }
+
+        public virtual void ServerChangeScene(string newSceneName)
+        {
+            if (string.IsNullOrEmpty(newSceneName))
+            {
+                Debug.LogError("ServerChangeScene empty scene name");
+                return;
+            }
+            NetworkServer.SetAllClientsNotReady();
+            Host.RequestLoad(newSceneName);
+        }
+
+        public void StartMatchMaker()
+        {
+            if (matchMaker == null)
+            {
+                matchMaker = gameObject.AddComponent<NetworkMatch>();
+            }
+        }
+
+        public virtual void OnMatchCreate(bool success, string extendedInfo, MatchInfo matchInfo)
+        {
+            if (!success)
+            {
+                Debug.LogError("Create Failed:" + extendedInfo);
+                return;
+            }
+            m_HostedMatch = matchInfo.networkId;
+            StartHost();
+        }
+
+        public virtual void OnMatchJoined(bool success, string extendedInfo, MatchInfo matchInfo)
+        {
+            if (!success)
+            {
+                Debug.LogError("Join Failed:" + extendedInfo);
+                return;
+            }
+            StartClient(matchInfo.address, matchInfo.port);
+        }
+    }
+}

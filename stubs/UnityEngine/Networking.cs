@@ -1,0 +1,700 @@
+// Stand-in for Unity's UNet networking (NetworkBehaviour and its weaver surface, NetworkIdentity, NetworkServer,
+// NetworkClient, NetworkConnection, ClientScene, NetworkWriter/Reader, attributes): not Unity; host mode in one
+// process, no sockets; only the members this game calls.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine.Networking
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    public class CommandAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ClientRpcAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SyncVarAttribute : Attribute
+    {
+        public string hook;
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class NetworkSettingsAttribute : Attribute
+    {
+        public int channel = 0;
+        public float sendInterval = 0.1f;
+    }
+
+    public class MsgType
+    {
+        public const short Rpc = 2;
+        public const short Command = 5;
+    }
+
+    public class NetworkCRC
+    {
+        internal static readonly Dictionary<string, int> scripts = new Dictionary<string, int>();
+
+        public static void RegisterBehaviour(string name, int channel)
+        {
+            scripts[name] = channel;
+        }
+    }
+
+    public struct NetworkInstanceId
+    {
+        readonly uint m_Value;
+
+        public NetworkInstanceId(uint value)
+        {
+            m_Value = value;
+        }
+
+        public uint Value => m_Value;
+        public bool IsEmpty() => m_Value == 0;
+        public override string ToString() => m_Value.ToString();
+        public override bool Equals(object obj) => obj is NetworkInstanceId other && other.m_Value == m_Value;
+        public override int GetHashCode() => (int)m_Value;
+        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value == b.m_Value;
+        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value != b.m_Value;
+    }
+
+    // UNet's wire format: little-endian fixed sizes, packed uints, strings as ushort byte count + UTF-8.
+    public class NetworkWriter
+    {
+        readonly List<byte> m_Buffer = new List<byte>();
+
+        public NetworkWriter()
+        {
+        }
+
+        internal byte[] ToArray() => m_Buffer.ToArray();
+
+        void WriteByte(uint value) => m_Buffer.Add((byte)value);
+
+        public void Write(short value)
+        {
+            WriteByte((uint)value & 0xFF);
+            WriteByte(((uint)value >> 8) & 0xFF);
+        }
+
+        public void Write(bool value) => WriteByte(value ? 1u : 0u);
+
+        public void Write(float value)
+        {
+            uint bits = (uint)BitConverter.SingleToInt32Bits(value);
+            for (int i = 0; i < 4; i++)
+            {
+                WriteByte((bits >> (8 * i)) & 0xFF);
+            }
+        }
+
+        public void Write(string value)
+        {
+            if (value == null)
+            {
+                Write((short)0);
+                return;
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes(value);
+            if (bytes.Length >= 32768)
+            {
+                throw new IndexOutOfRangeException("Serialize(string) too long: " + value.Length);
+            }
+            Write((short)bytes.Length);
+            m_Buffer.AddRange(bytes);
+        }
+
+        public void Write(Vector3 value)
+        {
+            Write(value.x);
+            Write(value.y);
+            Write(value.z);
+        }
+
+        public void Write(Quaternion value)
+        {
+            Write(value.x);
+            Write(value.y);
+            Write(value.z);
+            Write(value.w);
+        }
+
+        public void Write(NetworkInstanceId value) => WritePackedUInt32(value.Value);
+
+        public void WritePackedUInt32(uint value)
+        {
+            if (value <= 240)
+            {
+                WriteByte(value);
+            }
+            else if (value <= 2287)
+            {
+                WriteByte((value - 240) / 256 + 241);
+                WriteByte((value - 240) % 256);
+            }
+            else if (value <= 67823)
+            {
+                WriteByte(249);
+                WriteByte((value - 2288) / 256);
+                WriteByte((value - 2288) % 256);
+            }
+            else
+            {
+                int n = value <= 16777215 ? 3 : 4;
+                WriteByte(n == 3 ? 250u : 251u);
+                for (int i = 0; i < n; i++)
+                {
+                    WriteByte((value >> (8 * i)) & 0xFF);
+                }
+            }
+        }
+    }
+
+    public class NetworkReader
+    {
+        readonly byte[] m_Buffer;
+        int m_Pos;
+
+        public NetworkReader(NetworkWriter writer)
+        {
+            m_Buffer = writer.ToArray();
+        }
+
+        byte ReadByte()
+        {
+            if (m_Pos >= m_Buffer.Length)
+            {
+                throw new IndexOutOfRangeException("NetworkReader:ReadByte out of range:" + m_Pos + " of " + m_Buffer.Length);
+            }
+            return m_Buffer[m_Pos++];
+        }
+
+        public short ReadInt16() => (short)(ReadByte() | ReadByte() << 8);
+
+        public bool ReadBoolean() => ReadByte() != 0;
+
+        public float ReadSingle()
+        {
+            uint bits = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                bits |= (uint)ReadByte() << (8 * i);
+            }
+            return BitConverter.Int32BitsToSingle((int)bits);
+        }
+
+        public string ReadString()
+        {
+            int count = (ushort)ReadInt16();
+            if (m_Pos + count > m_Buffer.Length)
+            {
+                throw new IndexOutOfRangeException("ReadString out of range: " + count);
+            }
+            string s = Encoding.UTF8.GetString(m_Buffer, m_Pos, count);
+            m_Pos += count;
+            return s;
+        }
+
+        public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
+
+        public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
+
+        public NetworkInstanceId ReadNetworkId() => new NetworkInstanceId(ReadPackedUInt32());
+
+        public uint ReadPackedUInt32()
+        {
+            uint a0 = ReadByte();
+            if (a0 < 241)
+            {
+                return a0;
+            }
+            uint a1 = ReadByte();
+            if (a0 <= 248)
+            {
+                return 240 + 256 * (a0 - 241) + a1;
+            }
+            uint a2 = ReadByte();
+            if (a0 == 249)
+            {
+                return 2288 + 256 * a1 + a2;
+            }
+            uint a3 = ReadByte();
+            if (a0 == 250)
+            {
+                return a1 | a2 << 8 | a3 << 16;
+            }
+            uint a4 = ReadByte();
+            if (a0 == 251)
+            {
+                return a1 | a2 << 8 | a3 << 16 | a4 << 24;
+            }
+            throw new IndexOutOfRangeException("ReadPackedUInt32() failure: " + a0);
+        }
+    }
+
+    public class NetworkConnection
+    {
+        public string address;
+
+        internal NetworkConnection(string address)
+        {
+            this.address = address;
+        }
+
+        // As UNet: clears the address, and unreadies the client scene when this is its ready connection.
+        public void Disconnect()
+        {
+            address = "";
+            ClientScene.HandleClientDisconnect(this);
+        }
+    }
+
+    public sealed class NetworkIdentity : MonoBehaviour
+    {
+        public bool localPlayerAuthority;
+
+        // Runtime state lives in a holder object: Instantiate copies an engine type's plain fields, and a clone
+        // must start unspawned.
+        internal sealed class State
+        {
+            internal uint netId;
+            internal bool isLocalPlayer;
+            internal NetworkConnection connectionToClient;
+            internal NetworkConnection clientAuthorityOwner;
+
+            internal void Clear()
+            {
+                netId = 0;
+                isLocalPlayer = false;
+                connectionToClient = null;
+                clientAuthorityOwner = null;
+            }
+        }
+
+        internal readonly State state = new State();
+
+        public NetworkInstanceId netId => new NetworkInstanceId(state.netId);
+        public bool isLocalPlayer => state.isLocalPlayer;
+        public NetworkConnection connectionToClient => state.connectionToClient;
+        public NetworkConnection clientAuthorityOwner => state.clientAuthorityOwner;
+    }
+
+    public class NetworkBehaviour : MonoBehaviour
+    {
+        public delegate void CmdDelegate(NetworkBehaviour obj, NetworkReader reader);
+
+        sealed class Invoker
+        {
+            internal short msgType;
+            internal Type invokeClass;
+            internal CmdDelegate func;
+        }
+
+        // Registered by the scripts' static constructors, which run once per process: kept across Host.Reset.
+        static readonly Dictionary<int, List<Invoker>> s_Invokers = new Dictionary<int, List<Invoker>>();
+
+        uint m_SyncVarDirtyBits;
+
+        public bool isServer => NetworkServer.active;
+        public bool isClient => NetworkClient.active;
+
+        public bool isLocalPlayer
+        {
+            get
+            {
+                NetworkIdentity id = GetComponent<NetworkIdentity>();
+                return id != null && id.isLocalPlayer;
+            }
+        }
+
+        protected uint syncVarDirtyBits => m_SyncVarDirtyBits;
+        protected bool syncVarHookGuard { get; set; }
+
+        protected void SetSyncVar<T>(T value, ref T fieldValue, uint dirtyBit)
+        {
+            if (value == null ? fieldValue != null : !value.Equals(fieldValue))
+            {
+                fieldValue = value;
+                m_SyncVarDirtyBits |= dirtyBit;
+            }
+        }
+
+        protected static void RegisterCommandDelegate(Type invokeClass, int cmdHash, CmdDelegate func)
+        {
+            Register(MsgType.Command, invokeClass, cmdHash, func);
+        }
+
+        protected static void RegisterRpcDelegate(Type invokeClass, int cmdHash, CmdDelegate func)
+        {
+            Register(MsgType.Rpc, invokeClass, cmdHash, func);
+        }
+
+        static void Register(short msgType, Type invokeClass, int hash, CmdDelegate func)
+        {
+            if (!s_Invokers.TryGetValue(hash, out List<Invoker> list))
+            {
+                s_Invokers[hash] = list = new List<Invoker>();
+            }
+            if (!list.Exists(i => i.msgType == msgType && i.invokeClass == invokeClass))
+            {
+                list.Add(new Invoker { msgType = msgType, invokeClass = invokeClass, func = func });
+            }
+        }
+
+        // The server is this process: a command runs on this object, the server's copy.
+        protected void SendCommandInternal(NetworkWriter writer, int channelId, string cmdName)
+        {
+            if (ClientScene.readyConnection == null)
+            {
+                Debug.LogError("Send command attempted with no client running [client=" + ClientScene.readyConnection + "].");
+                return;
+            }
+            if (NetworkServer.active)
+            {
+                Dispatch(writer, MsgType.Command, cmdName);
+            }
+        }
+
+        // The only client that can exist here is the host's own: an RPC runs once, on this object.
+        protected void SendRPCInternal(NetworkWriter writer, int channelId, string rpcName)
+        {
+            if (!isServer)
+            {
+                Debug.LogWarning("ClientRpc call on un-spawned object");
+                return;
+            }
+            if (NetworkServer.localClientActive)
+            {
+                Dispatch(writer, MsgType.Rpc, rpcName);
+            }
+        }
+
+        void Dispatch(NetworkWriter writer, short expected, string name)
+        {
+            var reader = new NetworkReader(writer);
+            reader.ReadInt16();
+            short msgType = reader.ReadInt16();
+            int hash = (int)reader.ReadPackedUInt32();
+            reader.ReadNetworkId();
+            Invoker found = null;
+            if (msgType == expected && s_Invokers.TryGetValue(hash, out List<Invoker> list))
+            {
+                found = list.Find(i => i.msgType == msgType && i.invokeClass.IsAssignableFrom(GetType()));
+            }
+            if (found == null)
+            {
+                Debug.LogError("Found no receiver for " + name + " (message " + msgType + ", hash " + hash + ") on " + GetType().Name);
+                return;
+            }
+            found.func(this, reader);
+        }
+
+        public virtual bool OnSerialize(NetworkWriter writer, bool initialState)
+        {
+            if (!initialState)
+            {
+                writer.WritePackedUInt32(0);
+            }
+            return false;
+        }
+
+        public virtual void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            if (!initialState)
+            {
+                reader.ReadPackedUInt32();
+            }
+        }
+
+        // What the weaver would generate from [NetworkSettings]; UNet's default channel is 0.
+        public virtual int GetNetworkChannel()
+        {
+            var settings = (NetworkSettingsAttribute)Attribute.GetCustomAttribute(GetType(), typeof(NetworkSettingsAttribute));
+            return settings != null ? settings.channel : 0;
+        }
+    }
+
+    public class NetworkClient
+    {
+        static bool s_Active;
+
+        internal NetworkClient(string serverIp, int serverPort, NetworkConnection connection, bool isConnected)
+        {
+            this.serverIp = serverIp;
+            this.serverPort = serverPort;
+            this.connection = connection;
+            this.isConnected = isConnected;
+            s_Active = true;
+        }
+
+        static NetworkClient()
+        {
+            NetworkServer.EnsureHooks();
+        }
+
+        public static bool active => s_Active;
+        public NetworkConnection connection { get; }
+        public string serverIp { get; }
+        public int serverPort { get; }
+        public bool isConnected { get; }
+
+        // The host's client talks to its server inside the process.
+        public int GetRTT() => 0;
+
+        internal static void ShutdownAll() => s_Active = false;
+    }
+
+    public static class ClientScene
+    {
+        static bool s_Ready;
+        static NetworkConnection s_ReadyConnection;
+        static readonly Dictionary<short, GameObject> s_LocalPlayers = new Dictionary<short, GameObject>();
+
+        static ClientScene()
+        {
+            NetworkServer.EnsureHooks();
+        }
+
+        public static bool ready => s_Ready;
+        public static NetworkConnection readyConnection => s_ReadyConnection;
+
+        public static bool Ready(NetworkConnection conn)
+        {
+            if (s_Ready)
+            {
+                Debug.LogError("A connection has already been set as ready. There can only be one.");
+                return false;
+            }
+            if (conn == null)
+            {
+                Debug.LogError("Ready() called with invalid connection object: conn=null");
+                return false;
+            }
+            s_Ready = true;
+            s_ReadyConnection = conn;
+            return true;
+        }
+
+        // On a host the server handles the request at once: it instantiates the manager's player prefab and
+        // spawns it as this client's local player.
+        public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId)
+        {
+            if (playerControllerId < 0)
+            {
+                Debug.LogError("ClientScene::AddPlayer: playerControllerId of " + playerControllerId + " is negative");
+                return false;
+            }
+            if (s_LocalPlayers.TryGetValue(playerControllerId, out GameObject existing) && existing != null)
+            {
+                Debug.LogError("ClientScene::AddPlayer: playerControllerId of " + playerControllerId + " already in use.");
+                return false;
+            }
+            if (readyConn == null)
+            {
+                if (!s_Ready)
+                {
+                    Debug.LogError("Must call AddPlayer() with a connection the first time to become ready.");
+                    return false;
+                }
+            }
+            else
+            {
+                s_Ready = true;
+                s_ReadyConnection = readyConn;
+            }
+            if (NetworkServer.localClientActive && s_ReadyConnection == NetworkServer.localClient.connection)
+            {
+                GameObject player = NetworkServer.AddLocalPlayer(playerControllerId);
+                if (player != null)
+                {
+                    s_LocalPlayers[playerControllerId] = player;
+                }
+            }
+            return true;
+        }
+
+        internal static void SetNotReady() => s_Ready = false;
+
+        internal static void HandleClientDisconnect(NetworkConnection conn)
+        {
+            if (s_ReadyConnection == conn && s_Ready)
+            {
+                s_Ready = false;
+                s_ReadyConnection = null;
+            }
+        }
+
+        internal static void Reset()
+        {
+            s_Ready = false;
+            s_ReadyConnection = null;
+            s_LocalPlayers.Clear();
+        }
+    }
+
+    public static class NetworkServer
+    {
+        static bool s_Active;
+        static bool s_Hooked;
+        static uint s_NextNetId = 1;
+        static readonly Dictionary<uint, NetworkIdentity> s_Spawned = new Dictionary<uint, NetworkIdentity>();
+        static readonly List<GameObject> s_Players = new List<GameObject>();
+        internal static NetworkConnection localConnection;
+        internal static NetworkClient localClient;
+
+        static NetworkServer()
+        {
+            EnsureHooks();
+        }
+
+        // Every class of this stand-in that holds static state calls this from its static constructor.
+        internal static void EnsureHooks()
+        {
+            if (!s_Hooked)
+            {
+                s_Hooked = true;
+                Host.resetHooks += ResetAll;
+                Host.sceneLoaded += OnSceneLoaded;
+            }
+        }
+
+        public static bool active => s_Active;
+        public static bool localClientActive => localClient != null;
+
+        internal static int numPlayers => s_Players.FindAll(p => p != null).Count;
+
+        public static void Spawn(GameObject obj)
+        {
+            if (!s_Active)
+            {
+                Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active. Cannot spawn objects without an active server.");
+                return;
+            }
+            NetworkIdentity id = obj != null ? obj.GetComponent<NetworkIdentity>() : null;
+            if (id == null)
+            {
+                Debug.LogError("SpawnObject " + obj + " has no NetworkIdentity. Please add a NetworkIdentity to " + obj);
+                return;
+            }
+            if (id.state.netId == 0)
+            {
+                id.state.netId = s_NextNetId++;
+                s_Spawned[id.state.netId] = id;
+            }
+        }
+
+        public static void Destroy(GameObject obj)
+        {
+            if (obj == null)
+            {
+                return;
+            }
+            NetworkIdentity id = obj.GetComponent<NetworkIdentity>();
+            if (id == null)
+            {
+                Debug.LogError("GameObject " + obj.name + " doesn't have NetworkIdentity.");
+                return;
+            }
+            s_Spawned.Remove(id.state.netId);
+            Object.Destroy(obj);
+        }
+
+        public static void SetAllClientsNotReady()
+        {
+            if (localClientActive)
+            {
+                ClientScene.SetNotReady();
+            }
+        }
+
+        internal static void Listen()
+        {
+            s_Active = true;
+            localConnection = new NetworkConnection("localClient");
+        }
+
+        // As UNet's cleanup: the identities left in the scene become unspawned.
+        internal static void Shutdown()
+        {
+            s_Active = false;
+            localConnection = null;
+            foreach (NetworkIdentity id in s_Spawned.Values)
+            {
+                id.state.Clear();
+            }
+            s_Spawned.Clear();
+            s_Players.Clear();
+        }
+
+        internal static GameObject AddLocalPlayer(short playerControllerId)
+        {
+            NetworkManager manager = NetworkManager.singleton;
+            GameObject prefab = manager != null ? manager.playerPrefab : null;
+            if (prefab == null)
+            {
+                Debug.LogError("The PlayerPrefab is empty on the NetworkManager. Please setup a PlayerPrefab object.");
+                return null;
+            }
+            if (prefab.GetComponent<NetworkIdentity>() == null)
+            {
+                Debug.LogError("The PlayerPrefab does not have a NetworkIdentity. Please add a NetworkIdentity to the player prefab.");
+                return null;
+            }
+            GameObject player = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+            NetworkIdentity id = player.GetComponent<NetworkIdentity>();
+            id.state.isLocalPlayer = true;
+            id.state.connectionToClient = localConnection;
+            id.state.clientAuthorityOwner = localConnection;
+            Spawn(player);
+            s_Players.Add(player);
+            return player;
+        }
+
+        // Scene objects with a NetworkIdentity are spawned when their scene loads under a server, and the host's
+        // client becomes ready in the new scene.
+        internal static void SpawnSceneObjects()
+        {
+            foreach (NetworkIdentity id in Object.FindObjectsOfType<NetworkIdentity>())
+            {
+                if (id.state.netId == 0)
+                {
+                    Spawn(id.gameObject);
+                }
+            }
+        }
+
+        static void OnSceneLoaded()
+        {
+            if (!s_Active)
+            {
+                return;
+            }
+            SpawnSceneObjects();
+            if (localClientActive && !ClientScene.ready)
+            {
+                ClientScene.Ready(localClient.connection);
+            }
+        }
+
+        // Called between tests (Host.resetHooks). Registered delegates and CRC entries stay: static constructors
+        // do not run again.
+        internal static void ResetAll()
+        {
+            Shutdown();
+            s_NextNetId = 1;
+            localClient = null;
+            NetworkClient.ShutdownAll();
+            ClientScene.Reset();
+            NetworkManager.singleton = null;
+            Match.NetworkMatch.Reset();
+            Network.Reset();
+            MasterServer.Reset();
+        }
+    }
+}
