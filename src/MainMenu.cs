@@ -224,7 +224,6 @@ public partial class MainMenu : MonoBehaviour
         buttonSM_Twitter.onClick.AddListener(ButtonSM_Twitter);
         buttonSM_Steam.onClick.AddListener(ButtonSM_Steam);
         buttonSM_YouTube.onClick.AddListener(ButtonSM_YouTube);
-        buttonSM_YouTube.onClick.AddListener(ButtonSM_YouTube);
         buttonSM_PayPalDonate.onClick.AddListener(ButtonSM_PayPalDonate);
 
 

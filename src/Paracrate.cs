@@ -102,7 +102,7 @@ public class ParaCrate : NetworkBehaviour {
 		if (Physics.CheckBox(RaycastTransZ.position, new Vector3(0.5f, 0.5f, 0.5f), RaycastTransZ.rotation, mask))
 		{
 			CrateLands ();
-			CallCmdHasLanded (CrateStatic.transform.position);
+			CmdHasLanded (CrateStatic.transform.position);
 		}
 
 	}
@@ -183,7 +183,7 @@ public class ParaCrate : NetworkBehaviour {
 		// Loot is spawned and the crate destroyed only by the server, 10 seconds after opening.
 		if (isServer)
 		{
-			CallCmdSpawnItemInCrate ();
+			CmdSpawnItemInCrate ();
 
 			Invoke ("CmdDestoryObject", 10f);
 		}
@@ -206,7 +206,7 @@ public class ParaCrate : NetworkBehaviour {
 	[Command]
 	private void CmdHasLanded(Vector3 _cratePos)
 	{
-		CallRpcHasLanded(ShootPushOnLandDirection, _cratePos);
+		RpcHasLanded(ShootPushOnLandDirection, _cratePos);
 	}
 
 	[ClientRpc]
@@ -234,7 +234,7 @@ public class ParaCrate : NetworkBehaviour {
 		int ss = Random.Range (0, 100);
 		if (ss == 5)
 		{
-			CallRpcSpawnCats ();
+			RpcSpawnCats ();
 		}
 
 		// Either 0 or 1, choosing between prefab 0 and prefab 3. Both need a Rigidbody to inherit

@@ -103,7 +103,7 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 	{
 		moveToTargetTrans = checkpointTransfrorms [i];
 
-		CallRpcChangeTarget (i, objectToMove.transform.position);
+		RpcChangeTarget (i, objectToMove.transform.position);
 	}
 	void SetIsDelayingForPauseFalse()
 	{
@@ -173,7 +173,7 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 	{
 		moveToTargetTrans = checkpointTransfrorms [0];
 		isStarted = true;
-		CallRpcChangeTarget (i, objectToMove.transform.position);
+		RpcChangeTarget (i, objectToMove.transform.position);
 	}
 
 	/// <summary>
@@ -183,10 +183,10 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 	{
 		if (isStarted)
 		{
-			CallRpcChangeTarget (i, objectToMove.transform.position);
+			RpcChangeTarget (i, objectToMove.transform.position);
 		} else
 		{
-			CallRpcSyncPosForNewPlayer (objectToMove.transform.position);
+			RpcSyncPosForNewPlayer (objectToMove.transform.position);
 		}
 	}
 

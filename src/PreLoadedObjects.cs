@@ -143,7 +143,7 @@ public class PreLoadedObjects : MonoBehaviour
             }
             //set light
             lightsPLO[lightIttorator].shadows = LightShadows.None;
-            lightsPLO[lightIttorator].transform.parent = lazerBlastsDummys[lazerBlastsLocalPlayerIttorator].transform;
+            lightsPLO[lightIttorator].transform.parent = lazerBlastsLocalPlayer[lazerBlastsLocalPlayerIttorator].transform;
             // The light keeps its old local offset when reparented, so it is zeroed to sit on the
             // blast.
             lightsPLO[lightIttorator].transform.localPosition = Vector3.zero;

@@ -227,6 +227,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         ServerRestartText.text = "";
 
         netManager = FindObjectOfType<NetManagerPlayerSelector>();
+        emailScript = GetComponent<EmailTextComments>();
 
         spawnBoundsTeam0MeshRend.enabled = false;
         spawnBoundsTeam1MeshRend.enabled = false;
@@ -2235,6 +2236,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         if (Mathf.Abs(Time.time - lastNetUpdatesSentTime) < 1.0 / maxNetUpdatesSentEachSec) {
             return false;
         }
+        lastNetUpdatesSentTime = Time.time;
         return true;
     }
     float lastNetUpdatesSentTime;

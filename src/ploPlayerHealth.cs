@@ -6,7 +6,7 @@ using UnityEngine;
 public class ploPlayerHealth : MonoBehaviour
 {
     public playerPlugInScript PIPScript;
-    int health = 100;
+    public int health = 100;
     public bool isDead = false;
 
     //ragdoll
