@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Flag_Base_Team1 : MonoBehaviour
+{
+}

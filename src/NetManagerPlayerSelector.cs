@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class NetManagerPlayerSelector : NetworkManager
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class NetPlayer_Inventory : MonoBehaviour
+{
+}
