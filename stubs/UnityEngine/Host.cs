@@ -183,6 +183,7 @@ namespace UnityEngine
             loading = false;
             inFrame = false;
             frameTime = 1f / 60f;
+            Application.loadedLevelNameInternal = "";
             Input.Reset();
             GUI.Reset();
             resetHooks?.Invoke();

@@ -430,7 +430,9 @@ namespace UnityEngine
                     {
                         if (s.stepBody != rb && Overlap(o.stepBounds, s.stepBounds, Skin))
                         {
+                            // Moved into it by its transform: a contact, which does not block the way out.
                             before.Add(s);
+                            collisions[Key(o, s)] = new Contact { a = o, b = s, aBody = rb, bBody = s.stepBody };
                         }
                     }
                 }

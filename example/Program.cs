@@ -1,0 +1,181 @@
+// The console host: what the Unity player does. It starts in "MainMenu" (the command line passes
+// through, so -isDedicatedServer works) and reads one command a line from standard input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    static int logShown;
+    static string sceneShown;
+    static readonly Dictionary<Text, string> textsShown = new Dictionary<Text, string>();
+    static HashSet<string> labelsShown = new HashSet<string>();
+
+    public static void Main(string[] _args)
+    {
+        Host.SetPrefsFile(Path.GetFullPath("PlayerPrefs.txt"));
+        Host.SetDataPath(Environment.CurrentDirectory);
+        Scenes.Register();
+        Host.LoadScene("MainMenu");
+        Host.Step();
+        Report();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                continue;
+            }
+            if (words[0] == "quit")
+            {
+                break;
+            }
+            try
+            {
+                Run(words[0], words.Length > 1 ? words[1] : "");
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("? " + ex.Message);
+            }
+            Report();
+        }
+    }
+
+    static void Run(string _command, string _rest)
+    {
+        string[] args = _rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        switch (_command)
+        {
+            case "click":
+                Console.WriteLine(Host.Click(_rest) ? "clicked " + _rest : "? no active button " + _rest);
+                Host.Step();
+                break;
+            case "type":
+                Host.Type(Find<InputField>(args[0]), args.Length > 1 ? args[1] : "");
+                Host.Step();
+                break;
+            case "set":
+                Set(args[0], args[1]);
+                Host.Step();
+                break;
+            case "key":
+                Host.Tap(Enum.Parse<KeyCode>(_rest));
+                break;
+            case "hold":
+                float seconds = float.Parse(args[1], CultureInfo.InvariantCulture);
+                if (Enum.TryParse(args[0], out KeyCode key))
+                {
+                    Host.Press(key);
+                    Host.Run(seconds);
+                    Host.Release(key);
+                }
+                else
+                {
+                    Host.PressButton(args[0]);
+                    Host.Run(seconds);
+                    Host.ReleaseButton(args[0]);
+                }
+                Host.Step();
+                break;
+            case "button":
+                Host.TapButton(_rest);
+                break;
+            case "gui":
+                Host.ClickGui(_rest);
+                break;
+            case "scene":
+                Host.LoadScene(_rest);
+                Host.Step();
+                break;
+            case "wait":
+                Host.Run(float.Parse(_rest, CultureInfo.InvariantCulture));
+                break;
+            default:
+                Console.WriteLine("? commands: click, type, set, key, hold, button, gui, scene, wait, quit");
+                break;
+        }
+    }
+
+    static T Find<T>(string _name) where T : Component
+    {
+        GameObject gm = GameObject.Find(_name);
+        T component = gm != null ? gm.GetComponent<T>() : null;
+        if (component == null)
+        {
+            throw new ArgumentException("no active " + typeof(T).Name + " " + _name);
+        }
+        return component;
+    }
+
+    static void Set(string _name, string _value)
+    {
+        GameObject gm = GameObject.Find(_name);
+        if (gm != null && gm.GetComponent<Slider>() != null)
+        {
+            gm.GetComponent<Slider>().value = float.Parse(_value, CultureInfo.InvariantCulture);
+        }
+        else if (gm != null && gm.GetComponent<Toggle>() != null)
+        {
+            gm.GetComponent<Toggle>().isOn = _value == "true" || _value == "1";
+        }
+        else
+        {
+            Find<Dropdown>(_name).value = int.Parse(_value);
+        }
+    }
+
+    // The log lines, texts and GUI labels that changed since the last report; on a scene load, the
+    // scene's active controls.
+    static void Report()
+    {
+        IReadOnlyList<string> log = Host.Log;
+        for (; logShown < log.Count; logShown++)
+        {
+            Console.WriteLine("log: " + log[logShown]);
+        }
+        if (sceneShown != Application.loadedLevelName)
+        {
+            sceneShown = Application.loadedLevelName;
+            textsShown.Clear();
+            Console.WriteLine("scene: " + sceneShown);
+            Controls<Button>("buttons");
+            Controls<InputField>("fields");
+            Controls<Slider>("sliders");
+            Controls<Toggle>("toggles");
+            Controls<Dropdown>("dropdowns");
+        }
+        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+        {
+            if (text.isActiveAndEnabled && (!textsShown.TryGetValue(text, out string shown) || shown != text.text))
+            {
+                textsShown[text] = text.text;
+                Console.WriteLine("text [" + text.name + "]: " + text.text);
+            }
+        }
+        var labels = new HashSet<string>(Host.GuiLabels);
+        foreach (string label in labels)
+        {
+            if (!labelsShown.Contains(label))
+            {
+                Console.WriteLine("gui: " + label);
+            }
+        }
+        labelsShown = labels;
+    }
+
+    static void Controls<T>(string _kind) where T : Component
+    {
+        var names = new List<string>();
+        foreach (T control in UnityEngine.Object.FindObjectsOfType<T>())
+        {
+            names.Add(control.name);
+        }
+        names.Sort(StringComparer.Ordinal);
+        Console.WriteLine("  " + _kind + ": " + string.Join(", ", names));
+    }
+}
