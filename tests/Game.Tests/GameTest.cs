@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+
+// The engine stand-in is one process-wide world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from a reset host with its own PlayerPrefs file and the example's scenes.
+public abstract class GameTest : IDisposable
+{
+    protected readonly string prefsFile = Path.GetTempFileName();
+
+    protected GameTest()
+    {
+        Host.Reset();
+        Host.SetPrefsFile(prefsFile);
+        Host.SetDataPath(Path.GetTempPath());
+        Scenes.lobbyMode = "Lobby";
+        Scenes.Register();
+    }
+
+    public void Dispose()
+    {
+        // The menu's LAN listener is never closed by the game; ending the player closes it.
+        foreach (MainMenu menu in Resources<MainMenu>())
+        {
+            (Field(menu, "udp_client") as UdpClient)?.Close();
+        }
+        Host.Reset();
+        File.Delete(prefsFile);
+    }
+
+    protected static T[] Resources<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
+
+    protected static object Field(object _target, string _name)
+    {
+        return _target.GetType().GetField(_name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_target);
+    }
+
+    protected static MainMenu Menu()
+    {
+        Host.LoadScene("MainMenu");
+        Host.Step();
+        return UnityEngine.Object.FindObjectOfType<MainMenu>();
+    }
+
+    // Hosts from the menu as a player does, into the lobby built in the given mode; returns the local player.
+    protected static GameObject HostLevel(string _mode = "Lobby")
+    {
+        Scenes.lobbyMode = _mode;
+        PlayerPrefs.SetString("Player Name", "Alice");
+        Menu();
+        Host.Click("buttonHost");
+        Host.Step(2);
+        return Level().localPlayer;
+    }
+
+    protected static _LevelSettingsToPlayer Level() => UnityEngine.Object.FindObjectOfType<_LevelSettingsToPlayer>();
+
+    protected static T Find<T>(string _name) where T : Component => GameObject.Find(_name).GetComponent<T>();
+
+    protected static string TextOf(string _name) => Find<Text>(_name).text;
+
+    protected static bool Logged(string _part) => Host.Log.Any(l => l.Contains(_part));
+
+    // A second player, as a remote client's copy spawned by the server.
+    protected static GameObject RemotePlayer(Vector3 _pos)
+    {
+        GameObject player = UnityEngine.Object.Instantiate(NetworkManager.singleton.playerPrefab, _pos, Quaternion.identity);
+        NetworkServer.Spawn(player);
+        Host.Step(2);
+        return player;
+    }
+}
