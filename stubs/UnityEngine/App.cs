@@ -94,6 +94,9 @@ namespace UnityEngine
 
     public class YieldInstruction
     {
+        internal YieldInstruction()
+        {
+        }
     }
 
     public class AsyncOperation : YieldInstruction

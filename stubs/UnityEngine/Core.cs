@@ -16,6 +16,10 @@ namespace UnityEngine
         internal bool destroyed;
         string m_Name = "";
 
+        internal Object()
+        {
+        }
+
         public string name
         {
             get { return GetName(); }
@@ -199,7 +203,7 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public int layer { get; set; }
 
-        public string tag
+        internal string tag
         {
             get { return m_Tag; }
             set { m_Tag = value; }
@@ -207,7 +211,7 @@ namespace UnityEngine
 
         public bool activeSelf => m_ActiveSelf;
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get
             {
@@ -443,7 +447,7 @@ namespace UnityEngine
     {
         internal GameObject m_GameObject;
 
-        public Component()
+        internal Component()
         {
         }
 
@@ -490,7 +494,7 @@ namespace UnityEngine
     {
         internal bool m_Enabled = true;
 
-        public Behaviour()
+        internal Behaviour()
         {
         }
 
@@ -509,7 +513,7 @@ namespace UnityEngine
         internal bool started;
         ScriptType m_Script;
 
-        public MonoBehaviour()
+        internal MonoBehaviour()
         {
         }
 
@@ -545,7 +549,7 @@ namespace UnityEngine
         static string Text(object message) => message == null ? "Null" : message.ToString();
 
         public static void Log(object message) => Engine.AddLog(Text(message));
-        public static void LogWarning(object message) => Engine.AddLog("Warning: " + Text(message));
+        internal static void LogWarning(object message) => Engine.AddLog("Warning: " + Text(message));
         public static void LogError(object message) => Engine.AddLog("Error: " + Text(message));
     }
 

@@ -56,6 +56,10 @@ namespace UnityEngine
 
     public sealed class GUIStyleState
     {
+        internal GUIStyleState()
+        {
+        }
+
         public Color textColor { get; set; } = Color.black;
     }
 

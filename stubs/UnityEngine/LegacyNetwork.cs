@@ -31,6 +31,10 @@ namespace UnityEngine
         public string comment;
         public string[] ip;
         public int port;
+
+        internal HostData()
+        {
+        }
     }
 
     // Server and client state only: nothing listens and nothing is dialled.

@@ -23,9 +23,9 @@ namespace UnityEngine.Networking.Match
             this.networkId = networkId;
         }
 
-        public string address { get; }
-        public int port { get; }
-        public NetworkID networkId { get; }
+        internal string address { get; }
+        internal int port { get; }
+        internal NetworkID networkId { get; }
     }
 
     public class MatchInfoSnapshot
@@ -37,7 +37,7 @@ namespace UnityEngine.Networking.Match
         }
 
         public NetworkID networkId { get; }
-        public string name { get; }
+        internal string name { get; }
     }
 
     // The matchmaking service, answered in this process: callbacks run before the call returns.
@@ -63,6 +63,10 @@ namespace UnityEngine.Networking.Match
         static NetworkMatch()
         {
             NetworkServer.EnsureHooks();
+        }
+
+        internal NetworkMatch()
+        {
         }
 
         public void CreateMatch(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, string publicClientAddress,

@@ -39,7 +39,7 @@ namespace UnityEngine
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         internal float sqrMagnitude => x * x + y * y + z * z;
 
-        public Vector3 normalized
+        internal Vector3 normalized
         {
             get
             {
@@ -49,14 +49,14 @@ namespace UnityEngine
         }
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+        internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
-        public static Vector3 Cross(Vector3 a, Vector3 b)
+        internal static Vector3 Cross(Vector3 a, Vector3 b)
         {
             return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         }
 
-        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
@@ -122,7 +122,7 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) => Axis(y, 1) * Axis(x, 0) * Axis(z, 2);
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-        public Vector3 eulerAngles
+        internal Vector3 eulerAngles
         {
             get
             {
@@ -172,7 +172,7 @@ namespace UnityEngine
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
-        public static Quaternion Inverse(Quaternion q)
+        internal static Quaternion Inverse(Quaternion q)
         {
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
             if (n < 1e-12f)
@@ -194,7 +194,7 @@ namespace UnityEngine
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        internal static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 f = forward.normalized;
             if (f.sqrMagnitude == 0f)
@@ -273,21 +273,21 @@ namespace UnityEngine
     {
         internal const float PI = (float)Math.PI;
         internal const float Infinity = float.PositiveInfinity;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
+        internal const float Deg2Rad = PI / 180f;
+        internal const float Rad2Deg = 180f / PI;
 
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
-        public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
-        public static float Max(float a, float b) => a > b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static float Sin(float f) => (float)Math.Sin(f);
-        public static float Cos(float f) => (float)Math.Cos(f);
+        internal static int Abs(int i) => Math.Abs(i);
+        internal static float Min(float a, float b) => a < b ? a : b;
+        internal static int Min(int a, int b) => a < b ? a : b;
+        internal static float Max(float a, float b) => a > b ? a : b;
+        internal static int Max(int a, int b) => a > b ? a : b;
+        internal static float Sqrt(float f) => (float)Math.Sqrt(f);
+        internal static float Sin(float f) => (float)Math.Sin(f);
+        internal static float Cos(float f) => (float)Math.Cos(f);
 
         public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
-        public static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
+        internal static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
         internal static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
@@ -306,7 +306,7 @@ namespace UnityEngine
 
         internal static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
-        public static float PingPong(float t, float length)
+        internal static float PingPong(float t, float length)
         {
             t = Repeat(t, length * 2f);
             return length - Math.Abs(t - length);
@@ -379,10 +379,10 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
+        internal float x;
+        internal float y;
+        internal float width;
+        internal float height;
 
         public Rect(float x, float y, float width, float height)
         {
@@ -395,10 +395,10 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r;
-        public float g;
-        public float b;
-        public float a;
+        internal float r;
+        internal float g;
+        internal float b;
+        internal float a;
 
         public Color(float r, float g, float b, float a)
         {
@@ -408,14 +408,14 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f, 1f);
+        internal static Color white => new Color(1f, 1f, 1f, 1f);
+        internal static Color black => new Color(0f, 0f, 0f, 1f);
     }
 
     public struct Bounds
     {
         public Vector3 center;
-        public Vector3 size;
+        internal Vector3 size;
 
         public Bounds(Vector3 center, Vector3 size)
         {
@@ -425,17 +425,17 @@ namespace UnityEngine
 
         internal static Bounds MinMax(Vector3 min, Vector3 max) => new Bounds((min + max) * 0.5f, max - min);
 
-        public Vector3 extents => size * 0.5f;
+        internal Vector3 extents => size * 0.5f;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
 
-        public bool Contains(Vector3 point)
+        internal bool Contains(Vector3 point)
         {
             Vector3 lo = min, hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public bool Intersects(Bounds other)
+        internal bool Intersects(Bounds other)
         {
             Vector3 a0 = min, a1 = max, b0 = other.min, b1 = other.max;
             return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;

@@ -19,6 +19,10 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
+        internal AudioSource()
+        {
+        }
+
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
@@ -31,6 +35,10 @@ namespace UnityEngine
 
     public sealed class AudioListener : Behaviour
     {
+        internal AudioListener()
+        {
+        }
+
         static AudioListener() => Host.resetHooks += () => volume = 1f;
 
         public static float volume { get; set; } = 1f;
@@ -45,12 +53,20 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
+        internal Light()
+        {
+        }
+
         public float intensity { get; set; } = 1f;
         public LightShadows shadows { get; set; }
     }
 
     public sealed class Camera : Behaviour
     {
+        internal Camera()
+        {
+        }
+
         // The first enabled camera, active in the scene, tagged "MainCamera".
         public static Camera main
         {
@@ -87,6 +103,10 @@ namespace UnityEngine
         // weight, bodyWeight, headWeight, eyesWeight, clampWeight
         internal float[] lookAtWeights = new float[5];
 
+        internal Animator()
+        {
+        }
+
         public bool GetBool(string name) => name != null && bools.TryGetValue(name, out bool v) && v;
         public void SetBool(string name, bool value) => bools[name] = value;
 
@@ -109,6 +129,10 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
+        internal Renderer()
+        {
+        }
+
         public bool enabled { get; set; } = true;
 
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
@@ -126,18 +150,30 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer
     {
+        internal MeshRenderer()
+        {
+        }
     }
 
     public sealed class Canvas : Behaviour
     {
+        internal Canvas()
+        {
+        }
     }
 
     public sealed class RectTransform : Transform
     {
+        internal RectTransform()
+        {
+        }
     }
 
     public sealed class ParticleSystem : Component
     {
+        internal ParticleSystem()
+        {
+        }
     }
 }
 

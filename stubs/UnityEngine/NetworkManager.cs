@@ -24,6 +24,10 @@ namespace UnityEngine.Networking
             NetworkServer.EnsureHooks();
         }
 
+        internal NetworkManager()
+        {
+        }
+
         public string networkAddress
         {
             get { return m_NetworkAddress; }

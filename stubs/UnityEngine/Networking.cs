@@ -32,6 +32,10 @@ namespace UnityEngine.Networking
 
     public class MsgType
     {
+        internal MsgType()
+        {
+        }
+
         public const short Rpc = 2;
         public const short Command = 5;
     }
@@ -39,6 +43,10 @@ namespace UnityEngine.Networking
     public class NetworkCRC
     {
         internal static readonly Dictionary<string, int> scripts = new Dictionary<string, int>();
+
+        internal NetworkCRC()
+        {
+        }
 
         public static void RegisterBehaviour(string name, int channel)
         {
@@ -50,13 +58,13 @@ namespace UnityEngine.Networking
     {
         readonly uint m_Value;
 
-        public NetworkInstanceId(uint value)
+        internal NetworkInstanceId(uint value)
         {
             m_Value = value;
         }
 
-        public uint Value => m_Value;
-        public bool IsEmpty() => m_Value == 0;
+        internal uint Value => m_Value;
+        internal bool IsEmpty() => m_Value == 0;
         public override string ToString() => m_Value.ToString();
         public override bool Equals(object obj) => obj is NetworkInstanceId other && other.m_Value == m_Value;
         public override int GetHashCode() => (int)m_Value;
@@ -161,7 +169,7 @@ namespace UnityEngine.Networking
         readonly byte[] m_Buffer;
         int m_Pos;
 
-        public NetworkReader(NetworkWriter writer)
+        internal NetworkReader(NetworkWriter writer)
         {
             m_Buffer = writer.ToArray();
         }
@@ -175,7 +183,7 @@ namespace UnityEngine.Networking
             return m_Buffer[m_Pos++];
         }
 
-        public short ReadInt16() => (short)(ReadByte() | ReadByte() << 8);
+        internal short ReadInt16() => (short)(ReadByte() | ReadByte() << 8);
 
         public bool ReadBoolean() => ReadByte() != 0;
 
@@ -205,7 +213,7 @@ namespace UnityEngine.Networking
 
         public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
 
-        public NetworkInstanceId ReadNetworkId() => new NetworkInstanceId(ReadPackedUInt32());
+        internal NetworkInstanceId ReadNetworkId() => new NetworkInstanceId(ReadPackedUInt32());
 
         public uint ReadPackedUInt32()
         {
@@ -279,8 +287,12 @@ namespace UnityEngine.Networking
 
         internal readonly State state = new State();
 
+        internal NetworkIdentity()
+        {
+        }
+
         public NetworkInstanceId netId => new NetworkInstanceId(state.netId);
-        public bool isLocalPlayer => state.isLocalPlayer;
+        internal bool isLocalPlayer => state.isLocalPlayer;
         public NetworkConnection connectionToClient => state.connectionToClient;
         public NetworkConnection clientAuthorityOwner => state.clientAuthorityOwner;
     }
@@ -301,8 +313,12 @@ namespace UnityEngine.Networking
 
         uint m_SyncVarDirtyBits;
 
+        internal NetworkBehaviour()
+        {
+        }
+
         public bool isServer => NetworkServer.active;
-        public bool isClient => NetworkClient.active;
+        internal bool isClient => NetworkClient.active;
 
         public bool isLocalPlayer
         {
@@ -440,9 +456,9 @@ namespace UnityEngine.Networking
 
         public static bool active => s_Active;
         public NetworkConnection connection { get; }
-        public string serverIp { get; }
-        public int serverPort { get; }
-        public bool isConnected { get; }
+        internal string serverIp { get; }
+        internal int serverPort { get; }
+        internal bool isConnected { get; }
 
         // The host's client talks to its server inside the process.
         public int GetRTT() => 0;

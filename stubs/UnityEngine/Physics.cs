@@ -18,6 +18,10 @@ namespace UnityEngine
         internal Bounds stepBounds;
         internal Rigidbody stepBody;
 
+        internal Collider()
+        {
+        }
+
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
@@ -48,6 +52,10 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
+        internal BoxCollider()
+        {
+        }
+
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
 
@@ -64,8 +72,12 @@ namespace UnityEngine
         internal Vector3 deltaV;
         internal Vector3 torque;
 
+        internal Rigidbody()
+        {
+        }
+
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
+        internal Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
@@ -125,14 +137,24 @@ namespace UnityEngine
 
     public class Joint : Component
     {
+        internal Joint()
+        {
+        }
     }
 
     public class SpringJoint : Joint
     {
+        internal SpringJoint()
+        {
+        }
     }
 
     public class HingeJoint : Joint
     {
+        internal HingeJoint()
+        {
+        }
+
         public JointMotor motor { get; set; }
         public bool useMotor { get; set; }
     }
@@ -153,7 +175,7 @@ namespace UnityEngine
 
         public Vector3 point => m_Point;
         public Vector3 normal => m_Normal;
-        public float distance => m_Distance;
+        internal float distance => m_Distance;
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
     }
@@ -170,7 +192,7 @@ namespace UnityEngine
 
         public Collider collider { get; }
         public Transform transform => m_Rigidbody != null ? m_Rigidbody.transform : collider.transform;
-        public GameObject gameObject => m_Rigidbody != null ? m_Rigidbody.gameObject : collider.gameObject;
+        internal GameObject gameObject => m_Rigidbody != null ? m_Rigidbody.gameObject : collider.gameObject;
     }
 
     public static class Physics
@@ -191,7 +213,7 @@ namespace UnityEngine
             internal Rigidbody bBody;
         }
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        internal static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         // World AABB of a box given by its centre, half extents and rotation.
         internal static Bounds BoxBounds(Vector3 center, Vector3 half, Quaternion rotation)

@@ -13,10 +13,14 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
 
+        internal UnityEvent()
+        {
+        }
+
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveAllListeners() => calls.Clear();
 
-        public void Invoke()
+        internal void Invoke()
         {
             foreach (UnityAction call in calls.ToArray())
             {
@@ -29,10 +33,14 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveAllListeners() => calls.Clear();
+        internal UnityEvent()
+        {
+        }
 
-        public void Invoke(T0 arg0)
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        internal void RemoveAllListeners() => calls.Clear();
+
+        internal void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in calls.ToArray())
             {
@@ -46,17 +54,29 @@ namespace UnityEngine.UI
 {
     public class Button : MonoBehaviour
     {
+        internal Button()
+        {
+        }
+
         public UnityEvent onClick { get; } = new UnityEvent();
     }
 
     public class Text : MonoBehaviour
     {
+        internal Text()
+        {
+        }
+
         public string text { get; set; } = "";
         public int fontSize { get; set; } = 14;
     }
 
     public class InputField : MonoBehaviour
     {
+        internal InputField()
+        {
+        }
+
         public string text { get; private set; } = "";
         public int characterLimit { get; set; }
         public bool isFocused { get; private set; }
@@ -87,6 +107,10 @@ namespace UnityEngine.UI
         float m_Value;
         float m_MinValue;
         float m_MaxValue = 1f;
+
+        internal Slider()
+        {
+        }
 
         public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
 
@@ -123,6 +147,10 @@ namespace UnityEngine.UI
     {
         bool m_IsOn;
 
+        internal Toggle()
+        {
+        }
+
         public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
 
         public bool isOn
@@ -142,6 +170,10 @@ namespace UnityEngine.UI
     public class Dropdown : MonoBehaviour
     {
         int m_Value;
+
+        internal Dropdown()
+        {
+        }
 
         public UnityEvent<int> onValueChanged { get; } = new UnityEvent<int>();
 
