@@ -1014,7 +1014,7 @@ public partial class MainMenu : MonoBehaviour
         {
             foreach (HostData nextHostData in MasterServer.PollHostList())
             {
-                PlayerPrefs.SetString("LastDedServerIP", nextHostData.ip.ToString());
+                PlayerPrefs.SetString("LastDedServerIP", nextHostData.ip[0]);
             }
         }
     }

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -25,13 +28,34 @@ public abstract class GameTest : IDisposable
         Scenes.Register();
     }
 
+    // Every menu loaded, so that its LAN listener, which the game never closes, is closed after the test
+    // as ending the player would.
+    static readonly List<MainMenu> menus = new List<MainMenu>();
+
+    static GameTest()
+    {
+        Host.sceneLoaded += () => menus.AddRange(Resources<MainMenu>());
+    }
+
     public void Dispose()
     {
-        // The menu's LAN listener is never closed by the game; ending the player closes it.
-        foreach (MainMenu menu in Resources<MainMenu>())
+        foreach (MainMenu menu in menus)
         {
-            (Field(menu, "udp_client") as UdpClient)?.Close();
+            if (Field(menu, "udp_client") is UdpClient udp)
+            {
+                // Closing under a pending receive throws on a worker thread, so a datagram completes it first.
+                if (Field(menu, "server_ip") == null)
+                {
+                    using (UdpClient sender = new UdpClient())
+                    {
+                        sender.Send(new byte[1], 1, new IPEndPoint(IPAddress.Loopback, 5100));
+                    }
+                    SpinWait.SpinUntil(() => Field(menu, "server_ip") != null, 3000);
+                }
+                udp.Close();
+            }
         }
+        menus.Clear();
         Host.Reset();
         File.Delete(prefsFile);
     }
@@ -56,6 +80,7 @@ public abstract class GameTest : IDisposable
         Scenes.lobbyMode = _mode;
         PlayerPrefs.SetString("Player Name", "Alice");
         Menu();
+        Host.Click("hostButtonFirst");
         Host.Click("buttonHost");
         Host.Step(2);
         return Level().localPlayer;
