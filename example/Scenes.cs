@@ -116,7 +116,7 @@ public static partial class Scenes
         Transform endGame = Obj("CanvasEndGame").transform;
         level.canvasEndGame = endGame.gameObject;
         Wire(level, endGame, "endGameGreenWinsText", "endGameRedWinsText", "endGameTieText");
-        Wire(level, null, "ServerRestartText", "AmmoHudSet", "CanvasToolTip");
+        Wire(level, null, "ServerRestartText", "AmmoHudSet", "CanvasToolTip", "musicPosAudioS", "musicNegAudioS");
         level.toolTipText = Add<Text>("Text ToolTip", level.CanvasToolTip.transform);
 
         level.ParaCratePrefab = ParaCratePrefab();
