@@ -54,7 +54,7 @@ public class LevelTests : GameTest, IDisposable
     {
         dataDir = Directory.CreateTempSubdirectory().FullName;
         Host.SetDataPath(Path.Combine(dataDir, "Data"));
-        File.WriteAllText(Application.dataPath + "\\DedIP.txt", "203.0.113.9\n" + _listedIp + "\n");
+        File.WriteAllText(Application.dataPath + "\\DedIP.txt", "127.0.0.99\n" + _listedIp + "\n");
         return Application.dataPath + "\\DedServerLog.txt";
     }
 
@@ -596,7 +596,7 @@ public class LevelTests : GameTest, IDisposable
     {
         GameObject host = HostLevel("DM");
         GameObject remote = RemotePlayer(new Vector3(3f, 1f, 3f));
-        NetworkConnection conn = Connect(remote, "192.0.2.7");
+        NetworkConnection conn = Connect(remote, "127.0.0.7");
         Host.frameTime = 0.1f;
         Host.Run(17f);
 
@@ -674,7 +674,7 @@ public class LevelTests : GameTest, IDisposable
     }
 
     [Theory]
-    [InlineData(1, "192.0.2.1")]
+    [InlineData(1, "127.0.0.3")]
     [InlineData(0, "localClient")]
     public void L26_OnlyADedicatedServerLogsAndOnlyListedAddressesAreSpanked(int _dedicated, string _listed)
     {

@@ -59,7 +59,7 @@ public class MenuTests : GameTest
     {
         PlayerPrefs.SetString("Player Name", "Alice");
         PlayerPrefs.SetString("Server Name", "Alice's Game");
-        PlayerPrefs.SetString("JoinByIpIP", "10.0.0.7");
+        PlayerPrefs.SetString("JoinByIpIP", "127.0.0.7");
         PlayerPrefs.SetInt("serverFlagCapLimit", 5);
         PlayerPrefs.SetFloat("serverRoundTime", 12f);
         PlayerPrefs.SetInt("FriendlyFire_0off_1on", 0);
@@ -73,9 +73,9 @@ public class MenuTests : GameTest
         }
         Host.Step();
 
-        Assert.Equal(new[] { "Alice", "Alice's Game", "10.0.0.7" }, fields.Select(f => f.GetComponentInChildren<Text>().text));
+        Assert.Equal(new[] { "Alice", "Alice's Game", "127.0.0.7" }, fields.Select(f => f.GetComponentInChildren<Text>().text));
         Assert.All(fields, f => Assert.Equal(14, f.GetComponentInChildren<Text>().fontSize));
-        Assert.Equal(new[] { "Alice", "Alice's Game", "10.0.0.7" }, new[] { menu.textPlayerName.text, menu.textServerName.text, menu.textIP.text });
+        Assert.Equal(new[] { "Alice", "Alice's Game", "127.0.0.7" }, new[] { menu.textPlayerName.text, menu.textServerName.text, menu.textIP.text });
         Assert.Equal("Flag Capture Limit: 5", menu.textFlagCapLimit.text);
         Assert.Equal("Round Time: 12 Minutes", menu.textRoundTime.text);
         Assert.Equal((5f, 12f), (menu.sliderFlagCaptureLimit.value, menu.sliderRoundTime.value));
@@ -192,20 +192,20 @@ public class MenuTests : GameTest
     [Fact]
     public void M6_JoinsByIp()
     {
-        PlayerPrefs.SetString("JoinByIpIP", "10.0.0.9");
+        PlayerPrefs.SetString("JoinByIpIP", "127.0.0.9");
         PlayerPrefs.SetInt("IsHost", 1);
         MainMenu menu = Open();
         menu.netManager.networkPort = 9000;
 
         Host.Click(menu.buttonJoinByIP);
         Assert.Equal(0, PlayerPrefs.GetInt("IsHost"));
-        Assert.Equal(("10.0.0.9", 7777), (menu.netManager.client.serverIp, menu.netManager.client.serverPort));
+        Assert.Equal(("127.0.0.9", 7777), (menu.netManager.client.serverIp, menu.netManager.client.serverPort));
         Assert.True(Logged("join method called"));
 
-        Host.Type(menu.inputFieldIP, "10.0.0.8");
+        Host.Type(menu.inputFieldIP, "127.0.0.8");
         Host.Click(menu.buttonJoinByIP);
-        Assert.Equal("10.0.0.8", menu.netManager.networkAddress);
-        Assert.Equal("10.0.0.8", menu.netManager.client.serverIp);
+        Assert.Equal("127.0.0.8", menu.netManager.networkAddress);
+        Assert.Equal("127.0.0.8", menu.netManager.client.serverIp);
     }
 
     [Fact]
@@ -259,11 +259,11 @@ public class MenuTests : GameTest
     }
 
     [Theory]
-    [InlineData(null, true, false, "10.0.0.9")]
-    [InlineData("DM", true, false, "10.0.0.9")]
+    [InlineData(null, true, false, "127.0.0.9")]
+    [InlineData("DM", true, false, "127.0.0.9")]
     [InlineData("plaToonDedServer", true, false, null)]
     [InlineData(null, false, false, null)]
-    [InlineData(null, true, true, "10.0.0.1")]
+    [InlineData(null, true, true, "127.0.0.1")]
     public void M8_ConnectsToLastDedicatedServerAt4sOnlyWithoutAList(string _registeredType, bool _saved, bool _connected, string _expected)
     {
         if (_registeredType != null)
@@ -272,11 +272,11 @@ public class MenuTests : GameTest
         }
         if (_saved)
         {
-            PlayerPrefs.SetString("LastDedServerIP", "10.0.0.9");
+            PlayerPrefs.SetString("LastDedServerIP", "127.0.0.9");
         }
         if (_connected)
         {
-            Network.Connect("10.0.0.1", 7776);
+            Network.Connect("127.0.0.1", 7776);
         }
         Open();
 
@@ -541,7 +541,7 @@ public class MenuTests : GameTest
         else
         {
             Host.Click(menu.buttonJoinByIP);
-            Network.Connect("10.0.0.9", 7776);
+            Network.Connect("127.0.0.9", 7776);
         }
         Assert.True(NetworkClient.active);
 
