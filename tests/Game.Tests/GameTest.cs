@@ -34,7 +34,7 @@ public abstract class GameTest : IDisposable
 
     static GameTest()
     {
-        Host.sceneLoaded += () => menus.AddRange(Resources<MainMenu>());
+        Host.sceneLoaded += () => menus.AddRange(UnityEngine.Object.FindObjectsOfType<MainMenu>());
     }
 
     public void Dispose()
@@ -59,8 +59,6 @@ public abstract class GameTest : IDisposable
         Host.Reset();
         File.Delete(prefsFile);
     }
-
-    protected static T[] Resources<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
 
     protected static object Field(object _target, string _name)
     {
