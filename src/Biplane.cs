@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Networking;
 
 /// <summary>
 /// A biplane with a pilot and a co-pilot seat. Its health is lowered by the server's bullet
@@ -10,6 +11,12 @@ public class Biplane : MonoBehaviour
     public Transform coPilotPos;
 
     public int health = 100;
+
+    void Start()
+    {
+        // Planes are found by name: the netId is the same on every peer, so every copy of this plane gets the same name.
+        gameObject.name = "Biplane " + GetComponent<NetworkIdentity>().netId.ToString();
+    }
 
     public void ExitPlane(string _playerName)
     {

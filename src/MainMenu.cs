@@ -712,8 +712,7 @@ public partial class MainMenu : MonoBehaviour
 
     /// <summary>
     /// Joins the multicast group on startup_port (5100) to hear a local server's announcement.
-    /// Creating the UdpClient throws if that port is already bound, for example by a second
-    /// instance on the same machine.
+    /// The port is shared, so every visit to the menu listens, beside earlier listeners.
     /// </summary>
     public void StartGameClient()
     {
@@ -724,7 +723,9 @@ public partial class MainMenu : MonoBehaviour
             // whichever adapter it arrives on.
             remote_end = new IPEndPoint(IPAddress.Any, startup_port);
 
-            udp_client = new UdpClient(remote_end);
+            udp_client = new UdpClient();
+            udp_client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            udp_client.Client.Bind(remote_end);
             udp_client.JoinMulticastGroup(group_address);
 
             udp_client.BeginReceive(new AsyncCallback(ServerLookup), null);

@@ -40,7 +40,7 @@ public class ParaCrate : NetworkBehaviour {
 
 	void Start () {
 
-		CrateWood = CrateBroken.GetComponentsInChildren<Rigidbody> ();
+		CrateWood = CrateBroken.GetComponentsInChildren<Rigidbody> (true);
 
 		rbCenter.drag = 8;
 		rbCenter.mass = 1f;

@@ -2296,7 +2296,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
 
         var dateTime = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
         string text = (dateTime + " " + _text);
-        using (System.IO.StreamWriter file = new System.IO.StreamWriter(dataPath + "\\" + "DedServerLog.txt", true)) {
+        using (System.IO.StreamWriter file = new System.IO.StreamWriter(dataPath + "/" + "DedServerLog.txt", true)) {
             file.WriteLine(text);
         }
     }
@@ -2311,7 +2311,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
 
         string ip;
-        System.IO.FileStream file = new System.IO.FileStream(dataPath + "\\" + "DedIP.txt", System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
+        System.IO.FileStream file = new System.IO.FileStream(dataPath + "/" + "DedIP.txt", System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
         System.IO.StreamReader sr = new System.IO.StreamReader(file, System.Text.Encoding.UTF8, true, 128);
 
         while ((ip = sr.ReadLine()) != null) {

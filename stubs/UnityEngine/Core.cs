@@ -353,19 +353,19 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            if (activeInHierarchy)
+            if (activeInHierarchy || includeInactive)
             {
-                CollectInChildren(this, list);
+                CollectInChildren(this, list, includeInactive);
             }
             return list.ToArray();
         }
 
-        static void CollectInChildren<T>(GameObject g, List<T> list)
+        static void CollectInChildren<T>(GameObject g, List<T> list, bool includeInactive)
         {
-            if (!g.m_ActiveSelf)
+            if (!g.m_ActiveSelf && !includeInactive)
             {
                 return;
             }
@@ -378,7 +378,7 @@ namespace UnityEngine
             }
             foreach (Transform child in g.m_Transform.children)
             {
-                CollectInChildren(child.gameObject, list);
+                CollectInChildren(child.gameObject, list, includeInactive);
             }
         }
 

@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Linq;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -28,34 +24,8 @@ public abstract class GameTest : IDisposable
         Scenes.Register();
     }
 
-    // Every menu loaded, so that its LAN listener, which the game never closes, is closed after the test
-    // as ending the player would.
-    static readonly List<MainMenu> menus = new List<MainMenu>();
-
-    static GameTest()
-    {
-        Host.sceneLoaded += () => menus.AddRange(UnityEngine.Object.FindObjectsOfType<MainMenu>());
-    }
-
     public void Dispose()
     {
-        foreach (MainMenu menu in menus)
-        {
-            if (Field(menu, "udp_client") is UdpClient udp)
-            {
-                // Closing under a pending receive throws on a worker thread, so a datagram completes it first.
-                if (Field(menu, "server_ip") == null)
-                {
-                    using (UdpClient sender = new UdpClient())
-                    {
-                        sender.Send(new byte[1], 1, new IPEndPoint(IPAddress.Loopback, 5100));
-                    }
-                    SpinWait.SpinUntil(() => Field(menu, "server_ip") != null, 3000);
-                }
-                udp.Close();
-            }
-        }
-        menus.Clear();
         Host.Reset();
         File.Delete(prefsFile);
     }
@@ -82,6 +52,18 @@ public abstract class GameTest : IDisposable
         Host.Click("buttonHost");
         Host.Step(2);
         return Level().localPlayer;
+    }
+
+    // Dev mode's chord: 7, 8 and 9 held while 0 is pressed (it toggles).
+    protected static void DevMode()
+    {
+        Host.Press(KeyCode.Alpha7);
+        Host.Press(KeyCode.Alpha8);
+        Host.Press(KeyCode.Alpha9);
+        Host.Tap(KeyCode.Alpha0);
+        Host.Release(KeyCode.Alpha7);
+        Host.Release(KeyCode.Alpha8);
+        Host.Release(KeyCode.Alpha9);
     }
 
     protected static _LevelSettingsToPlayer Level() => UnityEngine.Object.FindObjectOfType<_LevelSettingsToPlayer>();

@@ -53,9 +53,9 @@ public class LevelTests : GameTest, IDisposable
     string DedFiles(string _listedIp)
     {
         dataDir = Directory.CreateTempSubdirectory().FullName;
-        Host.SetDataPath(Path.Combine(dataDir, "Data"));
-        File.WriteAllText(Application.dataPath + "\\DedIP.txt", "127.0.0.99\n" + _listedIp + "\n");
-        return Application.dataPath + "\\DedServerLog.txt";
+        Host.SetDataPath(Directory.CreateDirectory(Path.Combine(dataDir, "Data")).FullName);
+        File.WriteAllText(Path.Combine(Application.dataPath, "DedIP.txt"), "127.0.0.99\n" + _listedIp + "\n");
+        return Path.Combine(Application.dataPath, "DedServerLog.txt");
     }
 
     [Fact]
@@ -311,17 +311,6 @@ public class LevelTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void L10_RoundTimerCountsDown()
-    {
-        PlayerPrefs.SetFloat("serverRoundTime", 2f);
-        HostLevel();
-        Host.Run(1f);
-        Assert.Equal("1:60", TextOf("Text RoundTime"));
-        Host.Run(51f);
-        Assert.Equal("1:09", TextOf("Text RoundTime"));
-    }
-
-    [Fact]
     public void L10_RollsOverEachMinuteThenTimesUp()
     {
         PlayerPrefs.SetFloat("serverRoundTime", 2f);
@@ -493,32 +482,32 @@ public class LevelTests : GameTest, IDisposable
     {
         HostLevel();
         _LevelSettingsToPlayer level = Level();
-        Host.Press(KeyCode.Alpha7);
-        Host.Press(KeyCode.Alpha8);
-        Host.Press(KeyCode.Alpha9);
-        Host.Tap(KeyCode.Alpha0);
+        DevMode();
         Assert.True(level.isDevMode);
         Assert.True(level.isAdmin);
         Assert.True(level.serverSettingsButtonSet.activeSelf);
         Assert.True(Logged("Dev Mode On"));
-        Host.Tap(KeyCode.Alpha0);
+        DevMode();
         Assert.False(level.isDevMode);
         Assert.False(level.isAdmin);
         Assert.True(Logged("Dev Mode Off"));
     }
 
     [Fact]
-    public void L18_FirstSpawnReseatsAPilotForTheNewcomer()
+    public void L18_FirstSpawnSeatsEachPilotInTheirOwnPlane()
     {
         HostLevel();
-        Biplane plane = UnityEngine.Object.FindObjectOfType<Biplane>();
-        plane.name = "Plane A";
-        GameObject pilot = RemotePlayer(new Vector3(3f, 1f, 3f));
-        pilot.GetComponent<Player_Vehicles>().isBiplanePilot = true;
-        pilot.GetComponent<Player_Vehicles>().biplane = plane.gameObject;
+        Biplane[] planes = UnityEngine.Object.FindObjectsOfType<Biplane>();
+        GameObject[] pilots = { RemotePlayer(new Vector3(3f, 1f, 3f)), RemotePlayer(new Vector3(-3f, 1f, 3f)) };
+        for (int i = 0; i < 2; i++)
+        {
+            pilots[i].GetComponent<Player_Vehicles>().isBiplanePilot = true;
+            pilots[i].GetComponent<Player_Vehicles>().biplane = planes[i].gameObject;
+        }
         Host.Run(2.1f);
 
-        Assert.Same(plane.pilotPos, pilot.transform.parent);
+        Assert.Same(planes[0].pilotPos, pilots[0].transform.parent);
+        Assert.Same(planes[1].pilotPos, pilots[1].transform.parent);
     }
 
     [Fact]

@@ -126,14 +126,14 @@ public class MenuTests : GameTest
         MainMenu menu = Open();
         Host.Type(menu.inputFieldPlayerName, new string('n', 25));
         Host.Type(menu.inputFieldServerName, new string('s', 35));
-        Host.Type(menu.inputFieldIP, "10.1.2.3");
+        Host.Type(menu.inputFieldIP, "127.0.0.5");
         menu.sliderRoundTime.value = 15f;
         menu.sliderFlagCaptureLimit.value = 4.6f;
         menu.dropdownGameMode.value = 1;
         menu.toggleFriendlyFire.isOn = false;
         menu.toggleBloodEffects.isOn = false;
 
-        Assert.Equal(new[] { new string('n', 20), new string('s', 30), "10.1.2.3", "CTF" },
+        Assert.Equal(new[] { new string('n', 20), new string('s', 30), "127.0.0.5", "CTF" },
             new[] { "Player Name", "Server Name", "JoinByIpIP", "dropdownGameMode" }.Select(k => PlayerPrefs.GetString(k)));
         Assert.Equal((15f, "Round Time: 15 Minutes"), (PlayerPrefs.GetFloat("serverRoundTime"), menu.textRoundTime.text));
         Assert.Equal((5, "Flag Capture Limit: 5"), (PlayerPrefs.GetInt("serverFlagCapLimit"), menu.textFlagCapLimit.text));
@@ -173,14 +173,20 @@ public class MenuTests : GameTest
         Assert.Equal("Level0_Lobby", Application.loadedLevelName);
     }
 
-    [Fact]
-    public void M5_HostsOnTheInternet()
+    // Names the server and hosts it on the internet from the menu.
+    void HostInternet()
     {
         MainMenu menu = Open();
         Host.Type(menu.inputFieldServerName, "Alice's Game");
         Host.Click(menu.hostButtonFirst);
         Host.Click(menu.buttonHostInternet);
         Host.Step();
+    }
+
+    [Fact]
+    public void M5_HostsOnTheInternet()
+    {
+        HostInternet();
 
         Assert.True(NetworkServer.active);
         Assert.Equal("Level0_Lobby", Application.loadedLevelName);
@@ -211,11 +217,7 @@ public class MenuTests : GameTest
     [Fact]
     public void M7_StartsMatchMakerAndSearches()
     {
-        MainMenu hostMenu = Open();
-        Host.Type(hostMenu.inputFieldServerName, "Alice's Game");
-        Host.Click(hostMenu.hostButtonFirst);
-        Host.Click(hostMenu.buttonHostInternet);
-        Host.Step();
+        HostInternet();
         // That host now lives on another machine: this process leaves it without dropping its match.
         NetworkServer.Shutdown();
 
@@ -288,24 +290,12 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M9_ListensForLanServers()
+    public void M9_EveryVisitListensAndKeepsTheFirstSender()
     {
+        Open();
+        Host.Run(0.2f);
         MainMenu menu = Open();
         Host.Run(0.2f);
-
-        using (UdpClient sender = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-        {
-            sender.Send(Encoding.ASCII.GetBytes("GameServer"), 10, new IPEndPoint(IPAddress.Parse("224.0.0.224"), 5100));
-        }
-        WaitFor(() => Field(menu, "server_ip") != null);
-        Assert.Equal("127.0.0.1", Field(menu, "server_ip"));
-    }
-
-    [Fact]
-    public void M9_BindsOnceAndKeepsTheFirstSender()
-    {
-        MainMenu menu = Open();
-        Host.Run(0.5f);
 
         foreach (string from in new[] { "127.0.0.2", "127.0.0.3" })
         {

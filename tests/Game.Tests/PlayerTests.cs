@@ -6,17 +6,6 @@ using Xunit;
 // The player's keys and shots and a few world pieces, for PlayerTests and WorldTests.
 public abstract class LobbyTest : GameTest
 {
-    protected static void DevMode()
-    {
-        Host.Press(KeyCode.Alpha7);
-        Host.Press(KeyCode.Alpha8);
-        Host.Press(KeyCode.Alpha9);
-        Host.Tap(KeyCode.Alpha0);
-        Host.Release(KeyCode.Alpha7);
-        Host.Release(KeyCode.Alpha8);
-        Host.Release(KeyCode.Alpha9);
-    }
-
     protected static void Shoot(GameObject _shooter, Vector3 _at, float _seconds = 3f)
     {
         _shooter.GetComponent<Player_Shoot_secondAttempt>().RecoilBaseTrans.LookAt(_at);
@@ -98,11 +87,15 @@ public class PlayerTests : LobbyTest
     }
 
     [Fact]
-    public void P2_NoSupporterKeyGivesNoSeeds()
+    public void P2_SupporterSeedsCommandGivesThirtyButNoKeyGivesNone()
     {
         GameObject me = HostLevel();
+        Player_PickupItems items = me.GetComponent<Player_PickupItems>();
+        Assert.Equal(0, items.numOfTreeSeeds);
 
-        Assert.Equal(0, me.GetComponent<Player_PickupItems>().numOfTreeSeeds);
+        // What the spawn calls behind the supporter check.
+        items.CallCmdSupTreeSeeds(30);
+        Assert.Equal(30, items.numOfTreeSeeds);
     }
 
     [Fact]
@@ -320,7 +313,7 @@ public class PlayerTests : LobbyTest
     public void P9_SpawnKeysNeedDevModeAndSeatThePlayer()
     {
         GameObject me = HostLevel();
-        int planes = Count("Biplane(Clone)");
+        int planes = Object.FindObjectsOfType<Biplane>().Length;
         me.GetComponent<PlayerMovement>().WeaponHolder.transform.rotation = Quaternion.Euler(-90f, 0f, 0f);
         Host.PressMouse(4);
         Host.Step(10);
@@ -329,12 +322,12 @@ public class PlayerTests : LobbyTest
         Host.Tap(KeyCode.F4);
         Assert.True(me.transform.position.y < 1.1f);
         Assert.Equal(0, Count("Drop M4(Clone)"));
-        Assert.Equal(planes, Count("Biplane(Clone)"));
+        Assert.Equal(planes, Object.FindObjectsOfType<Biplane>().Length);
 
         DevMode();
         int crates = Count("ParaCrate(Clone)");
         Host.Tap(KeyCode.F4);
-        Assert.Equal(planes + 1, Count("Biplane(Clone)"));
+        Assert.Equal(planes + 1, Object.FindObjectsOfType<Biplane>().Length);
         Assert.Equal(15f, me.GetComponent<Rigidbody>().velocity.magnitude, 0);
         Host.Tap(KeyCode.F5);
         Assert.Equal(Object.FindObjectOfType<Animal_Ostrich>().playterAttachTrans.position.y, me.transform.position.y, 0);

@@ -48,6 +48,7 @@ public class WorldTests : LobbyTest
         Assert.False(crate.CrateStatic.activeSelf);
         Assert.True(crate.CrateBroken.activeSelf);
         Assert.True(crate.BreakAudio.isPlaying);
+        Assert.True(crate.CrateWood.Select(w => w.velocity).Distinct().Count() > 1);
         Assert.Equal(1, Count("DropM4(Clone)") + Count("DropAK(Clone)"));
         Assert.InRange(Count("Coin(Clone)"), 2, 3);
         Host.Run(10.1f);
