@@ -80,7 +80,7 @@ namespace UnityEngine
             }
             else if (o is Transform)
             {
-                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+                Debug.LogError("Destroy ignored: a transform goes only with its game object.");
             }
             else if (o is Component c)
             {
@@ -106,7 +106,7 @@ namespace UnityEngine
         {
             if (IsNull(original))
             {
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate was given no object.");
             }
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null)
@@ -1110,7 +1110,7 @@ namespace UnityEngine
             Func<MonoBehaviour, object, object> call = name == null ? null : b.script.Named(name);
             if (call == null)
             {
-                Debug.LogWarning("Trying to Invoke method: " + b.GetType().Name + "." + name + " couldn't be called.");
+                Debug.LogWarning("Invoke: " + b.GetType().Name + " has no method '" + name + "' to call.");
                 return;
             }
             if (b.destroyed)
@@ -1182,7 +1182,7 @@ namespace UnityEngine
             }
             if (!b.m_GameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + b.name + "' is inactive!");
+                Debug.LogError("StartCoroutine ignored: game object '" + b.name + "' is not active.");
                 return null;
             }
             Routine r = Begin(b, routine);

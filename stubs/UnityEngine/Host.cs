@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: the host-side API (scenes, prefabs, stepping frames, input, clicks, settings, log, reset).
-// Not Unity; only the members this game calls.
+// Stand-in for the Unity engine: the host's side, not Unity's API: what the example and the tests use to drive
+// the game (scenes, prefabs, stepping frames, input, clicks, settings, log, reset).
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -31,7 +31,7 @@ namespace UnityEngine
             }
             if (!scenes.TryGetValue(name, out Action build))
             {
-                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+                Debug.LogError("LoadScene: the host has no scene named '" + name + "'.");
                 return;
             }
             loading = true;

@@ -131,7 +131,7 @@ namespace UnityEngine.Networking
         {
             if (string.IsNullOrEmpty(newSceneName))
             {
-                Debug.LogError("ServerChangeScene empty scene name");
+                Debug.LogError("ServerChangeScene: no scene name given.");
                 return;
             }
             NetworkServer.SetAllClientsNotReady();
@@ -150,7 +150,7 @@ namespace UnityEngine.Networking
         {
             if (!success)
             {
-                Debug.LogError("Create Failed:" + extendedInfo);
+                Debug.LogError("Match not created: " + extendedInfo);
                 return;
             }
             m_HostedMatch = matchInfo.networkId;
@@ -161,7 +161,7 @@ namespace UnityEngine.Networking
         {
             if (!success)
             {
-                Debug.LogError("Join Failed:" + extendedInfo);
+                Debug.LogError("Match not joined: " + extendedInfo);
                 return;
             }
             StartClient(matchInfo.address, matchInfo.port);

@@ -112,7 +112,7 @@ namespace UnityEngine.Networking
             byte[] bytes = Encoding.UTF8.GetBytes(value);
             if (bytes.Length >= 32768)
             {
-                throw new IndexOutOfRangeException("Serialize(string) too long: " + value.Length);
+                throw new IndexOutOfRangeException("Write: a string of " + value.Length + " characters is too long.");
             }
             Write((short)bytes.Length);
             m_Buffer.AddRange(bytes);
@@ -178,7 +178,7 @@ namespace UnityEngine.Networking
         {
             if (m_Pos >= m_Buffer.Length)
             {
-                throw new IndexOutOfRangeException("NetworkReader:ReadByte out of range:" + m_Pos + " of " + m_Buffer.Length);
+                throw new IndexOutOfRangeException("Read past the end of the message: byte " + m_Pos + " of " + m_Buffer.Length);
             }
             return m_Buffer[m_Pos++];
         }
@@ -202,7 +202,7 @@ namespace UnityEngine.Networking
             int count = (ushort)ReadInt16();
             if (m_Pos + count > m_Buffer.Length)
             {
-                throw new IndexOutOfRangeException("ReadString out of range: " + count);
+                throw new IndexOutOfRangeException("ReadString: " + count + " bytes run past the end of the message");
             }
             string s = Encoding.UTF8.GetString(m_Buffer, m_Pos, count);
             m_Pos += count;
@@ -242,7 +242,7 @@ namespace UnityEngine.Networking
             {
                 return a1 | a2 << 8 | a3 << 16 | a4 << 24;
             }
-            throw new IndexOutOfRangeException("ReadPackedUInt32() failure: " + a0);
+            throw new IndexOutOfRangeException("ReadPackedUInt32: bad first byte " + a0);
         }
     }
 
@@ -368,7 +368,7 @@ namespace UnityEngine.Networking
         {
             if (ClientScene.readyConnection == null)
             {
-                Debug.LogError("Send command attempted with no client running [client=" + ClientScene.readyConnection + "].");
+                Debug.LogError("Command " + cmdName + " not sent: no client connection is ready.");
                 return;
             }
             if (NetworkServer.active)
@@ -382,7 +382,7 @@ namespace UnityEngine.Networking
         {
             if (!isServer)
             {
-                Debug.LogWarning("ClientRpc call on un-spawned object");
+                Debug.LogWarning("Rpc " + rpcName + " not sent: the object is not spawned on this server.");
                 return;
             }
             if (NetworkServer.localClientActive)
@@ -484,12 +484,12 @@ namespace UnityEngine.Networking
         {
             if (s_Ready)
             {
-                Debug.LogError("A connection has already been set as ready. There can only be one.");
+                Debug.LogError("Ready refused: a connection is ready already.");
                 return false;
             }
             if (conn == null)
             {
-                Debug.LogError("Ready() called with invalid connection object: conn=null");
+                Debug.LogError("Ready refused: no connection given.");
                 return false;
             }
             s_Ready = true;
@@ -503,19 +503,19 @@ namespace UnityEngine.Networking
         {
             if (playerControllerId < 0)
             {
-                Debug.LogError("ClientScene::AddPlayer: playerControllerId of " + playerControllerId + " is negative");
+                Debug.LogError("AddPlayer refused: player controller id " + playerControllerId + " is below 0.");
                 return false;
             }
             if (s_LocalPlayers.TryGetValue(playerControllerId, out GameObject existing) && existing != null)
             {
-                Debug.LogError("ClientScene::AddPlayer: playerControllerId of " + playerControllerId + " already in use.");
+                Debug.LogError("AddPlayer refused: player controller id " + playerControllerId + " is taken.");
                 return false;
             }
             if (readyConn == null)
             {
                 if (!s_Ready)
                 {
-                    Debug.LogError("Must call AddPlayer() with a connection the first time to become ready.");
+                    Debug.LogError("AddPlayer refused: no connection given and none is ready yet.");
                     return false;
                 }
             }
@@ -589,13 +589,13 @@ namespace UnityEngine.Networking
         {
             if (!s_Active)
             {
-                Debug.LogError("SpawnObject for " + obj + ", NetworkServer is not active. Cannot spawn objects without an active server.");
+                Debug.LogError("Spawn of " + obj + " refused: the server is not running.");
                 return;
             }
             NetworkIdentity id = obj != null ? obj.GetComponent<NetworkIdentity>() : null;
             if (id == null)
             {
-                Debug.LogError("SpawnObject " + obj + " has no NetworkIdentity. Please add a NetworkIdentity to " + obj);
+                Debug.LogError("Spawn of " + obj + " refused: it has no NetworkIdentity.");
                 return;
             }
             if (id.state.netId == 0)
@@ -614,7 +614,7 @@ namespace UnityEngine.Networking
             NetworkIdentity id = obj.GetComponent<NetworkIdentity>();
             if (id == null)
             {
-                Debug.LogError("GameObject " + obj.name + " doesn't have NetworkIdentity.");
+                Debug.LogError("Destroy of " + obj.name + " refused: it has no NetworkIdentity.");
                 return;
             }
             s_Spawned.Remove(id.state.netId);
@@ -654,12 +654,12 @@ namespace UnityEngine.Networking
             GameObject prefab = manager != null ? manager.playerPrefab : null;
             if (prefab == null)
             {
-                Debug.LogError("The PlayerPrefab is empty on the NetworkManager. Please setup a PlayerPrefab object.");
+                Debug.LogError("No player added: the NetworkManager has no player prefab.");
                 return null;
             }
             if (prefab.GetComponent<NetworkIdentity>() == null)
             {
-                Debug.LogError("The PlayerPrefab does not have a NetworkIdentity. Please add a NetworkIdentity to the player prefab.");
+                Debug.LogError("No player added: the player prefab has no NetworkIdentity.");
                 return null;
             }
             GameObject player = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
