@@ -203,7 +203,7 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public int layer { get; set; }
 
-        internal string tag
+        public string tag
         {
             get { return m_Tag; }
             set { m_Tag = value; }
@@ -513,7 +513,7 @@ namespace UnityEngine
         internal bool started;
         ScriptType m_Script;
 
-        internal MonoBehaviour()
+        protected MonoBehaviour()
         {
         }
 

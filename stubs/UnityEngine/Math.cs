@@ -122,7 +122,7 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) => Axis(y, 1) * Axis(x, 0) * Axis(z, 2);
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-        internal Vector3 eulerAngles
+        public Vector3 eulerAngles
         {
             get
             {

@@ -24,7 +24,7 @@ namespace UnityEngine.Networking
             NetworkServer.EnsureHooks();
         }
 
-        internal NetworkManager()
+        protected NetworkManager()
         {
         }
 

@@ -313,7 +313,7 @@ namespace UnityEngine.Networking
 
         uint m_SyncVarDirtyBits;
 
-        internal NetworkBehaviour()
+        protected NetworkBehaviour()
         {
         }
 
