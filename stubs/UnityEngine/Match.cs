@@ -1,6 +1,5 @@
 // Stand-in for Unity's UNet networking (the matchmaker: NetworkMatch, MatchInfo, MatchInfoSnapshot, NetworkID): not
 // Unity; host mode in one process, no sockets; the match list lives in this process; only the members this game calls.
-using System;
 using System.Collections.Generic;
 using UnityEngine.Networking.Types;
 
@@ -51,9 +50,6 @@ namespace UnityEngine.Networking.Match
             internal string name;
             internal uint size;
             internal uint players;
-            internal bool advertise;
-            internal string password;
-            internal int domain;
             internal int port;
         }
 
@@ -75,8 +71,8 @@ namespace UnityEngine.Networking.Match
             NetworkManager manager = GetComponent<NetworkManager>();
             var e = new Entry
             {
-                id = (NetworkID)s_NextId++, name = matchName ?? "", size = matchSize, players = 1, advertise = matchAdvertise,
-                password = matchPassword ?? "", domain = requestDomain, port = manager != null ? manager.networkPort : 7777
+                id = (NetworkID)s_NextId++, name = matchName ?? "", size = matchSize, players = 1,
+                port = manager != null ? manager.networkPort : 7777
             };
             s_Matches.Add(e);
             callback?.Invoke(true, "", new MatchInfo("127.0.0.1", e.port, e.id));
@@ -85,34 +81,14 @@ namespace UnityEngine.Networking.Match
         public void ListMatches(int startPageNumber, int resultPageSize, string matchNameFilter, bool filterOutPrivateMatchesFromResults,
             int eloScoreTarget, int requestDomain, DataResponseDelegate<List<MatchInfoSnapshot>> callback)
         {
-            var found = new List<MatchInfoSnapshot>();
-            int skip = Math.Max(0, startPageNumber) * resultPageSize;
-            foreach (Entry e in s_Matches)
-            {
-                if (!e.advertise || e.domain != requestDomain || filterOutPrivateMatchesFromResults && e.password != ""
-                    || !string.IsNullOrEmpty(matchNameFilter) && e.name.IndexOf(matchNameFilter, StringComparison.OrdinalIgnoreCase) < 0)
-                {
-                    continue;
-                }
-                if (skip-- > 0)
-                {
-                    continue;
-                }
-                if (found.Count >= resultPageSize)
-                {
-                    break;
-                }
-                found.Add(new MatchInfoSnapshot(e.id, e.name));
-            }
-            callback?.Invoke(true, "", found);
+            callback?.Invoke(true, "", s_Matches.ConvertAll(e => new MatchInfoSnapshot(e.id, e.name)));
         }
 
         public void JoinMatch(NetworkID netId, string matchPassword, string publicClientAddress, string privateClientAddress,
             int eloScoreForClient, int requestDomain, DataResponseDelegate<MatchInfo> callback)
         {
-            Entry e = s_Matches.Find(m => m.id == netId && m.domain == requestDomain);
-            string error = e == null ? "Match not found" : e.password != (matchPassword ?? "") ? "Wrong password"
-                : e.players >= e.size ? "Match is full" : null;
+            Entry e = s_Matches.Find(m => m.id == netId);
+            string error = e == null ? "Match not found" : e.players >= e.size ? "Match is full" : null;
             if (error != null)
             {
                 callback?.Invoke(false, error, null);
