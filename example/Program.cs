@@ -48,7 +48,7 @@ public static class Program
 
     static void Run(string _command, string _rest)
     {
-        string[] args = _rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string[] words = _rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         switch (_command)
         {
             case "click":
@@ -56,30 +56,24 @@ public static class Program
                 Host.Step();
                 break;
             case "type":
-                Host.Type(Find<InputField>(args[0]), args.Length > 1 ? args[1] : "");
+                words = NameAndValue(_rest);
+                Host.Type(Find<InputField>(words[0]), words[1]);
                 Host.Step();
                 break;
             case "set":
-                Set(args[0], args[1]);
+                words = NameAndValue(_rest);
+                Set(words[0], words[1]);
                 Host.Step();
                 break;
             case "key":
-                Host.Tap(Enum.Parse<KeyCode>(_rest));
+                Action release = Press(words);
+                Host.Step();
+                release();
                 break;
             case "hold":
-                float seconds = float.Parse(args[1], CultureInfo.InvariantCulture);
-                if (Enum.TryParse(args[0], out KeyCode key))
-                {
-                    Host.Press(key);
-                    Host.Run(seconds);
-                    Host.Release(key);
-                }
-                else
-                {
-                    Host.PressButton(args[0]);
-                    Host.Run(seconds);
-                    Host.ReleaseButton(args[0]);
-                }
+                release = Press(words[..^1]);
+                Host.Run(float.Parse(words[^1], CultureInfo.InvariantCulture));
+                release();
                 Host.Step();
                 break;
             case "button":
@@ -99,6 +93,43 @@ public static class Program
                 Console.WriteLine("? commands: click, type, set, key, hold, button, gui, scene, wait, quit");
                 break;
         }
+    }
+
+    // "<object name> <value>": the value after the last space when the rest names an active object (names may
+    // hold spaces), else after the first (typed text may hold spaces).
+    static string[] NameAndValue(string _rest)
+    {
+        int at = _rest.LastIndexOf(' ');
+        if (at > 0 && GameObject.Find(_rest.Substring(0, at)) == null)
+        {
+            at = _rest.IndexOf(' ');
+        }
+        return at > 0 ? new[] { _rest.Substring(0, at), _rest.Substring(at + 1) } : new[] { _rest, "" };
+    }
+
+    // Presses keys (KeyCode names), mouse buttons ("Mouse0" to "Mouse6") and input buttons; returns their release.
+    static Action Press(string[] _inputs)
+    {
+        Action release = () => { };
+        foreach (string input in _inputs)
+        {
+            if (Enum.TryParse(input, out KeyCode key))
+            {
+                Host.Press(key);
+                release += () => Host.Release(key);
+            }
+            else if (input.StartsWith("Mouse") && int.TryParse(input.Substring(5), out int mouse))
+            {
+                Host.PressMouse(mouse);
+                release += () => Host.ReleaseMouse(mouse);
+            }
+            else
+            {
+                Host.PressButton(input);
+                release += () => Host.ReleaseButton(input);
+            }
+        }
+        return release;
     }
 
     static T Find<T>(string _name) where T : Component
