@@ -76,6 +76,13 @@ public static class Program
                 release();
                 Host.Step();
                 break;
+            case "axis":
+                // "<axis name> <value> <seconds>": the name may hold a space ("Mouse X").
+                string axis = string.Join(" ", words[..^2]);
+                Host.SetAxis(axis, float.Parse(words[^2], CultureInfo.InvariantCulture));
+                Host.Run(float.Parse(words[^1], CultureInfo.InvariantCulture));
+                Host.SetAxis(axis, 0f);
+                break;
             case "button":
                 Host.TapButton(_rest);
                 break;
@@ -90,7 +97,7 @@ public static class Program
                 Host.Run(float.Parse(_rest, CultureInfo.InvariantCulture));
                 break;
             default:
-                Console.WriteLine("? commands: click, type, set, key, hold, button, gui, scene, wait, quit");
+                Console.WriteLine("? commands: click, type, set, key, hold, axis, button, gui, scene, wait, quit");
                 break;
         }
     }
