@@ -89,6 +89,9 @@ public static class Program
             case "gui":
                 Host.ClickGui(_rest);
                 break;
+            case "slider":
+                Host.DragGui(float.Parse(_rest, CultureInfo.InvariantCulture));
+                break;
             case "scene":
                 Host.LoadScene(_rest);
                 Host.Step();
@@ -97,7 +100,7 @@ public static class Program
                 Host.Run(float.Parse(_rest, CultureInfo.InvariantCulture));
                 break;
             default:
-                Console.WriteLine("? commands: click, type, set, key, hold, axis, button, gui, scene, wait, quit");
+                Console.WriteLine("? commands: click, type, set, key, hold, axis, button, gui, slider, scene, wait, quit");
                 break;
         }
     }

@@ -6,8 +6,9 @@ namespace UnityEngine
 {
     public static class GUI
     {
-        // Host side: the label the host clicks, and what OnGUI drew in the last frame.
+        // Host side: the label the host clicks, the value the host drags a slider to, and what OnGUI drew in the last frame.
         internal static string pendingClick;
+        internal static float? pendingDrag;
         internal static List<string> drawn = new List<string>();
         static bool clicked;
 
@@ -27,7 +28,7 @@ namespace UnityEngine
 
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
         {
-            return Mathf.Clamp(value, Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
+            return Mathf.Clamp(pendingDrag ?? value, Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
         }
 
         internal static void BeginFrame()

@@ -148,6 +148,20 @@ namespace UnityEngine
             }
         }
 
+        // Drags the IMGUI slider drawn in the next frame to the value.
+        public static void DragGui(float value)
+        {
+            GUI.pendingDrag = value;
+            try
+            {
+                Step();
+            }
+            finally
+            {
+                GUI.pendingDrag = null;
+            }
+        }
+
         public static void Type(InputField field, string text) => HostEvent(() => field.HostType(text));
 
         // UI events run like a part of a frame: scene loads they request happen when they return.
