@@ -93,7 +93,12 @@ public static class Program
                 Host.DragGui(float.Parse(_rest, CultureInfo.InvariantCulture));
                 break;
             case "scene":
-                Host.LoadScene(_rest);
+                // A mode word after the name sets the mode of this and the later "Level0_Lobby" loads.
+                if (words.Length > 1)
+                {
+                    Scenes.lobbyMode = words[1];
+                }
+                Host.LoadScene(words[0]);
                 Host.Step();
                 break;
             case "wait":
