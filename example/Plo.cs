@@ -110,11 +110,12 @@ public static partial class Scenes
         return player;
     }
 
-    // Starts the plo scene as host with a local pMaster player. Call between frames, with the scene registered
+    // Starts the plo scene as host with a local pMaster player, as the scene's network manager HUD does: through the
+    // manager that persists from an earlier scene, if there is one. Call between frames, with the scene registered
     // as "PreLoadedObjects".
     public static void PloHost()
     {
-        NetManagerPlayerSelector net = Add<NetManagerPlayerSelector>("NetManagerPlayerSelector");
+        NetworkManager net = NetworkManager.singleton != null ? NetworkManager.singleton : Add<NetManagerPlayerSelector>("NetManagerPlayerSelector");
         net.onlineScene = "PreLoadedObjects";
         net.playerPrefab = PMasterPlayerPrefab();
         net.StartHost();

@@ -101,11 +101,15 @@ public static class Program
                 Host.LoadScene(words[0]);
                 Host.Step();
                 break;
+            case "host":
+                Scenes.PloHost();
+                Host.Step();
+                break;
             case "wait":
                 Host.Run(float.Parse(_rest, CultureInfo.InvariantCulture));
                 break;
             default:
-                Console.WriteLine("? commands: click, type, set, key, hold, axis, button, gui, slider, scene, wait, quit");
+                Console.WriteLine("? commands: click, type, set, key, hold, axis, button, gui, slider, scene, host, wait, quit");
                 break;
         }
     }
