@@ -105,11 +105,15 @@ public static class Program
                 Scenes.PloHost();
                 Host.Step();
                 break;
+            case "show":
+                Transform t = Find<Transform>(_rest);
+                Console.WriteLine(_rest + ": position " + t.position + ", rotation " + t.eulerAngles + ", scale " + t.localScale);
+                break;
             case "wait":
                 Host.Run(float.Parse(_rest, CultureInfo.InvariantCulture));
                 break;
             default:
-                Console.WriteLine("? commands: click, type, set, key, hold, axis, button, gui, slider, scene, host, wait, quit");
+                Console.WriteLine("? commands: click, type, set, key, hold, axis, button, gui, slider, scene, host, show, wait, quit");
                 break;
         }
     }
