@@ -292,7 +292,7 @@ namespace UnityEngine.Networking
         }
 
         public NetworkInstanceId netId => new NetworkInstanceId(state.netId);
-        internal bool isLocalPlayer => state.isLocalPlayer;
+        public bool isLocalPlayer => state.isLocalPlayer;
         public NetworkConnection connectionToClient => state.connectionToClient;
         public NetworkConnection clientAuthorityOwner => state.clientAuthorityOwner;
     }

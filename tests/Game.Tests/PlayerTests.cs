@@ -243,6 +243,19 @@ public class PlayerTests : LobbyTest
     }
 
     [Fact]
+    public void Aim_MouseTurnsThePlayerAtTheSliderSensitivity()
+    {
+        GameObject me = HostLevel();
+        Level().playerMouseSensitivity.value = 0.8f;
+        float yaw = me.transform.eulerAngles.y;
+
+        Host.SetAxis("Mouse X", 1f);
+        Host.Run(1f);
+
+        Assert.Equal((yaw + 80f) % 360f, me.transform.eulerAngles.y, 0);
+    }
+
+    [Fact]
     public void P7_ThrowsASeedAheadAlongTheAim()
     {
         GameObject me = HostLevel();
