@@ -28,8 +28,7 @@ public static partial class Scenes
         GameObject menuGM = Obj("MainMenu");
         MainMenu menu = menuGM.AddComponent<MainMenu>();
         menuGM.AddComponent<EmailTextComments>();
-        Wire(menu, menuGM.transform, "openSupportSetButton", "SupDisplaySet", "supHatToggle", "supSeedsToggle",
-            "supHat", "supHat2", "helmet",
+        Wire(menu, menuGM.transform, "openSupportSetButton", "SupDisplaySet", "supHat", "supHat2", "helmet",
             "sendMeMessageInputField", "sendMeMessageButton", "sendMeMessageNameInputField", "sendMeMessageEmailInputField",
             "sendMeMessageText", "typedMessageText",
             "hostButtonFirst", "buttonHost", "buttonHostInternet", "buttonJoinByIP", "buttonQuit", "buttonHomepage", "supportBuy",
@@ -40,6 +39,13 @@ public static partial class Scenes
             "toggleFriendlyFire", "toggleBloodEffects",
             "musicManVolumeSlider", "musicManAudioScrouse", "menuMusicAudioSource", "musicManOffScreenTrans",
             "musicManOnScreenTrans", "musicManOnScreenBackTrans", "sun", "spotLight", "pointLight", "spinningCenterPieceTrans");
+        // The supporter toggles sit inside the panel; the supporter hats start hidden.
+        Wire(menu, menu.SupDisplaySet.transform, "supHatToggle", "supSeedsToggle");
+        menu.supHat.SetActive(false);
+        menu.supHat2.SetActive(false);
+        // The menu's audio sources play on awake.
+        menu.musicManAudioScrouse.Play();
+        menu.menuMusicAudioSource.Play();
         menu.sliderRoundTime.minValue = 1f;
         menu.sliderRoundTime.maxValue = 30f;
         menu.sliderRoundTime.value = 7f;

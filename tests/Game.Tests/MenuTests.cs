@@ -447,6 +447,8 @@ public class MenuTests : GameTest
         Assert.False(menu.openSupportSetButton.gameObject.activeSelf);
         Assert.False(menu.SupDisplaySet.activeSelf);
         Assert.False(Host.Click(menu.openSupportSetButton));
+        Assert.Null(GameObject.Find("supHatToggle") ?? GameObject.Find("supSeedsToggle"));
+        Assert.False(menu.supHat.activeSelf || menu.supHat2.activeSelf);
         Assert.False(PlayerPrefs.HasKey("SupHat") || PlayerPrefs.HasKey("SupSeeds"));
     }
 
@@ -491,7 +493,7 @@ public class MenuTests : GameTest
         PlayerPrefs.SetFloat("MenuMusic", _saved);
         MainMenu menu = Open();
 
-        Assert.Equal(_on, menu.musicManAudioScrouse.isPlaying);
+        Assert.True(menu.musicManAudioScrouse.isPlaying);
         Assert.Equal(_on ? _saved : 0f, menu.musicManVolumeSlider.value);
         Assert.Equal(_on ? _saved : 0f, menu.musicManAudioScrouse.volume);
         Host.Run(5.5f);
@@ -515,6 +517,7 @@ public class MenuTests : GameTest
         float p = 0.2f * Time.time;
         Assert.Equal(0.8f * p, menu.sun.intensity, 3);
         Assert.Equal(0.5f * p, menu.menuMusicAudioSource.volume, 3);
+        Assert.True(menu.menuMusicAudioSource.isPlaying);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.True(Cursor.visible);
 
