@@ -110,6 +110,8 @@ public static partial class Scenes
         Add<Button>("Red Team", escape);
         Wire(level, escape, "inputFieldPlayerName", "buttonFirstTimeLoadOk", "exitToMenuButton", "toggleBloodEffects", "toggleToolTips",
             "audioVolumeSlider", "pingText", "serverIPText", "playerListTextPrefab", "serverSettingsButtonSet");
+        // Tool tips show until the player turns them off.
+        level.toggleToolTips.isOn = true;
         // The level scales the name field through its RectTransform.
         level.inputFieldPlayerName.gameObject.AddComponent<RectTransform>();
         Transform settings = level.serverSettingsButtonSet.transform;

@@ -147,7 +147,6 @@ public class LevelTests : GameTest, IDisposable
         level.audioVolumeSlider.value = 0.3f;
         GameObject blood = new GameObject("Blood Splat") { tag = "Blood" };
         level.toggleBloodEffects.isOn = false;
-        level.toggleToolTips.isOn = true;
         level.toggleToolTips.isOn = false;
         Host.Step();
 
