@@ -51,6 +51,8 @@ public static partial class Scenes
         Hitbox("Hitbox Head", bones.transform, new Vector3(0f, 1.6f, 0f), new Vector3(0.3f, 0.3f, 0.3f), player).isHead = true;
         Hitbox("Hitbox LegUpL", bones.transform, new Vector3(-0.15f, 0.65f, 0f), new Vector3(0.2f, 0.3f, 0.2f), player).isLegUpL = true;
         Hitbox("Hitbox FootR", bones.transform, new Vector3(0.15f, 0.15f, 0f), new Vector3(0.2f, 0.3f, 0.2f), player).isFootR = true;
+        // A grenade on the belt: a bullet sets it off.
+        Box("BeltGrenade", bones.transform, new Vector3(-0.2f, 0.9f, 0.45f), new Vector3(0.2f, 0.2f, 0.2f)).tag = "BeltGrenade";
         player.GetComponent<Player_Ragdoll>().BonesParrent = bones;
         GameObject head = Obj("Head", root, new Vector3(0f, 1.6f, 0f));
         head.AddComponent<Rigidbody>().isKinematic = true;
@@ -71,6 +73,8 @@ public static partial class Scenes
         for (int i = 0; i < items.Length; i++)
         {
             pickup.heldItems[i] = Obj(items[i], movement.WeaponHolder.transform);
+            pickup.heldItems[i].tag = "ShootPlayerItem";
+            BoxOn(pickup.heldItems[i], Vector3.zero, new Vector3(0.1f, 0.2f, 0.8f));
             pickup.heldItems[i].SetActive(false);
         }
         pickup.dropM4GM = NetPrefab("Drop M4", typeof(Rigidbody), typeof(BoxCollider));
@@ -91,7 +95,15 @@ public static partial class Scenes
         cam.camLookAtLerpToTrans = Obj("CamLookAt", root).transform;
 
         Player_PushedByRocket pushed = player.GetComponent<Player_PushedByRocket>();
+        // The rocket that carries a pushed player, live while it flies: a bullet can shoot it down.
         pushed.pushRocketGM = Obj("PushRocket", root);
+        pushed.pushRocketGM.tag = "LiveRocket";
+        BoxOn(pushed.pushRocketGM, new Vector3(0f, 1.1f, 0f), new Vector3(0.3f, 0.3f, 1.2f));
+        pushed.pushRocketGM.AddComponent<Weapon_Rocket>();
+        ShootLiveRocketOutOfAir live = pushed.pushRocketGM.AddComponent<ShootLiveRocketOutOfAir>();
+        live.RocketGM = pushed.pushRocketGM;
+        live.pScripts = pScripts;
+        pushed.pushRocketGM.SetActive(false);
         pushed.spineToAttachRocketTo = Obj("Spine", root, new Vector3(0f, 1.1f, 0f)).transform;
         pushed.castForWallMask = new LayerMask { value = 1 };
         player.GetComponent<Player_PreBreakWallsForCol>().relVelArrowTrans = Obj("RelVelArrow", root).transform;

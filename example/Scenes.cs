@@ -63,7 +63,7 @@ public static partial class Scenes
 
     static void Level(string _mode)
     {
-        Box("Ground", null, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f));
+        Box("Ground", null, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f)).tag = "Terrain";
         Camera sceneCam = Add<Camera>("SceneCamera");
         sceneCam.gameObject.AddComponent<AudioListener>();
         sceneCam.tag = "MainCamera";
@@ -136,6 +136,13 @@ public static partial class Scenes
         {
             Add<Flag_Base_Team1>("FlagBaseTeam1_Prefab", null, new Vector3(-40f, 0f, 0f));
             Add<Flag_Base_Team2>("FlagBaseTeam2_Prefab", null, new Vector3(40f, 0f, 0f));
+        }
+        if (_mode == "CoOp")
+        {
+            GameObject enemy = Obj("CoopEnemy", null, new Vector3(-20f, 0f, 0f));
+            enemy.AddComponent<AI_CoopEnemy>();
+            enemy.AddComponent<Rigidbody>();
+            Box("CoopEnemy Body", enemy.transform, new Vector3(0f, 0.9f, 0f), new Vector3(0.6f, 1.8f, 0.6f)).tag = "CoopEnemy";
         }
         if (_mode == "Lobby")
         {

@@ -9,7 +9,7 @@ public static partial class Scenes
     // The level's ParaCratePrefab. World builds it when there is none (again after Host.Reset).
     public static GameObject paraCratePrefab;
 
-    // Along x = 20..80, clear of the team spawn bounds round the origin.
+    // Along x = 20..80, and the targets in a row at x = -20; clear of the team spawn bounds round the origin.
     public static void World(Transform _root)
     {
         if (paraCratePrefab == null)
@@ -25,6 +25,7 @@ public static partial class Scenes
         JeepParts(Obj("Jeep", _root, new Vector3(50, 0, -20)));
         SniperDropParts(Obj("SniperDrop", _root, new Vector3(60, 0, -20)));
         Obj("OverHeadName", _root, new Vector3(70, 2.5f, -20)).AddComponent<DebugOverHeadNameDisplay>();
+        TargetPieces(_root);
 
         GameObject kill = Obj("KillFloor", _root, new Vector3(0, -50, 0));
         kill.AddComponent<LevelKillFallingPlayerBoundry>();
@@ -55,7 +56,8 @@ public static partial class Scenes
         BoxOn(lift, new Vector3(0, 1.5f, 0), new Vector3(4, 2, 4), true);
     }
 
-    // RideAlongPlatform parents its riders; its parent RideAlongMover slides it out along z and back.
+    // RideAlongPlatform parents its riders; its parent RideAlongMover slides it out along z and back. The
+    // trigger is a thin layer on the deck: it catches a rider's body, not the colliders the rider carries.
     static void RideAlongPiece(Transform _root, Vector3 _pos)
     {
         GameObject mover = Obj("RideAlongMover", _root, _pos);
@@ -67,7 +69,7 @@ public static partial class Scenes
         GameObject deck = Obj("RideAlongPlatform", mover.transform);
         deck.AddComponent<PlatformParentUser>();
         BoxOn(deck, new Vector3(0, 0.25f, 0), new Vector3(4, 0.5f, 4));
-        BoxOn(deck, new Vector3(0, 1.5f, 0), new Vector3(4, 2, 4), true);
+        BoxOn(deck, new Vector3(0, 0.6f, 0), new Vector3(4, 0.2f, 4), true);
     }
 
     // Not started: a Player entering the trigger starts them on the server.
@@ -118,6 +120,33 @@ public static partial class Scenes
             pt.testOBJs[i] = Box("TestObject" + (i + 1), tester.transform, at, Vector3.one).gameObject;
             pt.testOBJs[i].AddComponent<Rigidbody>();
         }
+    }
+
+    // In a row at x = -20 facing the spawn, a piece for each tag the bullet treats apart (the ground is
+    // "Terrain"; players and vehicles carry the others).
+    static void TargetPieces(Transform _root)
+    {
+        GameObject tree = Obj("Tree", _root, new Vector3(-20, 0, -9));
+        tree.tag = "Tree";
+        tree.AddComponent<NetworkIdentity>();
+        tree.AddComponent<Environment_Tree>();
+        BoxOn(tree, new Vector3(0, 2, 0), new Vector3(0.6f, 4, 0.6f));
+
+        GameObject piece = Obj("BuildingPiece", _root, new Vector3(-20, 0, -4));
+        piece.tag = "BBreakPiece";
+        piece.AddComponent<Rigidbody>().isKinematic = true;
+        piece.AddComponent<Envi_BreakBuildingPiece>();
+        BoxOn(piece, new Vector3(0, 1.25f, 0), new Vector3(0.5f, 2.5f, 2));
+
+        GameObject ball = Obj("Ball", _root, new Vector3(-20, 0, 1));
+        ball.tag = "Ball";
+        ball.AddComponent<Rigidbody>().mass = 5;
+        BoxOn(ball, new Vector3(0, 0.75f, 0), new Vector3(1.5f, 1.5f, 1.5f));
+
+        GameObject dummy = Obj("BleedingDummy", _root, new Vector3(-20, 0, 5));
+        dummy.tag = "BleedsWhenShot";
+        dummy.AddComponent<Rigidbody>().mass = 70;
+        BoxOn(dummy, new Vector3(0, 0.9f, 0), new Vector3(0.6f, 1.8f, 0.6f));
     }
 
     // Not tagged "Vehicle": a shot vehicle is looked up as a Biplane.

@@ -410,17 +410,16 @@ public class LevelTests : GameTest, IDisposable
     public void L13_ShotCoopEnemyCountsAKill()
     {
         GameObject player = HostLevel("CoOp");
-        Transform muzzle = player.GetComponent<Player_Shoot_secondAttempt>().RecoilBaseTrans;
-        GameObject enemy = Scenes.Obj("Enemy", null, muzzle.position + muzzle.forward * 6f);
-        enemy.AddComponent<AI_CoopEnemy>();
-        enemy.AddComponent<Rigidbody>().isKinematic = true;
-        Scenes.Box("Enemy Body", enemy.transform, Vector3.zero, new Vector3(3f, 3f, 1f)).tag = "CoopEnemy";
+        AI_CoopEnemy enemy = UnityEngine.Object.FindObjectOfType<AI_CoopEnemy>();
+        Vector3 at = enemy.transform.position + Vector3.up, to = at - player.transform.position;
+        player.transform.rotation = Quaternion.LookRotation(new Vector3(to.x, 0f, to.z));
+        player.GetComponent<Player_Shoot_secondAttempt>().RecoilBaseTrans.LookAt(at);
         Host.TapButton("Fire1");
         Host.Run(1f);
 
         Assert.Equal(1, Level().COOPEnemiesKilledCount);
         Assert.Equal("1", TextOf("Text COOPEnemiesKilledCount"));
-        Assert.True(enemy.GetComponent<AI_CoopEnemy>().isDead);
+        Assert.True(enemy.isDead);
     }
 
     [Fact]

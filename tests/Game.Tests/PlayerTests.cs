@@ -472,25 +472,70 @@ public class PlayerTests : LobbyTest
     }
 
     [Fact]
+    public void B1_LobbyTargetsTakeTheirOwnHits()
+    {
+        GameObject me = HostLevel();
+        Environment_Tree tree = Object.FindObjectOfType<Environment_Tree>();
+        Rigidbody ball = GameObject.Find("Ball").GetComponent<Rigidbody>();
+        Transform dummy = GameObject.Find("BleedingDummy").transform;
+
+        ShootFacing(me, ball.transform.position + Vector3.up * 0.75f, 0.2f);
+        Assert.True(ball.velocity.magnitude > 1f && ball.GetComponentInChildren<BulletHoles>() == null);
+        ShootFacing(me, tree.transform.position + Vector3.up);
+        ShootFacing(me, dummy.position + Vector3.up);
+
+        Assert.InRange(tree.health, 1, 40);
+        Assert.NotNull(dummy.GetComponentInChildren<Player_bloodHitEffect>());
+    }
+
+    [Fact]
+    public void B1_ShotsAtAPlayersHeldItemRocketAndBeltGrenade()
+    {
+        GameObject me = HostLevel();
+        me.transform.rotation = Quaternion.identity;
+        GameObject other = RemotePlayer(Ahead(me, 6f));
+        other.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Player_PickupItems items = other.GetComponent<Player_PickupItems>();
+        items.EquipItem("M4");
+        Player_PushedByRocket pushed = other.GetComponent<Player_PushedByRocket>();
+
+        Shoot(me, items.heldItems[0].transform.position, 0.3f);
+        Assert.Equal("None", items.equippedItem);
+        Assert.Equal(1, Count("Drop M4(Clone)"));
+
+        pushed.CmdPushPlayerByRocket("", other.name, Vector3.zero, -Vector3.forward, "");
+        GameObject rocket = pushed.pushRocketGM;
+        Shoot(me, rocket.GetComponent<Collider>().bounds.center, 0.3f);
+        Assert.True(rocket == null);
+
+        Shoot(me, other.GetComponentsInChildren<Collider>().Single(c => c.tag == "BeltGrenade").bounds.center, 0.3f);
+        Assert.NotEqual(0, Count("Grenade Explosion(Clone)"));
+    }
+
+    [Fact]
     public void B1_DamageFallsOffWithDistance()
     {
         GameObject me = HostLevel();
-        Vector3 gun = me.GetComponent<Player_Shoot_secondAttempt>().RecoilBaseTrans.position;
-        Envi_BreakBuildingPiece near = Piece(gun + me.transform.forward * 10f, me.transform.forward);
-        Envi_BreakBuildingPiece far = Piece(gun + me.transform.right * 60f, me.transform.right);
+        Envi_BreakBuildingPiece piece = Object.FindObjectOfType<Envi_BreakBuildingPiece>();
+        Vector3 at = piece.transform.position + Vector3.up;
 
-        Shoot(me, near.transform.position);
-        Shoot(me, far.transform.position);
+        me.transform.position = piece.transform.position + new Vector3(60f, 0f, 0f);
+        ShootFacing(me, at);
+        int far = 100 - piece.health;
+        me.transform.position = piece.transform.position + new Vector3(10f, 0f, 0f);
+        ShootFacing(me, at);
+        int near = 100 - far - piece.health;
 
-        Assert.InRange(near.health, 1, 30);
-        Assert.True(far.health > near.health + 10);
+        Assert.InRange(near, 70, 99);
+        Assert.True(near > far + 10);
     }
 
-    static Envi_BreakBuildingPiece Piece(Vector3 _pos, Vector3 _facing)
+    // Turned toward the target first, so that the shot leaves the body forward.
+    static void ShootFacing(GameObject _shooter, Vector3 _at, float _seconds = 3f)
     {
-        GameObject piece = Wall("Piece", _pos, _facing, "BBreakPiece");
-        piece.AddComponent<Rigidbody>().isKinematic = true;
-        return piece.AddComponent<Envi_BreakBuildingPiece>();
+        Vector3 to = _at - _shooter.transform.position;
+        _shooter.transform.rotation = Quaternion.LookRotation(new Vector3(to.x, 0f, to.z));
+        Shoot(_shooter, _at, _seconds);
     }
 
     [Fact]
@@ -500,15 +545,15 @@ public class PlayerTests : LobbyTest
         Vector3 gun = me.GetComponent<Player_Shoot_secondAttempt>().RecoilBaseTrans.position;
         Vector3 ahead = me.transform.forward, right = me.transform.right;
         GameObject[] walls = Enumerable.Range(0, 7).Select(i => Wall("Wall" + i, gun + ahead * (5f + 3f * i), ahead)).ToArray();
-        GameObject terrain = Wall("Hill", gun + right * 10f, right, "Terrain");
-        GameObject behind = Wall("BehindHill", gun + right * 13f, right);
+        Vector3 ground = new Vector3(gun.x + right.x * 3f, 0f, gun.z + right.z * 3f);
+        GameObject under = Wall("UnderGround", ground + (ground - gun).normalized * 3f, ground - gun);
 
         Shoot(me, walls[0].transform.position);
-        Shoot(me, terrain.transform.position);
+        Shoot(me, ground);
 
         Assert.Equal(new[] { true, true, true, true, true, false, false }, walls.Select(w => w.GetComponentInChildren<BulletHoles>() != null));
-        Assert.NotNull(terrain.GetComponentInChildren<BulletHoles>());
-        Assert.Null(behind.GetComponentInChildren<BulletHoles>());
+        Assert.NotNull(GameObject.Find("Ground").GetComponentInChildren<BulletHoles>());
+        Assert.Null(under.GetComponentInChildren<BulletHoles>());
     }
 
     [Fact]
