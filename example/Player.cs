@@ -48,7 +48,10 @@ public static partial class Scenes
         GameObject bones = Obj("Bones", root);
         bones.AddComponent<Animator>();
         Hitbox("Hitbox Spine", bones.transform, new Vector3(0f, 1.1f, 0f), new Vector3(0.5f, 0.6f, 0.3f), player).DamageMultiplier = 1f;
-        Hitbox("Hitbox Head", bones.transform, new Vector3(0f, 1.6f, 0f), new Vector3(0.3f, 0.3f, 0.3f), player).isHead = true;
+        // A close head shot deals over 100 and takes the head off.
+        Player_Hitboxes headHitbox = Hitbox("Hitbox Head", bones.transform, new Vector3(0f, 1.6f, 0f), new Vector3(0.3f, 0.3f, 0.3f), player);
+        headHitbox.isHead = true;
+        headHitbox.DamageMultiplier = 2f;
         Hitbox("Hitbox LegUpL", bones.transform, new Vector3(-0.15f, 0.65f, 0f), new Vector3(0.2f, 0.3f, 0.2f), player).isLegUpL = true;
         Hitbox("Hitbox FootR", bones.transform, new Vector3(0.15f, 0.15f, 0f), new Vector3(0.2f, 0.3f, 0.2f), player).isFootR = true;
         // A grenade on the belt: a bullet sets it off.
@@ -66,8 +69,11 @@ public static partial class Scenes
         shoot.RecoilBaseTrans = Obj("RecoilBase", movement.WeaponHolder.transform, new Vector3(0f, 0f, 0.6f)).transform;
 
         Player_PickupItems pickup = player.GetComponent<Player_PickupItems>();
+        // Nothing worn and one body shown until Player_Spawn chooses; each body has a blank renderer.
         pickup.helmet = Obj("Helmet", head.transform);
+        pickup.helmet.SetActive(false);
         pickup.supHat = Obj("SupHat", head.transform);
+        pickup.supHat.SetActive(false);
         pickup.heldItems = new GameObject[5];
         string[] items = { "M4", "AK", "Bazooka", "Grenade", "Sniper" };
         for (int i = 0; i < items.Length; i++)
@@ -83,8 +89,9 @@ public static partial class Scenes
         pickup.dropGrenadeGM = NetPrefab("Drop Grenade", typeof(Rigidbody), typeof(BoxCollider));
         pickup.dropSniperGM = NetPrefab("Drop Sniper", typeof(Rigidbody), typeof(BoxCollider), typeof(Weapon_Drop_Sniper));
         Player_Meshes meshes = player.GetComponent<Player_Meshes>();
-        meshes.usBodyGM = Obj("US Body", root);
-        meshes.rebelBodyGM = Obj("Rebel Body", root);
+        meshes.usBodyGM = Add<MeshRenderer>("US Body", root).gameObject;
+        meshes.rebelBodyGM = Add<MeshRenderer>("Rebel Body", root).gameObject;
+        meshes.rebelBodyGM.SetActive(false);
 
         Player_Camera cam = player.GetComponent<Player_Camera>();
         cam.PlayerCam = Add<Camera>("PlayerCam", root, new Vector3(0f, 2f, -3f));
@@ -92,6 +99,7 @@ public static partial class Scenes
         cam.PlayerCam.tag = "MainCamera";
         cam.HeadMeshesToHideInFP = Obj("HeadMeshes", head.transform);
         cam.playersPermBulletCamHitTrans = Obj("BulletCamHit", root).transform;
+        cam.BulletCamTargetTrans = Obj("BulletCamTarget", root, cam.PlayerCam.transform.localPosition).transform;
         cam.camLookAtLerpToTrans = Obj("CamLookAt", root).transform;
 
         Player_PushedByRocket pushed = player.GetComponent<Player_PushedByRocket>();
@@ -159,7 +167,10 @@ public static partial class Scenes
         Set(script, "BulletHoleNoSoundPrefab", BulletHolePrefab(false));
         Set(script, "ImpactFragmentsPrefab", Prefab("Impact Fragments"));
         Set(script, "bloodCharacterHitPrefab", BloodHitPrefab());
-        Set(script, "ExitHoleRayCastTrans", Obj("ExitHoleRayCast", bullet.transform).transform);
+        // 2 u ahead, facing back: the exit-hole ray finds the far side of what was hit.
+        Transform exitRay = Obj("ExitHoleRayCast", bullet.transform, new Vector3(0f, 0f, 2f)).transform;
+        exitRay.localEulerAngles = new Vector3(0f, 180f, 0f);
+        Set(script, "ExitHoleRayCastTrans", exitRay);
         Set(script, "metalHitEffectPrefab", Prefab("Metal Hit"));
         return bullet;
     }

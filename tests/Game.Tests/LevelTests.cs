@@ -647,7 +647,7 @@ public class LevelTests : GameTest, IDisposable
     {
         QualitySettings.SetQualityLevel(4, true);
         GameObject player = HostLevel("DM");
-        MeshRenderer body = player.AddComponent<MeshRenderer>();
+        MeshRenderer body = player.GetComponentInChildren<MeshRenderer>();
         if (_menuOpen)
         {
             Host.Tap(KeyCode.Escape);

@@ -57,7 +57,8 @@ public class PlayerTests : LobbyTest
         Assert.Equal(1f, me.transform.position.y, 1);
         Assert.Equal("None", items.equippedItem);
         Assert.All(items.heldItems, i => Assert.False(i.activeSelf));
-        Assert.Equal(team == 1, items.helmet.activeSelf && !items.supHat.activeSelf);
+        Assert.Equal((team == 1, false), (items.helmet.activeSelf, items.supHat.activeSelf));
+        Assert.NotEqual(me.GetComponent<Player_Meshes>().usBodyGM.activeSelf, me.GetComponent<Player_Meshes>().rebelBodyGM.activeSelf);
     }
 
     [Theory]
@@ -72,10 +73,10 @@ public class PlayerTests : LobbyTest
         Assert.Equal(team == 1 ? "US" : "Rebel", me.GetComponent<Player_Meshes>().playerModel);
         Assert.Equal(team == 1 ? "M4" : "AK", me.GetComponent<Player_PickupItems>().equippedItem);
         Assert.Equal(team == 1, me.GetComponent<Player_Meshes>().usBodyGM.activeSelf);
+        Assert.Equal((team == 1, false), (me.GetComponent<Player_PickupItems>().helmet.activeSelf, me.GetComponent<Player_PickupItems>().supHat.activeSelf));
         if (_mode == "CoOp")
         {
             Assert.Equal(1, team);
-            Assert.True(me.GetComponent<Player_PickupItems>().helmet.activeSelf);
         }
     }
 
@@ -94,6 +95,7 @@ public class PlayerTests : LobbyTest
         Assert.InRange(me.transform.position.x, _x - 3f, _x + 3f);
         Assert.Equal(_yaw, me.transform.eulerAngles.y, 1);
         Assert.Equal(_model, me.GetComponent<Player_Meshes>().playerModel);
+        Assert.Equal((_team == 1, false), (me.GetComponent<Player_PickupItems>().helmet.activeSelf, me.GetComponent<Player_PickupItems>().supHat.activeSelf));
         Assert.True(Level().PlayerHUD.GetComponent<Canvas>().enabled);
     }
 
@@ -469,6 +471,34 @@ public class PlayerTests : LobbyTest
         Assert.True(damage > 19);
         Assert.Equal(damage + " damage done to Player! (Tool Tip)", Level().toolTipText.text);
         Assert.NotEmpty(Object.FindObjectsOfType<Player_bloodHitEffect>());
+    }
+
+    [Fact]
+    public void B1_CloseHeadShotTakesTheHeadOff()
+    {
+        GameObject me = HostLevel();
+        GameObject other = RemotePlayer(Ahead(me, 5f));
+        Transform head = other.GetComponent<Player_Death>().Head.transform;
+
+        Shoot(me, head.position, 0.5f);
+
+        Assert.Null(head.parent);
+        Assert.True(other.GetComponent<Player_Health>().isDead);
+    }
+
+    [Fact]
+    public void B1_ExitHoleOnTheFarSideAndTheBulletCamBehindTheHit()
+    {
+        GameObject me = HostLevel();
+        Transform piece = GameObject.Find("BuildingPiece").transform;
+        Host.Run(1f);
+
+        ShootFacing(me, piece.position + Vector3.up, 0.5f);
+
+        Vector3[] holes = piece.gameObject.GetComponentsInChildren<BulletHoles>().Select(h => h.transform.position).OrderBy(p => -p.x).ToArray();
+        Assert.Equal(new[] { -19.75f, -20.25f }, holes.Select(p => (float)System.Math.Round(p.x, 2)));
+        Transform cam = me.GetComponent<Player_Camera>().PlayerCam.transform;
+        Assert.Equal(2f, Vector3.Distance(cam.position, holes[0]), 2);
     }
 
     [Fact]
