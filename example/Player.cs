@@ -119,7 +119,11 @@ public static partial class Scenes
         player.GetComponent<Player_ThrowGrenade>().explosionPrefab = Prefab("Grenade Explosion");
         player.GetComponent<Player_Weapon_Bazooka>().explosionPrefab = Prefab("Rocket Explosion");
         player.GetComponent<Player_TreeSeeds>().treeSeedPrefab = NetPrefab("TreeSeed", typeof(Rigidbody), typeof(BoxCollider));
-        GameObject bot = NetPrefab("AI Player", typeof(Rigidbody), typeof(AI_Player_Movement));
+        // The follower bot stands on its hitbox; a shot at it kills the bot.
+        GameObject bot = NetPrefab("AI Player", typeof(Rigidbody), typeof(AI_Player_Movement), typeof(AI_Player_Death));
+        BoxCollider botHitbox = Box("Hitbox Body", bot.transform, new Vector3(0f, 0.9f, 0f), new Vector3(0.6f, 1.8f, 0.6f));
+        botHitbox.tag = "AIHitboxes";
+        botHitbox.gameObject.AddComponent<Player_Hitboxes>().playerID = bot;
         player.GetComponent<Player_SpawnBot>().aiPlayerPrefab = bot;
         GameObject debugCanvas = Prefab("DebugCanvas");
         debugCanvas.tag = "Debug";

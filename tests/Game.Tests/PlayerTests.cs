@@ -296,6 +296,11 @@ public class PlayerTests : LobbyTest
         Assert.Equal(at.y + 3f, bot.transform.position.y, 1);
         Assert.Same(me.transform, bot.moveToTargetTrans);
         Assert.Equal(me.name, bot.nameOfTransToFollow);
+        Host.Run(1.5f);
+        Assert.Equal(0f, bot.GetComponent<Rigidbody>().velocity.y, 1);
+
+        Shoot(me, bot.GetComponentInChildren<Player_Hitboxes>().transform.position, 0.3f);
+        Assert.True(bot.GetComponent<AI_Player_Death>().isDead);
     }
 
     [Fact]
