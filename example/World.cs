@@ -149,11 +149,14 @@ public static partial class Scenes
         BoxOn(dummy, new Vector3(0, 0.9f, 0), new Vector3(0.6f, 1.8f, 0.6f));
     }
 
-    // Not tagged "Vehicle": a shot vehicle is looked up as a Biplane.
+    // Not tagged "Vehicle": a shot vehicle is looked up as a Biplane. The server syncs its pose and velocity.
     static GameObject JeepParts(GameObject _jeep)
     {
         _jeep.AddComponent<NetworkIdentity>();
         _jeep.AddComponent<Rigidbody>();
+        SyncTransCust2 sync = _jeep.AddComponent<SyncTransCust2>();
+        sync.isSyncingVel = true;
+        sync.isRawSync = true;
         BoxOn(_jeep, new Vector3(0, 0.75f, 0), new Vector3(2, 1.5f, 4));
         Vehicle_Jeep jeep = _jeep.AddComponent<Vehicle_Jeep>();
         jeep.backAxle = Add<HingeJoint>("BackAxle", _jeep.transform, new Vector3(0, 0.4f, -1.3f)).transform;

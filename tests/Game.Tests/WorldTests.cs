@@ -251,50 +251,43 @@ public class WorldTests : LobbyTest
     public void S1_ServerSendsPoseOnlyPastItsThresholds()
     {
         HostLevel();
-        GameObject cube = new GameObject("SyncedCube");
-        cube.AddComponent<NetworkIdentity>();
-        cube.AddComponent<Rigidbody>().useGravity = false;
-        SyncTransCust2 sync = cube.AddComponent<SyncTransCust2>();
-        sync.isSyncingVel = true;
-        NetworkServer.Spawn(cube);
-        Host.Step();
+        GameObject jeep = GameObject.Find("Jeep");
+        SyncTransCust2 sync = jeep.GetComponent<SyncTransCust2>();
+        jeep.GetComponent<Rigidbody>().useGravity = false;
 
-        cube.transform.position = new Vector3(1f, 2f, 3f);
-        cube.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
-        cube.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 4f);
+        jeep.transform.position += new Vector3(0f, 2f, 0f);
+        jeep.transform.localEulerAngles = new Vector3(0f, 90f, 0f);
+        jeep.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 4f);
         Host.Step(10);
-        Assert.Equal(cube.transform.position.z, sync.NetworkPos.z, 1);
+        Assert.Equal(jeep.transform.position.z, sync.NetworkPos.z, 1);
         Assert.Equal(90f, ((Vector3)Field(sync, "Rot")).y, 1);
         Assert.Equal(new Vector3(0f, 0f, 4f), (Vector3)Field(sync, "Vel"));
 
-        cube.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        jeep.GetComponent<Rigidbody>().velocity = Vector3.zero;
         Host.Step(10);
         Vector3 sent = sync.NetworkPos;
-        cube.transform.position = sent + new Vector3(0.02f, 0f, 0f);
+        jeep.transform.position = sent + new Vector3(0.02f, 0f, 0f);
         Host.Step(10);
         Assert.Equal(sent, sync.NetworkPos);
-        cube.transform.position = sent + new Vector3(0.05f, 0f, 0f);
+        jeep.transform.position = sent + new Vector3(0.05f, 0f, 0f);
         Host.Step(10);
-        Assert.True(Vector3.Distance(cube.transform.position, sync.NetworkPos) < 0.001f);
+        Assert.True(Vector3.Distance(jeep.transform.position, sync.NetworkPos) < 0.001f);
     }
 
     [Fact]
     public void S1_ClientSnapsToReceivedPoseButSkipsZero()
     {
-        Host.Register("Empty", () => { });
-        Host.LoadScene("Empty");
-        GameObject cube = new GameObject("SyncedCube");
-        SyncTransCust2 sync = cube.AddComponent<SyncTransCust2>();
-        sync.isRawSync = true;
+        Host.LoadScene("Level0_Lobby");
+        SyncTransCust2 sync = Find<SyncTransCust2>("Jeep");
         Host.Step();
 
         sync.NetworkPos = new Vector3(5f, 6f, 7f);
         Host.Step();
-        Assert.Equal(new Vector3(5f, 6f, 7f), cube.transform.position);
-        cube.transform.position = new Vector3(1f, 1f, 1f);
+        Assert.Equal(new Vector3(5f, 6f, 7f), sync.transform.position);
+        sync.transform.position = new Vector3(5f, 0f, 7f);
         sync.NetworkPos = Vector3.zero;
         Host.Step();
-        Assert.Equal(new Vector3(1f, 1f, 1f), cube.transform.position);
+        Assert.Equal(new Vector3(5f, 0f, 7f), sync.transform.position);
     }
 
     [Fact]
