@@ -48,9 +48,14 @@ public static partial class Scenes
         GameObject bones = Obj("Bones", root);
         bones.AddComponent<Animator>();
         Hitbox("Hitbox Spine", bones.transform, new Vector3(0f, 1.1f, 0f), new Vector3(0.5f, 0.6f, 0.3f), player).DamageMultiplier = 1f;
-        Hitbox("Hitbox Head", bones.transform, new Vector3(0f, 1.6f, 0f), new Vector3(0.3f, 0.3f, 0.3f), player).isHead = true;
+        // A close head shot deals over 100 and takes the head off.
+        Player_Hitboxes headHitbox = Hitbox("Hitbox Head", bones.transform, new Vector3(0f, 1.6f, 0f), new Vector3(0.3f, 0.3f, 0.3f), player);
+        headHitbox.isHead = true;
+        headHitbox.DamageMultiplier = 2f;
         Hitbox("Hitbox LegUpL", bones.transform, new Vector3(-0.15f, 0.65f, 0f), new Vector3(0.2f, 0.3f, 0.2f), player).isLegUpL = true;
         Hitbox("Hitbox FootR", bones.transform, new Vector3(0.15f, 0.15f, 0f), new Vector3(0.2f, 0.3f, 0.2f), player).isFootR = true;
+        // A grenade on the belt: a bullet sets it off.
+        Box("BeltGrenade", bones.transform, new Vector3(-0.2f, 0.9f, 0.45f), new Vector3(0.2f, 0.2f, 0.2f)).tag = "BeltGrenade";
         player.GetComponent<Player_Ragdoll>().BonesParrent = bones;
         GameObject head = Obj("Head", root, new Vector3(0f, 1.6f, 0f));
         head.AddComponent<Rigidbody>().isKinematic = true;
@@ -64,13 +69,18 @@ public static partial class Scenes
         shoot.RecoilBaseTrans = Obj("RecoilBase", movement.WeaponHolder.transform, new Vector3(0f, 0f, 0.6f)).transform;
 
         Player_PickupItems pickup = player.GetComponent<Player_PickupItems>();
+        // Nothing worn and one body shown until Player_Spawn chooses; each body has a blank renderer.
         pickup.helmet = Obj("Helmet", head.transform);
+        pickup.helmet.SetActive(false);
         pickup.supHat = Obj("SupHat", head.transform);
+        pickup.supHat.SetActive(false);
         pickup.heldItems = new GameObject[5];
         string[] items = { "M4", "AK", "Bazooka", "Grenade", "Sniper" };
         for (int i = 0; i < items.Length; i++)
         {
             pickup.heldItems[i] = Obj(items[i], movement.WeaponHolder.transform);
+            pickup.heldItems[i].tag = "ShootPlayerItem";
+            BoxOn(pickup.heldItems[i], Vector3.zero, new Vector3(0.1f, 0.2f, 0.8f));
             pickup.heldItems[i].SetActive(false);
         }
         pickup.dropM4GM = NetPrefab("Drop M4", typeof(Rigidbody), typeof(BoxCollider));
@@ -79,8 +89,9 @@ public static partial class Scenes
         pickup.dropGrenadeGM = NetPrefab("Drop Grenade", typeof(Rigidbody), typeof(BoxCollider));
         pickup.dropSniperGM = NetPrefab("Drop Sniper", typeof(Rigidbody), typeof(BoxCollider), typeof(Weapon_Drop_Sniper));
         Player_Meshes meshes = player.GetComponent<Player_Meshes>();
-        meshes.usBodyGM = Obj("US Body", root);
-        meshes.rebelBodyGM = Obj("Rebel Body", root);
+        meshes.usBodyGM = Add<MeshRenderer>("US Body", root).gameObject;
+        meshes.rebelBodyGM = Add<MeshRenderer>("Rebel Body", root).gameObject;
+        meshes.rebelBodyGM.SetActive(false);
 
         Player_Camera cam = player.GetComponent<Player_Camera>();
         cam.PlayerCam = Add<Camera>("PlayerCam", root, new Vector3(0f, 2f, -3f));
@@ -88,10 +99,19 @@ public static partial class Scenes
         cam.PlayerCam.tag = "MainCamera";
         cam.HeadMeshesToHideInFP = Obj("HeadMeshes", head.transform);
         cam.playersPermBulletCamHitTrans = Obj("BulletCamHit", root).transform;
+        cam.BulletCamTargetTrans = Obj("BulletCamTarget", root, cam.PlayerCam.transform.localPosition).transform;
         cam.camLookAtLerpToTrans = Obj("CamLookAt", root).transform;
 
         Player_PushedByRocket pushed = player.GetComponent<Player_PushedByRocket>();
+        // The rocket that carries a pushed player, live while it flies: a bullet can shoot it down.
         pushed.pushRocketGM = Obj("PushRocket", root);
+        pushed.pushRocketGM.tag = "LiveRocket";
+        BoxOn(pushed.pushRocketGM, new Vector3(0f, 1.1f, 0f), new Vector3(0.3f, 0.3f, 1.2f));
+        pushed.pushRocketGM.AddComponent<Weapon_Rocket>();
+        ShootLiveRocketOutOfAir live = pushed.pushRocketGM.AddComponent<ShootLiveRocketOutOfAir>();
+        live.RocketGM = pushed.pushRocketGM;
+        live.pScripts = pScripts;
+        pushed.pushRocketGM.SetActive(false);
         pushed.spineToAttachRocketTo = Obj("Spine", root, new Vector3(0f, 1.1f, 0f)).transform;
         pushed.castForWallMask = new LayerMask { value = 1 };
         player.GetComponent<Player_PreBreakWallsForCol>().relVelArrowTrans = Obj("RelVelArrow", root).transform;
@@ -99,7 +119,11 @@ public static partial class Scenes
         player.GetComponent<Player_ThrowGrenade>().explosionPrefab = Prefab("Grenade Explosion");
         player.GetComponent<Player_Weapon_Bazooka>().explosionPrefab = Prefab("Rocket Explosion");
         player.GetComponent<Player_TreeSeeds>().treeSeedPrefab = NetPrefab("TreeSeed", typeof(Rigidbody), typeof(BoxCollider));
-        GameObject bot = NetPrefab("AI Player", typeof(Rigidbody), typeof(AI_Player_Movement));
+        // The follower bot stands on its hitbox; a shot at it kills the bot.
+        GameObject bot = NetPrefab("AI Player", typeof(Rigidbody), typeof(AI_Player_Movement), typeof(AI_Player_Death));
+        BoxCollider botHitbox = Box("Hitbox Body", bot.transform, new Vector3(0f, 0.9f, 0f), new Vector3(0.6f, 1.8f, 0.6f));
+        botHitbox.tag = "AIHitboxes";
+        botHitbox.gameObject.AddComponent<Player_Hitboxes>().playerID = bot;
         player.GetComponent<Player_SpawnBot>().aiPlayerPrefab = bot;
         GameObject debugCanvas = Prefab("DebugCanvas");
         debugCanvas.tag = "Debug";
@@ -147,7 +171,10 @@ public static partial class Scenes
         Set(script, "BulletHoleNoSoundPrefab", BulletHolePrefab(false));
         Set(script, "ImpactFragmentsPrefab", Prefab("Impact Fragments"));
         Set(script, "bloodCharacterHitPrefab", BloodHitPrefab());
-        Set(script, "ExitHoleRayCastTrans", Obj("ExitHoleRayCast", bullet.transform).transform);
+        // 2 u ahead, facing back: the exit-hole ray finds the far side of what was hit.
+        Transform exitRay = Obj("ExitHoleRayCast", bullet.transform, new Vector3(0f, 0f, 2f)).transform;
+        exitRay.localEulerAngles = new Vector3(0f, 180f, 0f);
+        Set(script, "ExitHoleRayCastTrans", exitRay);
         Set(script, "metalHitEffectPrefab", Prefab("Metal Hit"));
         return bullet;
     }

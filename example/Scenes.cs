@@ -28,8 +28,7 @@ public static partial class Scenes
         GameObject menuGM = Obj("MainMenu");
         MainMenu menu = menuGM.AddComponent<MainMenu>();
         menuGM.AddComponent<EmailTextComments>();
-        Wire(menu, menuGM.transform, "openSupportSetButton", "SupDisplaySet", "supHatToggle", "supSeedsToggle",
-            "supHat", "supHat2", "helmet",
+        Wire(menu, menuGM.transform, "openSupportSetButton", "SupDisplaySet", "supHat", "supHat2", "helmet",
             "sendMeMessageInputField", "sendMeMessageButton", "sendMeMessageNameInputField", "sendMeMessageEmailInputField",
             "sendMeMessageText", "typedMessageText",
             "hostButtonFirst", "buttonHost", "buttonHostInternet", "buttonJoinByIP", "buttonQuit", "buttonHomepage", "supportBuy",
@@ -40,6 +39,13 @@ public static partial class Scenes
             "toggleFriendlyFire", "toggleBloodEffects",
             "musicManVolumeSlider", "musicManAudioScrouse", "menuMusicAudioSource", "musicManOffScreenTrans",
             "musicManOnScreenTrans", "musicManOnScreenBackTrans", "sun", "spotLight", "pointLight", "spinningCenterPieceTrans");
+        // The supporter toggles sit inside the panel; the supporter hats start hidden.
+        Wire(menu, menu.SupDisplaySet.transform, "supHatToggle", "supSeedsToggle");
+        menu.supHat.SetActive(false);
+        menu.supHat2.SetActive(false);
+        // The menu's audio sources play on awake.
+        menu.musicManAudioScrouse.Play();
+        menu.menuMusicAudioSource.Play();
         menu.sliderRoundTime.minValue = 1f;
         menu.sliderRoundTime.maxValue = 30f;
         menu.sliderRoundTime.value = 7f;
@@ -57,7 +63,7 @@ public static partial class Scenes
 
     static void Level(string _mode)
     {
-        Box("Ground", null, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f));
+        Box("Ground", null, new Vector3(0f, -0.5f, 0f), new Vector3(200f, 1f, 200f)).tag = "Terrain";
         Camera sceneCam = Add<Camera>("SceneCamera");
         sceneCam.gameObject.AddComponent<AudioListener>();
         sceneCam.tag = "MainCamera";
@@ -104,6 +110,8 @@ public static partial class Scenes
         Add<Button>("Red Team", escape);
         Wire(level, escape, "inputFieldPlayerName", "buttonFirstTimeLoadOk", "exitToMenuButton", "toggleBloodEffects", "toggleToolTips",
             "audioVolumeSlider", "pingText", "serverIPText", "playerListTextPrefab", "serverSettingsButtonSet");
+        // Tool tips show until the player turns them off.
+        level.toggleToolTips.isOn = true;
         // The level scales the name field through its RectTransform.
         level.inputFieldPlayerName.gameObject.AddComponent<RectTransform>();
         Transform settings = level.serverSettingsButtonSet.transform;
@@ -128,6 +136,13 @@ public static partial class Scenes
         {
             Add<Flag_Base_Team1>("FlagBaseTeam1_Prefab", null, new Vector3(-40f, 0f, 0f));
             Add<Flag_Base_Team2>("FlagBaseTeam2_Prefab", null, new Vector3(40f, 0f, 0f));
+        }
+        if (_mode == "CoOp")
+        {
+            GameObject enemy = Obj("CoopEnemy", null, new Vector3(-20f, 0f, 0f));
+            enemy.AddComponent<AI_CoopEnemy>();
+            enemy.AddComponent<Rigidbody>();
+            Box("CoopEnemy Body", enemy.transform, new Vector3(0f, 0.9f, 0f), new Vector3(0.6f, 1.8f, 0.6f)).tag = "CoopEnemy";
         }
         if (_mode == "Lobby")
         {
