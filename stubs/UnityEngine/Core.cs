@@ -1066,7 +1066,6 @@ namespace UnityEngine
                 RunRoutines();
                 GUI.BeginFrame();
                 SendAll(Msg.OnGUI);
-                GUI.EndFrame();
                 RunDestroys();
             }
             finally

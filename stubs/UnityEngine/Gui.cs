@@ -26,19 +26,12 @@ namespace UnityEngine
         public static void Label(Rect position, string text) => drawn.Add(text);
         public static void Label(Rect position, string text, GUIStyle style) => drawn.Add(text);
 
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue)
-        {
-            return Mathf.Clamp(pendingDrag ?? value, Mathf.Min(leftValue, rightValue), Mathf.Max(leftValue, rightValue));
-        }
+        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => Mathf.Clamp(pendingDrag ?? value, leftValue, rightValue);
 
         internal static void BeginFrame()
         {
             drawn.Clear();
             clicked = false;
-        }
-
-        internal static void EndFrame()
-        {
         }
 
         internal static void Reset()
@@ -61,7 +54,7 @@ namespace UnityEngine
         {
         }
 
-        public Color textColor { get; set; } = Color.black;
+        public Color textColor { get; set; }
     }
 
     public enum TextAnchor

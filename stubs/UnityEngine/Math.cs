@@ -271,23 +271,8 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        internal const float PI = (float)Math.PI;
-        internal const float Infinity = float.PositiveInfinity;
-        internal const float Deg2Rad = PI / 180f;
-        internal const float Rad2Deg = 180f / PI;
-
         public static float Abs(float f) => Math.Abs(f);
-        internal static int Abs(int i) => Math.Abs(i);
-        internal static float Min(float a, float b) => a < b ? a : b;
-        internal static int Min(int a, int b) => a < b ? a : b;
-        internal static float Max(float a, float b) => a > b ? a : b;
-        internal static int Max(int a, int b) => a > b ? a : b;
-        internal static float Sqrt(float f) => (float)Math.Sqrt(f);
-        internal static float Sin(float f) => (float)Math.Sin(f);
-        internal static float Cos(float f) => (float)Math.Cos(f);
-
         public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
-        internal static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
         internal static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
@@ -303,14 +288,6 @@ namespace UnityEngine
 
         // Unity rounds half to even (System.Math.Round).
         public static int RoundToInt(float f) => (int)Math.Round(f);
-
-        internal static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
-
-        internal static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
     }
 
     public static class Random
@@ -379,37 +356,16 @@ namespace UnityEngine
 
     public struct Rect
     {
-        internal float x;
-        internal float y;
-        internal float width;
-        internal float height;
-
         public Rect(float x, float y, float width, float height)
         {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
         }
     }
 
     public struct Color
     {
-        internal float r;
-        internal float g;
-        internal float b;
-        internal float a;
-
         public Color(float r, float g, float b, float a)
         {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
         }
-
-        internal static Color white => new Color(1f, 1f, 1f, 1f);
-        internal static Color black => new Color(0f, 0f, 0f, 1f);
     }
 
     public struct Bounds
@@ -423,17 +379,9 @@ namespace UnityEngine
             this.size = size;
         }
 
-        internal static Bounds MinMax(Vector3 min, Vector3 max) => new Bounds((min + max) * 0.5f, max - min);
-
         internal Vector3 extents => size * 0.5f;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-
-        internal bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
 
         internal bool Intersects(Bounds other)
         {
