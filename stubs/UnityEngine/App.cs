@@ -84,7 +84,9 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+        public static void UnloadUnusedAssets()
+        {
+        }
     }
 
     public static class Caching
@@ -92,28 +94,7 @@ namespace UnityEngine
         public static bool CleanCache() => true;
     }
 
-    public class YieldInstruction
-    {
-        internal YieldInstruction()
-        {
-        }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        internal AsyncOperation()
-        {
-        }
-    }
-
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal Coroutine()
-        {
-        }
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float m_Seconds;
 

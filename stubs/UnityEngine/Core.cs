@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -68,28 +67,17 @@ namespace UnityEngine
             }
         }
 
+        // The game destroys game objects and a joint.
         internal static void DestroyNow(Object o)
         {
-            if (IsNull(o))
-            {
-                return;
-            }
             if (o is GameObject g)
             {
                 g.DestroyTree();
             }
-            else if (o is Transform)
-            {
-                Debug.LogError("Destroy ignored: a transform goes only with its game object.");
-            }
-            else if (o is Component c)
+            else if (o is Component c && !c.destroyed)
             {
                 c.gameObject.components.Remove(c);
                 c.MarkDestroyed();
-            }
-            else
-            {
-                o.destroyed = true;
             }
         }
 
@@ -108,13 +96,7 @@ namespace UnityEngine
             {
                 throw new ArgumentException("Instantiate was given no object.");
             }
-            GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null)
-            {
-                var copy = (T)original.MemberwiseClone();
-                copy.SetName(original.name + "(Clone)");
-                return copy;
-            }
+            GameObject src = original as GameObject ?? (original as Component).gameObject;
             var map = new Dictionary<Object, Object>();
             var pairs = new List<Component>();
             GameObject clone = Cloner.CloneTree(src, null, map, pairs);
@@ -140,10 +122,6 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (type.IsInstanceOfType(g))
-                {
-                    return g;
-                }
                 foreach (Component c in g.components)
                 {
                     if (type.IsInstanceOfType(c))
@@ -165,10 +143,6 @@ namespace UnityEngine
                 if (!g.IsLive)
                 {
                     continue;
-                }
-                if (g is T tg)
-                {
-                    found.Add(tg);
                 }
                 foreach (Component c in g.components)
                 {
@@ -248,8 +222,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        internal bool InScene => !destroyed && !m_Transform.root.gameObject.template;
 
         public void SetActive(bool value)
         {
@@ -525,7 +497,7 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
         internal override void MarkDestroyed()
         {
@@ -540,7 +512,7 @@ namespace UnityEngine
 
         public static float time => (float)Engine.curTime;
         public static float deltaTime => Engine.deltaTime;
-        public static float fixedDeltaTime { get; internal set; } = 0.02f;
+        public static float fixedDeltaTime => 0.02f;
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     }
 
@@ -568,13 +540,13 @@ namespace UnityEngine
         };
 
         readonly Type type;
-        internal readonly Func<MonoBehaviour, object, object>[] messages;
-        readonly Dictionary<string, Func<MonoBehaviour, object, object>> named = new Dictionary<string, Func<MonoBehaviour, object, object>>();
+        internal readonly Action<MonoBehaviour, object>[] messages;
+        readonly Dictionary<string, Action<MonoBehaviour, object>> named = new Dictionary<string, Action<MonoBehaviour, object>>();
 
         ScriptType(Type type)
         {
             this.type = type;
-            messages = new Func<MonoBehaviour, object, object>[argTypes.Length];
+            messages = new Action<MonoBehaviour, object>[argTypes.Length];
             for (int i = 0; i < argTypes.Length; i++)
             {
                 messages[i] = Find(((Msg)i).ToString(), argTypes[i]);
@@ -591,17 +563,17 @@ namespace UnityEngine
             return s;
         }
 
-        internal Func<MonoBehaviour, object, object> Named(string name)
+        internal Action<MonoBehaviour, object> Named(string name)
         {
             if (!named.TryGetValue(name, out var f))
             {
-                f = string.IsNullOrEmpty(name) ? null : Find(name, null);
+                f = Find(name, null);
                 named[name] = f;
             }
             return f;
         }
 
-        Func<MonoBehaviour, object, object> Find(string name, Type argType)
+        Action<MonoBehaviour, object> Find(string name, Type argType)
         {
             const BindingFlags flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -632,33 +604,21 @@ namespace UnityEngine
             return null;
         }
 
-        static Func<MonoBehaviour, object, object> Compile(MethodInfo m)
+        static Action<MonoBehaviour, object> Compile(MethodInfo m)
         {
             ParameterExpression self = Expression.Parameter(typeof(MonoBehaviour), "self");
             ParameterExpression arg = Expression.Parameter(typeof(object), "arg");
             ParameterInfo[] ps = m.GetParameters();
             Expression[] args = ps.Length == 1 ? new Expression[] { Expression.Convert(arg, ps[0].ParameterType) } : Array.Empty<Expression>();
             Expression call = Expression.Call(Expression.Convert(self, m.DeclaringType), m, args);
-            Expression body = m.ReturnType == typeof(void)
-                ? Expression.Block(typeof(object), call, Expression.Constant(null, typeof(object)))
-                : Expression.Convert(call, typeof(object));
-            return Expression.Lambda<Func<MonoBehaviour, object, object>>(body, self, arg).Compile();
+            return Expression.Lambda<Action<MonoBehaviour, object>>(call, self, arg).Compile();
         }
     }
 
     // Instantiate: copies a GameObject hierarchy and the serialized fields of its components.
     internal static class Cloner
     {
-        enum Kind { Value, Ref, Array, List, Nested }
-
-        sealed class Plan
-        {
-            internal FieldInfo field;
-            internal Kind kind;
-        }
-
-        static readonly Dictionary<Type, Plan[]> plans = new Dictionary<Type, Plan[]>();
-        static readonly Assembly engine = typeof(Object).Assembly;
+        static readonly Dictionary<Type, FieldInfo[]> plans = new Dictionary<Type, FieldInfo[]>();
 
         internal static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map, List<Component> pairs)
         {
@@ -672,21 +632,8 @@ namespace UnityEngine
             map[src] = dst;
             dst.transform.SetParentRaw(parent);
             dst.transform.CopyLocal(src.transform);
-            foreach (Component c in src.components.ToArray())
+            foreach (Component c in src.components)
             {
-                if (c is Transform t)
-                {
-                    if (t.GetType() == typeof(Transform))
-                    {
-                        map[t] = dst.transform;
-                    }
-                    else
-                    {
-                        map[t] = dst.Attach(t.GetType(), false);
-                        pairs.Add(t);
-                    }
-                    continue;
-                }
                 map[c] = dst.Attach(c.GetType(), false);
                 pairs.Add(c);
             }
@@ -703,63 +650,20 @@ namespace UnityEngine
             {
                 ((Behaviour)dst).m_Enabled = sb.m_Enabled;
             }
-            Copy(src, dst, map, PlanFor(src.GetType()), 0);
-        }
-
-        static void Copy(object src, object dst, Dictionary<Object, Object> map, Plan[] plan, int depth)
-        {
-            foreach (Plan p in plan)
+            foreach (FieldInfo f in PlanFor(src.GetType()))
             {
-                object v = p.field.GetValue(src);
-                switch (p.kind)
+                object v = f.GetValue(src);
+                if (v is Array a)
                 {
-                    case Kind.Ref:
-                        v = Remap(v, map);
-                        break;
-                    case Kind.Array:
-                        if (v is Array a)
-                        {
-                            var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                            for (int i = 0; i < a.Length; i++)
-                            {
-                                na.SetValue(Remap(a.GetValue(i), map), i);
-                            }
-                            v = na;
-                        }
-                        break;
-                    case Kind.List:
-                        if (v is IList l)
-                        {
-                            var nl = (IList)Activator.CreateInstance(v.GetType());
-                            foreach (object e in l)
-                            {
-                                nl.Add(Remap(e, map));
-                            }
-                            v = nl;
-                        }
-                        break;
-                    case Kind.Nested:
-                        if (v != null)
-                        {
-                            if (depth >= 7)
-                            {
-                                continue;
-                            }
-                            object n = NewInstance(v.GetType());
-                            Copy(v, n, map, PlanFor(v.GetType()), depth + 1);
-                            v = n;
-                        }
-                        break;
+                    var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                    for (int i = 0; i < a.Length; i++)
+                    {
+                        na.SetValue(Remap(a.GetValue(i), map), i);
+                    }
+                    v = na;
                 }
-                p.field.SetValue(dst, v);
+                f.SetValue(dst, Remap(v, map));
             }
-        }
-
-        static object NewInstance(Type t)
-        {
-            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true)
-                : RuntimeHelpers.GetUninitializedObject(t);
         }
 
         static object Remap(object v, Dictionary<Object, Object> map)
@@ -767,21 +671,21 @@ namespace UnityEngine
             return v is Object o && map.TryGetValue(o, out Object m) ? m : v;
         }
 
-        static Plan[] PlanFor(Type type)
+        // Engine types keep their own fresh instances of other helpers (events, dictionaries).
+        static FieldInfo[] PlanFor(Type type)
         {
-            if (plans.TryGetValue(type, out Plan[] cached))
+            if (plans.TryGetValue(type, out FieldInfo[] cached))
             {
                 return cached;
             }
-            var list = new List<Plan>();
+            var list = new List<FieldInfo>();
             const BindingFlags flags = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour)
-                && t != typeof(Component) && t != typeof(Object) && t != typeof(Transform); t = t.BaseType)
+            for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
             {
-                bool engineType = t.Assembly == engine;
+                bool engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
-                    if (f.IsLiteral || f.IsInitOnly)
+                    if (f.IsInitOnly)
                     {
                         continue;
                     }
@@ -789,43 +693,16 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Kind? kind = KindOf(f.FieldType, engineType);
-                    if (kind != null)
+                    Type ft = f.FieldType;
+                    if (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || ft.IsArray && ft.GetArrayRank() == 1)
                     {
-                        list.Add(new Plan { field = f, kind = kind.Value });
+                        list.Add(f);
                     }
                 }
             }
-            Plan[] result = list.ToArray();
+            FieldInfo[] result = list.ToArray();
             plans[type] = result;
             return result;
-        }
-
-        // Engine types keep their own fresh instances of non-serialized helpers (events, dictionaries).
-        static Kind? KindOf(Type ft, bool engineType)
-        {
-            if (ft.IsValueType || ft == typeof(string))
-            {
-                return Kind.Value;
-            }
-            if (typeof(Object).IsAssignableFrom(ft))
-            {
-                return Kind.Ref;
-            }
-            if (ft.IsArray && ft.GetArrayRank() == 1)
-            {
-                return Kind.Array;
-            }
-            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                return Kind.List;
-            }
-            if (!engineType && ft.IsClass && !ft.IsAbstract && ft.IsSerializable && ft.Assembly != engine
-                && !(ft.Namespace ?? "").StartsWith("System") && !typeof(Delegate).IsAssignableFrom(ft))
-            {
-                return Kind.Nested;
-            }
-            return null;
         }
     }
 
@@ -837,7 +714,7 @@ namespace UnityEngine
         {
             internal MonoBehaviour owner;
             internal string name;
-            internal Func<MonoBehaviour, object, object> call;
+            internal Action<MonoBehaviour, object> call;
             internal double due;
             internal float rate;
             internal long seq;
@@ -850,7 +727,6 @@ namespace UnityEngine
             internal IEnumerator it;
             internal int readyFrame;
             internal double waitUntil;
-            internal Routine waitFor;
             internal bool done;
         }
 
@@ -861,10 +737,8 @@ namespace UnityEngine
         internal static readonly List<(Object obj, double due)> destroys = new List<(Object, double)>();
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<Routine> routines = new List<Routine>();
-        static ConditionalWeakTable<Coroutine, Routine> handles = new ConditionalWeakTable<Coroutine, Routine>();
         static readonly List<string> log = new List<string>();
         static long invokeSeq;
-        static FieldInfo waitSecondsField;
 
         internal static double time;
         internal static double fixedTime;
@@ -915,17 +789,14 @@ namespace UnityEngine
 
         internal static void Send(MonoBehaviour b, Msg msg, object arg = null)
         {
-            Func<MonoBehaviour, object, object> f = b.script.messages[(int)msg];
+            Action<MonoBehaviour, object> f = b.script.messages[(int)msg];
             if (f == null)
             {
                 return;
             }
             try
             {
-                if (f(b, arg) is IEnumerator e)
-                {
-                    StartCoroutine(b, e);
-                }
+                f(b, arg);
             }
             catch (Exception ex)
             {
@@ -1106,7 +977,7 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour b, string name, float delay, float rate)
         {
-            Func<MonoBehaviour, object, object> call = name == null ? null : b.script.Named(name);
+            Action<MonoBehaviour, object> call = string.IsNullOrEmpty(name) ? null : b.script.Named(name);
             if (call == null)
             {
                 Debug.LogWarning("Invoke: " + b.GetType().Name + " has no method '" + name + "' to call.");
@@ -1173,41 +1044,20 @@ namespace UnityEngine
             invokes.RemoveAll(e => e.removed || e.owner.destroyed);
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour b, IEnumerator routine)
+        internal static void StartCoroutine(MonoBehaviour b, IEnumerator routine)
         {
-            if (routine == null || b.destroyed)
+            if (b.destroyed)
             {
-                return null;
+                return;
             }
             if (!b.m_GameObject.activeInHierarchy)
             {
                 Debug.LogError("StartCoroutine ignored: game object '" + b.name + "' is not active.");
-                return null;
+                return;
             }
-            Routine r = Begin(b, routine);
-            Coroutine handle = NewHandle();
-            handles.AddOrUpdate(handle, r);
-            return handle;
-        }
-
-        static Coroutine NewHandle()
-        {
-            try
-            {
-                return (Coroutine)Activator.CreateInstance(typeof(Coroutine), true);
-            }
-            catch (MissingMethodException)
-            {
-                return (Coroutine)RuntimeHelpers.GetUninitializedObject(typeof(Coroutine));
-            }
-        }
-
-        static Routine Begin(MonoBehaviour b, IEnumerator it)
-        {
-            var r = new Routine { owner = b, it = it };
+            var r = new Routine { owner = b, it = routine };
             routines.Add(r);
             Advance(r);
-            return r;
         }
 
         static void Advance(Routine r)
@@ -1227,38 +1077,8 @@ namespace UnityEngine
                 r.done = true;
                 return;
             }
-            object y = r.it.Current;
             r.readyFrame = frameCount + 1;
-            r.waitUntil = 0;
-            r.waitFor = null;
-            if (y is WaitForSeconds w)
-            {
-                r.waitUntil = curTime + Seconds(w);
-            }
-            else if (y is Coroutine c && handles.TryGetValue(c, out Routine inner))
-            {
-                r.waitFor = inner;
-            }
-            else if (y is IEnumerator nested)
-            {
-                r.waitFor = Begin(r.owner, nested);
-            }
-        }
-
-        static float Seconds(WaitForSeconds w)
-        {
-            if (waitSecondsField == null)
-            {
-                foreach (FieldInfo f in typeof(WaitForSeconds).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (f.FieldType == typeof(float))
-                    {
-                        waitSecondsField = f;
-                        break;
-                    }
-                }
-            }
-            return waitSecondsField != null ? (float)waitSecondsField.GetValue(w) : 0f;
+            r.waitUntil = r.it.Current is WaitForSeconds w ? curTime + w.m_Seconds : 0;
         }
 
         static void RunRoutines()
@@ -1274,7 +1094,7 @@ namespace UnityEngine
                     r.done = true;
                     continue;
                 }
-                if (r.waitFor != null ? !r.waitFor.done : frameCount < r.readyFrame || curTime + Eps < r.waitUntil)
+                if (frameCount < r.readyFrame || curTime + Eps < r.waitUntil)
                 {
                     continue;
                 }
@@ -1310,7 +1130,6 @@ namespace UnityEngine
             destroys.Clear();
             invokes.Clear();
             routines.Clear();
-            handles = new ConditionalWeakTable<Coroutine, Routine>();
             lock (log)
             {
                 log.Clear();
@@ -1319,7 +1138,6 @@ namespace UnityEngine
             deltaTime = 0f;
             frameCount = 0;
             building = false;
-            Time.fixedDeltaTime = 0.02f;
         }
     }
 }
