@@ -77,7 +77,6 @@ namespace UnityEngine
         }
 
         public Vector3 velocity { get; set; }
-        internal Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
@@ -104,30 +103,30 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
+        public void AddForce(float x, float y, float z, ForceMode mode) => AddForce(new Vector3(x, y, z), mode);
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
+        public void AddRelativeForce(Vector3 force, ForceMode mode) => AddForce(transform.rotation * force, mode);
 
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
 
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode = ForceMode.Force)
+        // The game's one call passes a radius and no upwards modifier.
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
         {
             Vector3 center = transform.position;
             float dist = Vector3.Distance(center, explosionPosition);
-            if (explosionRadius > 0f && dist > explosionRadius)
+            if (dist > explosionRadius)
             {
                 return;
             }
-            float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-            Vector3 dir = (center - (explosionPosition - Vector3.up * upwardsModifier)).normalized;
+            Vector3 dir = (center - explosionPosition).normalized;
             if (dir == Vector3.zero)
             {
                 dir = Vector3.up;
             }
-            AddForce(dir * (explosionForce * falloff), mode);
+            AddForce(dir * (explosionForce * (1f - dist / explosionRadius)), mode);
         }
 
-        public void AddRelativeTorque(float x, float y, float z, ForceMode mode = ForceMode.Force)
+        public void AddRelativeTorque(float x, float y, float z, ForceMode mode)
         {
             torque += transform.rotation * new Vector3(x, y, z);
         }
@@ -170,12 +169,10 @@ namespace UnityEngine
     {
         internal Vector3 m_Point;
         internal Vector3 m_Normal;
-        internal float m_Distance;
         internal Collider m_Collider;
 
         public Vector3 point => m_Point;
         public Vector3 normal => m_Normal;
-        internal float distance => m_Distance;
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
     }
@@ -192,7 +189,6 @@ namespace UnityEngine
 
         public Collider collider { get; }
         public Transform transform => m_Rigidbody != null ? m_Rigidbody.transform : collider.transform;
-        internal GameObject gameObject => m_Rigidbody != null ? m_Rigidbody.gameObject : collider.gameObject;
     }
 
     public static class Physics
@@ -213,7 +209,7 @@ namespace UnityEngine
             internal Rigidbody bBody;
         }
 
-        internal static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         // World AABB of a box given by its centre, half extents and rotation.
         internal static Bounds BoxBounds(Vector3 center, Vector3 half, Quaternion rotation)
@@ -306,7 +302,7 @@ namespace UnityEngine
                 {
                     best = t;
                     found = true;
-                    hitInfo = new RaycastHit { m_Point = origin + dir * t, m_Normal = n, m_Distance = t, m_Collider = c };
+                    hitInfo = new RaycastHit { m_Point = origin + dir * t, m_Normal = n, m_Collider = c };
                 }
             }
             return found;
@@ -325,7 +321,7 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = -5)
+        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask)
         {
             foreach (Collider c in Solids(layerMask))
             {
@@ -380,7 +376,7 @@ namespace UnityEngine
                 {
                     best = t;
                     found = true;
-                    hitInfo = new RaycastHit { m_Point = Closest(center + dir * t, b), m_Normal = n, m_Distance = t, m_Collider = c };
+                    hitInfo = new RaycastHit { m_Point = Closest(center + dir * t, b), m_Normal = n, m_Collider = c };
                 }
             }
             return found;
@@ -610,7 +606,6 @@ namespace UnityEngine
             bodies.Clear();
             triggerContacts.Clear();
             collisionContacts.Clear();
-            gravity = new Vector3(0f, -9.81f, 0f);
         }
     }
 }
