@@ -1,6 +1,5 @@
 // Stand-in for Unity's legacy networking (Network, MasterServer, HostData, NetworkPlayer, NetworkConnectionError,
 // NetworkDisconnection): not Unity; in-process state and host list, no sockets; only the members this game calls.
-using System.Collections.Generic;
 using UnityEngine.Networking;
 
 namespace UnityEngine
@@ -14,8 +13,7 @@ namespace UnityEngine
 
     public enum NetworkDisconnection
     {
-        Disconnected = 19,
-        LostConnection = 20
+        Disconnected = 19
     }
 
     public struct NetworkPlayer
@@ -30,7 +28,6 @@ namespace UnityEngine
         public string gameName;
         public string comment;
         public string[] ip;
-        public int port;
 
         internal HostData()
         {
@@ -97,8 +94,6 @@ namespace UnityEngine
             connectAddress = null;
             connectPort = 0;
         }
-
-        internal static void Reset() => Disconnect();
     }
 
     // The master server's list lives in this process; this process registers at most one host in it.
@@ -116,7 +111,7 @@ namespace UnityEngine
         {
             s_Registered = new HostData
             {
-                gameType = gameTypeName, gameName = gameName, comment = comment, ip = new[] { "127.0.0.1" }, port = Network.listenPort
+                gameType = gameTypeName, gameName = gameName, comment = comment, ip = new[] { "127.0.0.1" }
             };
         }
 
@@ -124,12 +119,7 @@ namespace UnityEngine
 
         public static void RequestHostList(string gameTypeName)
         {
-            var list = new List<HostData>();
-            if (s_Registered != null && s_Registered.gameType == gameTypeName)
-            {
-                list.Add(s_Registered);
-            }
-            s_Received = list.Count == 0 ? null : list.ToArray();
+            s_Received = s_Registered != null && s_Registered.gameType == gameTypeName ? new[] { s_Registered } : null;
         }
 
         // The last list received; null while no host has been listed.

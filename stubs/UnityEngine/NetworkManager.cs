@@ -62,12 +62,12 @@ namespace UnityEngine.Networking
                 return client;
             }
             NetworkServer.Listen();
-            client = new NetworkClient("localhost", networkPort, new NetworkConnection("localServer"), true);
+            client = new NetworkClient("localhost", networkPort, new NetworkConnection("localServer"));
             NetworkServer.localClient = client;
             ClientScene.Ready(client.connection);
             if (!string.IsNullOrEmpty(onlineScene) && onlineScene != Application.loadedLevelName && onlineScene != offlineScene)
             {
-                Host.RequestLoad(onlineScene);
+                Host.LoadScene(onlineScene);
             }
             else
             {
@@ -83,7 +83,7 @@ namespace UnityEngine.Networking
         NetworkClient StartClient(string address, int port)
         {
             string ip = address == "localhost" ? "127.0.0.1" : address;
-            client = new NetworkClient(ip, port, new NetworkConnection(ip), false);
+            client = new NetworkClient(ip, port, new NetworkConnection(ip));
             return client;
         }
 
@@ -123,7 +123,7 @@ namespace UnityEngine.Networking
         {
             if (!string.IsNullOrEmpty(offlineScene) && offlineScene != Application.loadedLevelName)
             {
-                Host.RequestLoad(offlineScene);
+                Host.LoadScene(offlineScene);
             }
         }
 
@@ -135,7 +135,7 @@ namespace UnityEngine.Networking
                 return;
             }
             NetworkServer.SetAllClientsNotReady();
-            Host.RequestLoad(newSceneName);
+            Host.LoadScene(newSceneName);
         }
 
         public void StartMatchMaker()

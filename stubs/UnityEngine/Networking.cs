@@ -26,31 +26,20 @@ namespace UnityEngine.Networking
     [AttributeUsage(AttributeTargets.Class)]
     public class NetworkSettingsAttribute : Attribute
     {
-        public int channel = 0;
-        public float sendInterval = 0.1f;
+        public int channel;
+        public float sendInterval;
     }
 
-    public class MsgType
+    public static class MsgType
     {
-        internal MsgType()
-        {
-        }
-
         public const short Rpc = 2;
         public const short Command = 5;
     }
 
-    public class NetworkCRC
+    public static class NetworkCRC
     {
-        internal static readonly Dictionary<string, int> scripts = new Dictionary<string, int>();
-
-        internal NetworkCRC()
-        {
-        }
-
         public static void RegisterBehaviour(string name, int channel)
         {
-            scripts[name] = channel;
         }
     }
 
@@ -64,12 +53,7 @@ namespace UnityEngine.Networking
         }
 
         internal uint Value => m_Value;
-        internal bool IsEmpty() => m_Value == 0;
         public override string ToString() => m_Value.ToString();
-        public override bool Equals(object obj) => obj is NetworkInstanceId other && other.m_Value == m_Value;
-        public override int GetHashCode() => (int)m_Value;
-        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value == b.m_Value;
-        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value != b.m_Value;
     }
 
     // UNet's wire format: little-endian fixed sizes, packed uints, strings as ushort byte count + UTF-8.
@@ -110,10 +94,6 @@ namespace UnityEngine.Networking
                 return;
             }
             byte[] bytes = Encoding.UTF8.GetBytes(value);
-            if (bytes.Length >= 32768)
-            {
-                throw new IndexOutOfRangeException("Write: a string of " + value.Length + " characters is too long.");
-            }
             Write((short)bytes.Length);
             m_Buffer.AddRange(bytes);
         }
@@ -174,14 +154,7 @@ namespace UnityEngine.Networking
             m_Buffer = writer.ToArray();
         }
 
-        byte ReadByte()
-        {
-            if (m_Pos >= m_Buffer.Length)
-            {
-                throw new IndexOutOfRangeException("Read past the end of the message: byte " + m_Pos + " of " + m_Buffer.Length);
-            }
-            return m_Buffer[m_Pos++];
-        }
+        byte ReadByte() => m_Buffer[m_Pos++];
 
         internal short ReadInt16() => (short)(ReadByte() | ReadByte() << 8);
 
@@ -200,10 +173,6 @@ namespace UnityEngine.Networking
         public string ReadString()
         {
             int count = (ushort)ReadInt16();
-            if (m_Pos + count > m_Buffer.Length)
-            {
-                throw new IndexOutOfRangeException("ReadString: " + count + " bytes run past the end of the message");
-            }
             string s = Encoding.UTF8.GetString(m_Buffer, m_Pos, count);
             m_Pos += count;
             return s;
@@ -237,12 +206,7 @@ namespace UnityEngine.Networking
             {
                 return a1 | a2 << 8 | a3 << 16;
             }
-            uint a4 = ReadByte();
-            if (a0 == 251)
-            {
-                return a1 | a2 << 8 | a3 << 16 | a4 << 24;
-            }
-            throw new IndexOutOfRangeException("ReadPackedUInt32: bad first byte " + a0);
+            return a1 | a2 << 8 | a3 << 16 | (uint)ReadByte() << 24;
         }
     }
 
@@ -267,8 +231,7 @@ namespace UnityEngine.Networking
     {
         public bool localPlayerAuthority;
 
-        // Runtime state lives in a holder object: Instantiate copies an engine type's plain fields, and a clone
-        // must start unspawned.
+        // In a readonly holder, which Instantiate does not copy: a clone starts unspawned.
         internal sealed class State
         {
             internal uint netId;
@@ -318,7 +281,6 @@ namespace UnityEngine.Networking
         }
 
         public bool isServer => NetworkServer.active;
-        internal bool isClient => NetworkClient.active;
 
         public bool isLocalPlayer
         {
@@ -411,41 +373,25 @@ namespace UnityEngine.Networking
             found.func(this, reader);
         }
 
-        public virtual bool OnSerialize(NetworkWriter writer, bool initialState)
-        {
-            if (!initialState)
-            {
-                writer.WritePackedUInt32(0);
-            }
-            return false;
-        }
+        // Overridden by the scripts; nothing in this process serializes.
+        public virtual bool OnSerialize(NetworkWriter writer, bool initialState) => false;
 
         public virtual void OnDeserialize(NetworkReader reader, bool initialState)
         {
-            if (!initialState)
-            {
-                reader.ReadPackedUInt32();
-            }
         }
 
-        // What the weaver would generate from [NetworkSettings]; UNet's default channel is 0.
-        public virtual int GetNetworkChannel()
-        {
-            var settings = (NetworkSettingsAttribute)Attribute.GetCustomAttribute(GetType(), typeof(NetworkSettingsAttribute));
-            return settings != null ? settings.channel : 0;
-        }
+        public virtual int GetNetworkChannel() => 0;
     }
 
     public class NetworkClient
     {
         static bool s_Active;
 
-        internal NetworkClient(string serverIp, int serverPort, NetworkConnection connection, bool isConnected)
+        internal NetworkClient(string serverIp, int serverPort, NetworkConnection connection)
         {
             this.serverIp = serverIp;
             this.serverPort = serverPort;
             this.connection = connection;
-            this.isConnected = isConnected;
             s_Active = true;
         }
 
@@ -458,7 +404,6 @@ namespace UnityEngine.Networking
         public NetworkConnection connection { get; }
         internal string serverIp { get; }
         internal int serverPort { get; }
-        internal bool isConnected { get; }
 
         // The host's client talks to its server inside the process.
         public int GetRTT() => 0;
@@ -501,29 +446,19 @@ namespace UnityEngine.Networking
         // spawns it as this client's local player.
         public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId)
         {
-            if (playerControllerId < 0)
-            {
-                Debug.LogError("AddPlayer refused: player controller id " + playerControllerId + " is below 0.");
-                return false;
-            }
             if (s_LocalPlayers.TryGetValue(playerControllerId, out GameObject existing) && existing != null)
             {
                 Debug.LogError("AddPlayer refused: player controller id " + playerControllerId + " is taken.");
                 return false;
             }
+            // The game passes readyConnection, which is null only when no connection is ready.
             if (readyConn == null)
             {
-                if (!s_Ready)
-                {
-                    Debug.LogError("AddPlayer refused: no connection given and none is ready yet.");
-                    return false;
-                }
+                Debug.LogError("AddPlayer refused: no connection is ready.");
+                return false;
             }
-            else
-            {
-                s_Ready = true;
-                s_ReadyConnection = readyConn;
-            }
+            s_Ready = true;
+            s_ReadyConnection = readyConn;
             if (NetworkServer.localClientActive && s_ReadyConnection == NetworkServer.localClient.connection)
             {
                 GameObject player = NetworkServer.AddLocalPlayer(playerControllerId);
@@ -709,7 +644,7 @@ namespace UnityEngine.Networking
             ClientScene.Reset();
             NetworkManager.singleton = null;
             Match.NetworkMatch.Reset();
-            Network.Reset();
+            Network.Disconnect();
             MasterServer.Reset();
         }
     }
