@@ -66,12 +66,7 @@ namespace UnityEngine
 
     public enum QualityLevel
     {
-        Fastest = 0,
-        Fast = 1,
-        Simple = 2,
-        Good = 3,
-        Beautiful = 4,
-        Fantastic = 5
+        Beautiful = 4
     }
 
     public static class RenderSettings

@@ -64,8 +64,6 @@ namespace UnityEngine
             RunPendingLoad();
         }
 
-        internal static void RequestLoad(string name) => LoadScene(name);
-
         internal static void RunPendingLoad()
         {
             if (pendingLoad != null && !inFrame && !loading)

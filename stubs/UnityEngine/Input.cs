@@ -77,7 +77,6 @@ namespace UnityEngine
     // Unity's key numbers, for the keys the game reads.
     public enum KeyCode
     {
-        None = 0,
         Tab = 9,
         Escape = 27,
         Minus = 45,

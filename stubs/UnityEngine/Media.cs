@@ -13,7 +13,6 @@ namespace UnityEngine
 
     public enum AudioRolloffMode
     {
-        Logarithmic = 0,
         Linear = 1
     }
 
@@ -27,7 +26,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public AudioRolloffMode rolloffMode { get; set; } = AudioRolloffMode.Logarithmic;
+        public AudioRolloffMode rolloffMode { get; set; }
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = true;
@@ -46,9 +45,7 @@ namespace UnityEngine
 
     public enum LightShadows
     {
-        None = 0,
-        Hard = 1,
-        Soft = 2
+        None = 0
     }
 
     public sealed class Light : Behaviour
@@ -86,8 +83,6 @@ namespace UnityEngine
 
     public enum AvatarIKGoal
     {
-        LeftFoot = 0,
-        RightFoot = 1,
         LeftHand = 2,
         RightHand = 3
     }

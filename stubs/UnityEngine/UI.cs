@@ -38,7 +38,6 @@ namespace UnityEngine.Events
         }
 
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        internal void RemoveAllListeners() => calls.Clear();
 
         internal void Invoke(T0 arg0)
         {
@@ -116,13 +115,11 @@ namespace UnityEngine.UI
 
         public float minValue
         {
-            get { return m_MinValue; }
             set { m_MinValue = value; Set(m_Value); }
         }
 
         public float maxValue
         {
-            get { return m_MaxValue; }
             set { m_MaxValue = value; Set(m_Value); }
         }
 
