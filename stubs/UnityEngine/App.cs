@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Application, Cursor, Screen, QualitySettings, RenderSettings, Resources, Caching,
-// yield instructions and field attributes.
+// WaitForSeconds and field attributes.
 // Not Unity; only the members this game calls.
 using System;
 
@@ -7,11 +7,8 @@ namespace UnityEngine
 {
     public static class Application
     {
-        internal static string dataPathInternal = AppContext.BaseDirectory.TrimEnd('/', '\\');
-        internal static string loadedLevelNameInternal = "";
-
-        public static string dataPath => dataPathInternal;
-        public static string loadedLevelName => loadedLevelNameInternal;
+        public static string dataPath { get; internal set; } = AppContext.BaseDirectory.TrimEnd('/', '\\');
+        public static string loadedLevelName { get; internal set; } = "";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
@@ -53,7 +50,7 @@ namespace UnityEngine
 
         static QualitySettings() => Host.resetHooks += () => { level = 3; shadowDistance = 40f; };
 
-        public static string[] names => (string[])levelNames.Clone();
+        public static string[] names => levelNames;
         public static float shadowDistance { get; set; } = 40f;
 
         public static int GetQualityLevel() => level;

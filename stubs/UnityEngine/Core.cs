@@ -424,7 +424,7 @@ namespace UnityEngine
         }
 
         public GameObject gameObject => m_GameObject;
-        public Transform transform => m_GameObject?.transform;
+        public Transform transform => m_GameObject.transform;
 
         public string tag
         {
@@ -432,19 +432,8 @@ namespace UnityEngine
             set { m_GameObject.tag = value; }
         }
 
-        internal override string GetName() => (object)m_GameObject != null ? m_GameObject.name : base.GetName();
-
-        internal override void SetName(string value)
-        {
-            if ((object)m_GameObject != null)
-            {
-                m_GameObject.name = value;
-            }
-            else
-            {
-                base.SetName(value);
-            }
-        }
+        internal override string GetName() => m_GameObject.name;
+        internal override void SetName(string value) => m_GameObject.name = value;
 
         public bool CompareTag(string tag) => m_GameObject.tag == tag;
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
@@ -476,7 +465,7 @@ namespace UnityEngine
             set { m_Enabled = value; }
         }
 
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.IsLive;
+        public bool isActiveAndEnabled => m_Enabled && m_GameObject.IsLive;
     }
 
     public class MonoBehaviour : Behaviour
@@ -581,7 +570,7 @@ namespace UnityEngine
                 MethodInfo best = null;
                 foreach (MethodInfo m in t.GetMethods(flags))
                 {
-                    if (m.Name != name || m.IsAbstract || m.IsGenericMethodDefinition)
+                    if (m.Name != name)
                     {
                         continue;
                     }
@@ -839,7 +828,7 @@ namespace UnityEngine
             }
             foreach (Component c in g.components.ToArray())
             {
-                if (c is MonoBehaviour b && !b.destroyed && !b.awoken && g.activeInHierarchy)
+                if (c is MonoBehaviour b && !b.destroyed && g.activeInHierarchy)
                 {
                     Awake(b);
                 }
@@ -919,7 +908,7 @@ namespace UnityEngine
                 deltaTime = Host.frameTime;
                 RunStarts();
                 float fdt = Time.fixedDeltaTime;
-                while (fdt > 0f && fixedTime + fdt <= time + Eps)
+                while (fixedTime + fdt <= time + Eps)
                 {
                     fixedTime += fdt;
                     curTime = fixedTime;
@@ -955,10 +944,6 @@ namespace UnityEngine
 
         static void RunDestroys()
         {
-            if (destroys.Count == 0)
-            {
-                return;
-            }
             var due = new List<Object>();
             destroys.RemoveAll(d =>
             {

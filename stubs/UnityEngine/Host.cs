@@ -20,8 +20,7 @@ namespace UnityEngine
 
         public static void Register(string name, Action build) => scenes[name] = build;
 
-        // Destroys the non-persistent scene objects, builds the scene, then runs Awake on it.
-        // Requested inside a frame (or while loading), it happens at the end of that frame.
+        // Builds the scene in place of the non-persistent objects, then runs Awake; inside a frame, at its end.
         public static void LoadScene(string name)
         {
             if (inFrame || loading)
@@ -44,7 +43,7 @@ namespace UnityEngine
                         Object.DestroyNow(g);
                     }
                 }
-                Application.loadedLevelNameInternal = name;
+                Application.loadedLevelName = name;
                 Engine.building = true;
                 try
                 {
@@ -182,7 +181,7 @@ namespace UnityEngine
         }
 
         public static void SetPrefsFile(string path) => PlayerPrefs.SetFile(path);
-        public static void SetDataPath(string path) => Application.dataPathInternal = path;
+        public static void SetDataPath(string path) => Application.dataPath = path;
 
         public static IReadOnlyList<string> Log => Engine.LogLines();
         public static IReadOnlyList<string> GuiLabels => GUI.drawn.ToArray();
@@ -195,7 +194,7 @@ namespace UnityEngine
             loading = false;
             inFrame = false;
             frameTime = 1f / 60f;
-            Application.loadedLevelNameInternal = "";
+            Application.loadedLevelName = "";
             Input.Reset();
             GUI.Reset();
             resetHooks?.Invoke();

@@ -17,15 +17,12 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-        public static bool GetButton(string buttonName) => buttonName != null && buttonsHeld.Contains(buttonName);
-        public static bool GetButtonDown(string buttonName) => buttonName != null && buttonsDown.Contains(buttonName);
+        public static bool GetButton(string buttonName) => buttonsHeld.Contains(buttonName);
+        public static bool GetButtonDown(string buttonName) => buttonsDown.Contains(buttonName);
         public static bool GetMouseButton(int button) => mouseHeld.Contains(button);
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
 
-        public static float GetAxisRaw(string axisName)
-        {
-            return axisName != null && axes.TryGetValue(axisName, out float v) ? v : 0f;
-        }
+        public static float GetAxisRaw(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
 
         // Host side: a press or release made between frames shows in the next frame.
         internal static void Press(KeyCode key)

@@ -15,8 +15,6 @@ namespace UnityEngine.Networking
         public NetworkClient client;
         public NetworkMatch matchMaker;
 
-        string m_NetworkAddress = "localhost";
-        int m_NetworkPort = 7777;
         NetworkID m_HostedMatch = NetworkID.Invalid;
 
         static NetworkManager()
@@ -28,17 +26,8 @@ namespace UnityEngine.Networking
         {
         }
 
-        public string networkAddress
-        {
-            get { return m_NetworkAddress; }
-            set { m_NetworkAddress = value; }
-        }
-
-        public int networkPort
-        {
-            get { return m_NetworkPort; }
-            set { m_NetworkPort = value; }
-        }
+        public string networkAddress { get; set; } = "localhost";
+        public int networkPort { get; set; } = 7777;
 
         public int numPlayers => NetworkServer.numPlayers;
 
@@ -76,8 +65,7 @@ namespace UnityEngine.Networking
             return client;
         }
 
-        // There is no remote server in this process: the client records where it would connect and stays
-        // unconnected (not ready, no scene change). No socket is opened.
+        // No remote server here: the client records the address and stays unconnected; no socket opens.
         public NetworkClient StartClient() => StartClient(networkAddress, networkPort);
 
         NetworkClient StartClient(string address, int port)
@@ -117,8 +105,7 @@ namespace UnityEngine.Networking
             LoadOfflineScene();
         }
 
-        // UNet skips reloading the scene it is already in; a second stop in the same frame asks for the same
-        // pending load, which the host runs once.
+        // UNet skips reloading the current scene; two stops in one frame ask for one pending load.
         void LoadOfflineScene()
         {
             if (!string.IsNullOrEmpty(offlineScene) && offlineScene != Application.loadedLevelName)

@@ -319,10 +319,7 @@ namespace UnityEngine.Networking
             {
                 s_Invokers[hash] = list = new List<Invoker>();
             }
-            if (!list.Exists(i => i.msgType == msgType && i.invokeClass == invokeClass))
-            {
-                list.Add(new Invoker { msgType = msgType, invokeClass = invokeClass, func = func });
-            }
+            list.Add(new Invoker { msgType = msgType, invokeClass = invokeClass, func = func });
         }
 
         // The server is this process: a command runs on this object, the server's copy.
@@ -442,8 +439,7 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        // On a host the server handles the request at once: it instantiates the manager's player prefab and
-        // spawns it as this client's local player.
+        // On a host the server at once spawns the manager's player prefab as this client's local player.
         public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId)
         {
             if (s_LocalPlayers.TryGetValue(playerControllerId, out GameObject existing) && existing != null)
@@ -451,7 +447,6 @@ namespace UnityEngine.Networking
                 Debug.LogError("AddPlayer refused: player controller id " + playerControllerId + " is taken.");
                 return false;
             }
-            // The game passes readyConnection, which is null only when no connection is ready.
             if (readyConn == null)
             {
                 Debug.LogError("AddPlayer refused: no connection is ready.");
@@ -607,8 +602,7 @@ namespace UnityEngine.Networking
             return player;
         }
 
-        // Scene objects with a NetworkIdentity are spawned when their scene loads under a server, and the host's
-        // client becomes ready in the new scene.
+        // A server spawns the scene's identities when it loads; the host's client becomes ready there.
         internal static void SpawnSceneObjects()
         {
             foreach (NetworkIdentity id in Object.FindObjectsOfType<NetworkIdentity>())
@@ -633,8 +627,7 @@ namespace UnityEngine.Networking
             }
         }
 
-        // Called between tests (Host.resetHooks). Registered delegates and CRC entries stay: static constructors
-        // do not run again.
+        // Between tests; registered delegates stay, as static constructors do not run again.
         internal static void ResetAll()
         {
             Shutdown();

@@ -18,14 +18,14 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
-        public static bool HasKey(string key) => key != null && values.ContainsKey(key);
+        public static bool HasKey(string key) => values.ContainsKey(key);
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
         static T Get<T>(string key, T defaultValue)
         {
-            return key != null && values.TryGetValue(key, out object v) && v is T t ? t : defaultValue;
+            return values.TryGetValue(key, out object v) && v is T t ? t : defaultValue;
         }
 
         static void Set(string key, object value)

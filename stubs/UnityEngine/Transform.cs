@@ -22,16 +22,9 @@ namespace UnityEngine
             get { return m_Parent; }
             set
             {
-                if (value == m_Parent || value == this)
+                if (value == m_Parent)
                 {
                     return;
-                }
-                for (Transform t = value; t != null; t = t.m_Parent)
-                {
-                    if (t == this)
-                    {
-                        return;
-                    }
                 }
                 Vector3 pos = position;
                 Quaternion rot = rotation;

@@ -87,7 +87,6 @@ namespace UnityEngine.UI
         // Host side: the user types the whole text and ends the edit.
         internal void HostType(string value)
         {
-            value = value ?? "";
             if (characterLimit > 0 && value.Length > characterLimit)
             {
                 value = value.Substring(0, characterLimit);
