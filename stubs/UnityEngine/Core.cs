@@ -63,7 +63,7 @@ namespace UnityEngine
         {
             if (!IsNull(obj))
             {
-                Engine.destroys.Add((obj, Engine.curTime + Math.Max(0f, t)));
+                Engine.destroys.Add((obj, Engine.curTime + t));
             }
         }
 
@@ -81,31 +81,20 @@ namespace UnityEngine
             }
         }
 
-        internal static void DontDestroyOnLoad(Object o)
-        {
-            GameObject g = o as GameObject ?? (o as Component)?.gameObject;
-            if (!IsNull(g))
-            {
-                g.transform.root.gameObject.persistent = true;
-            }
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            if (IsNull(original))
-            {
-                throw new ArgumentException("Instantiate was given no object.");
-            }
             GameObject src = original as GameObject ?? (original as Component).gameObject;
             var map = new Dictionary<Object, Object>();
-            var pairs = new List<Component>();
-            GameObject clone = Cloner.CloneTree(src, null, map, pairs);
+            GameObject clone = Cloner.CloneTree(src, null, map);
             clone.name = src.name + "(Clone)";
             clone.transform.position = position;
             clone.transform.rotation = rotation;
-            foreach (Component c in pairs)
+            foreach (KeyValuePair<Object, Object> pair in map)
             {
-                Cloner.CopyFields(c, (Component)map[c], map);
+                if (pair.Key is Component c)
+                {
+                    Cloner.CopyFields(c, (Component)pair.Value, map);
+                }
             }
             if (!Engine.building && clone.activeSelf)
             {
@@ -161,7 +150,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         Transform m_Transform;
         bool m_ActiveSelf = true;
-        string m_Tag = "Untagged";
         internal bool template;
         internal bool persistent;
 
@@ -177,11 +165,7 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public int layer { get; set; }
 
-        public string tag
-        {
-            get { return m_Tag; }
-            set { m_Tag = value; }
-        }
+        public string tag { get; set; } = "Untagged";
 
         public bool activeSelf => m_ActiveSelf;
 
@@ -201,27 +185,7 @@ namespace UnityEngine
         }
 
         // Active in the hierarchy and part of the scene (not a prefab template), not destroyed.
-        internal bool IsLive
-        {
-            get
-            {
-                if (destroyed)
-                {
-                    return false;
-                }
-                for (Transform t = m_Transform; ; t = t.m_Parent)
-                {
-                    if (!t.gameObject.m_ActiveSelf)
-                    {
-                        return false;
-                    }
-                    if (t.m_Parent == null)
-                    {
-                        return !t.gameObject.template;
-                    }
-                }
-            }
-        }
+        internal bool IsLive => !destroyed && activeInHierarchy && !m_Transform.root.gameObject.template;
 
         public void SetActive(bool value)
         {
@@ -249,10 +213,6 @@ namespace UnityEngine
 
         internal Component Attach(Type type, bool awake)
         {
-            if (destroyed)
-            {
-                return null;
-            }
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (m_Transform.GetType() == type)
@@ -296,33 +256,8 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            if (!activeInHierarchy)
-            {
-                return default;
-            }
-            return FindInChildren<T>(this);
-        }
-
-        static T FindInChildren<T>(GameObject g)
-        {
-            if (!g.m_ActiveSelf)
-            {
-                return default;
-            }
-            T own = g.GetComponent<T>();
-            if (own != null)
-            {
-                return own;
-            }
-            foreach (Transform child in g.m_Transform.children)
-            {
-                T found = FindInChildren<T>(child.gameObject);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default;
+            T[] all = GetComponentsInChildren<T>();
+            return all.Length > 0 ? all[0] : default;
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -387,7 +322,7 @@ namespace UnityEngine
             var list = new List<GameObject>();
             foreach (GameObject g in Engine.objects)
             {
-                if (g.m_Tag == tag && g.IsLive)
+                if (g.tag == tag && g.IsLive)
                 {
                     list.Add(g);
                 }
@@ -609,7 +544,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, FieldInfo[]> plans = new Dictionary<Type, FieldInfo[]>();
 
-        internal static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map, List<Component> pairs)
+        internal static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
         {
             var dst = new GameObject(src.name);
             dst.tag = src.tag;
@@ -624,11 +559,10 @@ namespace UnityEngine
             foreach (Component c in src.components)
             {
                 map[c] = dst.Attach(c.GetType(), false);
-                pairs.Add(c);
             }
             foreach (Transform child in src.transform.children.ToArray())
             {
-                CloneTree(child.gameObject, dst.transform, map, pairs);
+                CloneTree(child.gameObject, dst.transform, map);
             }
             return dst;
         }

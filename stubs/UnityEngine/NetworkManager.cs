@@ -40,7 +40,7 @@ namespace UnityEngine.Networking
                 return;
             }
             singleton = this;
-            Object.DontDestroyOnLoad(gameObject);
+            transform.root.gameObject.persistent = true;
         }
 
         // Server and local client in this process; the online scene loads unless it is already the current one.
