@@ -730,7 +730,7 @@ namespace UnityEngine
         // Physics and trigger messages go to the enabled scripts of one object.
         internal static void SendToObject(GameObject g, Msg msg, object arg)
         {
-            if (g == null || !g.IsLive)
+            if (!g.IsLive)
             {
                 return;
             }

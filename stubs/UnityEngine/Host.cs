@@ -65,7 +65,7 @@ namespace UnityEngine
 
         internal static void RunPendingLoad()
         {
-            if (pendingLoad != null && !inFrame && !loading)
+            if (pendingLoad != null)
             {
                 string name = pendingLoad;
                 pendingLoad = null;

@@ -102,7 +102,7 @@ namespace UnityEngine
         {
         }
 
-        public bool GetBool(string name) => name != null && bools.TryGetValue(name, out bool v) && v;
+        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetBool(string name, bool value) => bools[name] = value;
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => ikPositions[(int)goal] = goalPosition;

@@ -274,8 +274,6 @@ namespace UnityEngine.Networking
         // Registered by the scripts' static constructors, which run once per process: kept across Host.Reset.
         static readonly Dictionary<int, List<Invoker>> s_Invokers = new Dictionary<int, List<Invoker>>();
 
-        uint m_SyncVarDirtyBits;
-
         protected NetworkBehaviour()
         {
         }
@@ -291,7 +289,7 @@ namespace UnityEngine.Networking
             }
         }
 
-        protected uint syncVarDirtyBits => m_SyncVarDirtyBits;
+        protected uint syncVarDirtyBits { get; private set; }
         protected bool syncVarHookGuard { get; set; }
 
         protected void SetSyncVar<T>(T value, ref T fieldValue, uint dirtyBit)
@@ -299,7 +297,7 @@ namespace UnityEngine.Networking
             if (value == null ? fieldValue != null : !value.Equals(fieldValue))
             {
                 fieldValue = value;
-                m_SyncVarDirtyBits |= dirtyBit;
+                syncVarDirtyBits |= dirtyBit;
             }
         }
 
@@ -332,7 +330,7 @@ namespace UnityEngine.Networking
             }
             if (NetworkServer.active)
             {
-                Dispatch(writer, MsgType.Command, cmdName);
+                Dispatch(writer, cmdName);
             }
         }
 
@@ -346,11 +344,11 @@ namespace UnityEngine.Networking
             }
             if (NetworkServer.localClientActive)
             {
-                Dispatch(writer, MsgType.Rpc, rpcName);
+                Dispatch(writer, rpcName);
             }
         }
 
-        void Dispatch(NetworkWriter writer, short expected, string name)
+        void Dispatch(NetworkWriter writer, string name)
         {
             var reader = new NetworkReader(writer);
             reader.ReadInt16();
@@ -358,7 +356,7 @@ namespace UnityEngine.Networking
             int hash = (int)reader.ReadPackedUInt32();
             reader.ReadNetworkId();
             Invoker found = null;
-            if (msgType == expected && s_Invokers.TryGetValue(hash, out List<Invoker> list))
+            if (s_Invokers.TryGetValue(hash, out List<Invoker> list))
             {
                 found = list.Find(i => i.msgType == msgType && i.invokeClass.IsAssignableFrom(GetType()));
             }
