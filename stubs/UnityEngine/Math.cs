@@ -298,14 +298,7 @@ namespace UnityEngine
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 
         // Max excluded.
-        public static int Range(int min, int max)
-        {
-            if (min == max)
-            {
-                return min;
-            }
-            return min < max ? rng.Next(min, max) : rng.Next(max + 1, min + 1);
-        }
+        public static int Range(int min, int max) => min <= max ? rng.Next(min, max) : rng.Next(max + 1, min + 1);
 
         public static Vector3 insideUnitSphere
         {
