@@ -18,12 +18,12 @@ public class aStressTestAnimIK : MonoBehaviour
 
 	public Transform lerpOBJ_1;
 	/// <summary>
-	/// The Animator calls this during its IK pass. Head look-at and both hands are pulled fully
-	/// (weight 1) to lerpOBJ_1's position and rotation.
+	/// The Animator calls this during its IK pass. Head look-at (clamped to half its range) and both
+	/// hands are pulled fully (weight 1) to lerpOBJ_1's position and rotation.
 	/// </summary>
 	void OnAnimatorIK()
 	{
-		anim.SetLookAtWeight(1, 1, 1, 1, 1);
+		anim.SetLookAtWeight(1, 1, 1, 1, 0.5f);
 	    anim.SetLookAtPosition(lerpOBJ_1.position);
 
 		anim.SetIKPositionWeight(AvatarIKGoal.RightHand, 1);

@@ -13,7 +13,7 @@ public class ploPlayerAnimations : MonoBehaviour
     public float BodyWeight = 0.3f;
     public float HeadWeight = 1;
     public float EyesWeight = 0;
-    public float ClampWeight = 1;
+    public float ClampWeight = 0.5f;
 
     // Use this for initialization
     void Start () {

@@ -268,7 +268,7 @@ public class PloTests : GameTest
         Host.Step();
 
         Assert.Equal(anims.LookAtTarget.position, anims.anim.lookAtPosition);
-        Assert.Equal(new[] { 1, 0.3f, 1, 0, 1 }, anims.anim.lookAtWeights);
+        Assert.Equal(new[] { 1, 0.3f, 1, 0, 0.5f }, anims.anim.lookAtWeights);
         Assert.Equal(anims.ikTargetRightHand.position, anims.anim.GetIKPosition(AvatarIKGoal.RightHand));
         Assert.Equal(anims.ikTargetLeftHand.position, anims.anim.GetIKPosition(AvatarIKGoal.LeftHand));
         Assert.Equal(1, anims.anim.GetIKRotationWeight(AvatarIKGoal.LeftHand));
@@ -379,7 +379,7 @@ public class PloTests : GameTest
         Animator anim = Object.FindObjectOfType<aStressTestAnimIK>().anim;
         Transform follower = GameObject.Find("Follower1").transform;
         Assert.Equal(follower.position, anim.lookAtPosition);
-        Assert.Equal(new float[] { 1, 1, 1, 1, 1 }, anim.lookAtWeights);
+        Assert.Equal(new float[] { 1, 1, 1, 1, 0.5f }, anim.lookAtWeights);
         foreach (AvatarIKGoal hand in new[] { AvatarIKGoal.RightHand, AvatarIKGoal.LeftHand })
         {
             Assert.Equal(follower.position, anim.GetIKPosition(hand));
