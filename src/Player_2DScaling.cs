@@ -121,6 +121,9 @@ public class Player_2DScaling : NetworkBehaviour {
 
         //SERVER GETS MESSAGE TO LERP RIGIDBODY & HP NETWORKED MESSAGE 
 
+        //only an admin may scale (the server repeats the key's admin check)
+        if (!pScripts.levelSettingsToPlayerScript.isAdmin) { return; }
+
         //If client has not been updated to what the current local scale is on another client
         if (!isLocalPlayer) {
 

@@ -212,6 +212,8 @@ public class PlayerTests : LobbyTest
         Host.Press(KeyCode.F10);
         Host.Tap(KeyCode.Minus);
         Host.Release(KeyCode.F10);
+        // The same command sent straight, by a player who is not admin.
+        me.GetComponent<Player_2DScaling>().CallCmdChangeScale(0.19f, me.transform.localScale);
         Host.Run(0.5f);
         Assert.Equal(100, me.GetComponent<Player_Health>().health);
         Assert.Equal(1f, me.transform.localScale.x);
@@ -232,6 +234,7 @@ public class PlayerTests : LobbyTest
     public void P6_ResetScaleRestoresSizeAndMass()
     {
         GameObject me = HostLevel();
+        DevMode();
         Player_2DScaling scaling = me.GetComponent<Player_2DScaling>();
         scaling.CallCmdChangeScale(40f, me.transform.localScale);
         Host.Run(1f);
