@@ -76,8 +76,8 @@ public class Player_Score : NetworkBehaviour {
             //kill text update
             pscript.levelSettingsToPlayerScript.KillTextUpdate(1);
                                                      
-            //network scorechange plus the current score plus the score change
-            Networkplayer_score = player_score + _scoreChange;
+            //the synced value is the new total, not a change
+            Networkplayer_score = _scoreChange;
         }
     }
 

@@ -146,6 +146,20 @@ public class PlayerTests : LobbyTest
     }
 
     [Fact]
+    public void P5_ScoreUpdateReachingTheOwnerKeepsTheServersTotal()
+    {
+        Player_Score score = HostLevel().GetComponent<Player_Score>();
+        score.Networkplayer_score = 2;
+
+        // The delta update the owner's client reads.
+        NetworkWriter writer = new NetworkWriter();
+        score.OnSerialize(writer, false);
+        score.OnDeserialize(new NetworkReader(writer), false);
+
+        Assert.Equal(2, score.player_score);
+    }
+
+    [Fact]
     public void KillPath_ShotToDeathScoresOnceAndNamesTheKiller()
     {
         GameObject me = HostLevel();
