@@ -182,10 +182,10 @@ public class pMove : NetworkBehaviour
     {
         pmScript.PIPScript.rb.transform.Rotate(0, Input.GetAxisRaw("Mouse X") * rotateSpeed * Time.deltaTime, 0);
         float x_value = pmScript.PIPScript.ploPlayerMoveScript.RotateX_Trans.localEulerAngles.x;
-        // Only the per-frame delta is clamped, not the resulting pitch. For example, 2 × 50 ×
-        // 0.016 gives 1.6 degrees, far inside ±90, so the total angle can keep winding past
-        // vertical.
-        x_value -= Mathf.Clamp((Input.GetAxis("Mouse Y") * rotateSpeed * Time.deltaTime), -90, 90);
+        // The angle reads 270..360 looking up, so it is made signed before the pitch is clamped to
+        // ±90 (straight up or down).
+        if (x_value > 180) { x_value -= 360; }
+        x_value = Mathf.Clamp(x_value - (Input.GetAxis("Mouse Y") * rotateSpeed * Time.deltaTime), -90, 90);
         pmScript.PIPScript.ploPlayerMoveScript.RotateX_Trans.localEulerAngles = new Vector3(x_value, 0, 0);
     }
 

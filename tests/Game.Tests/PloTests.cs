@@ -180,6 +180,25 @@ public class PloTests : GameTest
         Assert.True(Anim(Character(5)).GetBool("Falling"));
     }
 
+    [Theory]
+    [InlineData(1, 270)]
+    [InlineData(-1, 90)]
+    public void G4_MouseYPitchStopsAtStraightUpOrDown(float _mouseY, float _pitch)
+    {
+        playerPlugInScript pip = OpenCharacter();
+        Host.SetAxis("Mouse Y", _mouseY);
+        Host.Run(3);
+
+        // Still turning, frame after frame: never past vertical (which reads as yaw 180).
+        for (int i = 0; i < 4; i++)
+        {
+            Host.Step();
+            Vector3 angles = pip.ploPlayerMoveScript.RotateX_Trans.localEulerAngles;
+            Assert.Equal(_pitch, angles.x, 1);
+            Assert.Equal(0, angles.y, 1);
+        }
+    }
+
     [Fact]
     public void G5_WalkCapAndJumpImpulse()
     {
