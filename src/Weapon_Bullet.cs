@@ -242,7 +242,7 @@ public class Weapon_Bullet : MonoBehaviour
                         //spawn some blood 
                         GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
                         if (pScripts.levelSettingsToPlayerScript.bloodEffects)
-                        { tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier); }
+                        { tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn + 1), bloodPartcleForceMultiplier); }
                         tempBloodHit.transform.parent = hit.collider.transform; //Set player as parent, it should rotate with player.
                         ShootersPlayerScript.CallCmdCharacterBloodEffect(tempBloodHit.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
 
@@ -280,7 +280,7 @@ public class Weapon_Bullet : MonoBehaviour
                         //spawn some blood 
                         GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
                         if (pScripts.levelSettingsToPlayerScript.bloodEffects)
-                        {tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);}
+                        {tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn + 1), bloodPartcleForceMultiplier);}
                         tempBloodHit.transform.parent = hit.collider.transform; //Set hit object as parent, it should rotate with it.
                         ShootersPlayerScript.CallCmdCharacterBloodEffect(tempBloodHit.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
 
@@ -673,7 +673,7 @@ public class Weapon_Bullet : MonoBehaviour
                     //spawn dome more blood 
                     GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
                     if (pScripts.levelSettingsToPlayerScript.bloodEffects)
-                    {tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn), bloodPartcleForceMultiplier);}
+                    {tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn + 1), bloodPartcleForceMultiplier);}
                     tempBloodHit.transform.parent = hit.collider.transform; //Set project decal as parent, it should rotate with player skin.
                     ShootersPlayerScript.CallCmdCharacterBloodEffect(tempBloodHit.transform.localPosition, hit.normal, hit.collider.transform.name, bloodPrefsIndex);
 
