@@ -140,6 +140,7 @@ public class Player_PushedByRocket : NetworkBehaviour {
 
 		if (!isLocalPlayer){ return; }
 
+		CancelInvoke("RayCastForWallToCrashInto");
 		InvokeRepeating("RayCastForWallToCrashInto", 0.5f, 0.5f);
 
 
