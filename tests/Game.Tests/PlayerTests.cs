@@ -146,6 +146,20 @@ public class PlayerTests : LobbyTest
     }
 
     [Fact]
+    public void P5_ScoreUpdateReachingTheOwnerKeepsTheServersTotal()
+    {
+        Player_Score score = HostLevel().GetComponent<Player_Score>();
+        score.Networkplayer_score = 2;
+
+        // The delta update the owner's client reads.
+        NetworkWriter writer = new NetworkWriter();
+        score.OnSerialize(writer, false);
+        score.OnDeserialize(new NetworkReader(writer), false);
+
+        Assert.Equal(2, score.player_score);
+    }
+
+    [Fact]
     public void KillPath_ShotToDeathScoresOnceAndNamesTheKiller()
     {
         GameObject me = HostLevel();
@@ -212,6 +226,8 @@ public class PlayerTests : LobbyTest
         Host.Press(KeyCode.F10);
         Host.Tap(KeyCode.Minus);
         Host.Release(KeyCode.F10);
+        // The same command sent straight, by a player who is not admin.
+        me.GetComponent<Player_2DScaling>().CallCmdChangeScale(0.19f, me.transform.localScale);
         Host.Run(0.5f);
         Assert.Equal(100, me.GetComponent<Player_Health>().health);
         Assert.Equal(1f, me.transform.localScale.x);
@@ -232,6 +248,7 @@ public class PlayerTests : LobbyTest
     public void P6_ResetScaleRestoresSizeAndMass()
     {
         GameObject me = HostLevel();
+        DevMode();
         Player_2DScaling scaling = me.GetComponent<Player_2DScaling>();
         scaling.CallCmdChangeScale(40f, me.transform.localScale);
         Host.Run(1f);
