@@ -32,6 +32,7 @@ public class ProcedurallyMovePlatformArray : NetworkBehaviour
         if (!isServer)
         {
             // Clients build their platforms only when the first RpcFormation arrives.
+            isStarted = false;
             return;
         }
         if (isStarted)

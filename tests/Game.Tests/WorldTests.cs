@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -141,6 +142,20 @@ public class WorldTests : LobbyTest
         Assert.Equal(10, Count("ProceduralPlatform(Clone)"));
         Assert.All(array.platformsTrans, p => Assert.InRange(p.position.y, 2f, 8f));
         Assert.All(array.platformsScript, p => Assert.InRange(p.targetPos.x, 50f, 70f));
+    }
+
+    [Fact]
+    public void C6_ClientBuildsAutoStartedPlatformsOnTheFirstFormation()
+    {
+        Host.LoadScene("Level0_Lobby");
+        ProcedurallyMovePlatformArray array = Find<ProcedurallyMovePlatformArray>("ProceduralPlatforms");
+        array.isStarted = true;
+        Host.Step();
+
+        typeof(ProcedurallyMovePlatformArray).GetMethod("RpcFormation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(array, new object[] { 42 });
+
+        Assert.Equal(10, Count("ProceduralPlatform(Clone)"));
+        Assert.All(array.platformsScript, p => Assert.InRange(p.targetPos.y, 2f, 8f));
     }
 
     [Theory]
