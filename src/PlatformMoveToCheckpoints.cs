@@ -83,12 +83,13 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 			i++;
 
 
-			// After the last checkpoint, the index returns to 0 and the target is cleared, so the
-			// lift stops. StartLift therefore always sends index 0.
+			// After the last checkpoint, the index returns to 0 and the target and isStarted are
+			// cleared, so the lift stops until started again. StartLift therefore always sends index 0.
 			if (i == checkpointTransfrorms.Length)
 			{
 				i = 0;
 				moveToTargetTrans = null;
+				isStarted = false;
 				
 				return;
 			}

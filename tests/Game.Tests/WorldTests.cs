@@ -86,11 +86,19 @@ public class WorldTests : LobbyTest
             Host.Step();
         }
         Assert.Equal(8f, lift.transform.position.y, 1);
+        // The rider steps off at the top: a rider still on the stopped lift starts it again.
+        me.transform.position = new Vector3(0f, 1f, -10f);
         Host.Run(8f / 7f + 0.1f);
 
         Assert.Equal(0f, lift.transform.position.y, 1);
         Assert.Null(lift.moveToTargetTrans);
         Host.Run(3f);
+        Assert.Equal(0f, lift.transform.position.y, 1);
+
+        // A player joining now finds the lift stopped where it is.
+        lift.SyncForNewPlayer();
+        Host.Run(1f);
+        Assert.Null(lift.moveToTargetTrans);
         Assert.Equal(0f, lift.transform.position.y, 1);
     }
 
