@@ -179,7 +179,7 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
 			if(isSyncingRot)
 			{
 				if(Rot != Vector3.zero)
-				transToSync.rotation = Quaternion.Lerp(transToSync.rotation, 
+				transToSync.localRotation = Quaternion.Lerp(transToSync.localRotation, 
 				Quaternion.Euler(Rot), rotLerpRate * Time.deltaTime);
 			}
 

@@ -315,6 +315,22 @@ public class WorldTests : LobbyTest
     }
 
     [Fact]
+    public void S1_ClientLerpsToTheReceivedLocalRotation()
+    {
+        Host.LoadScene("Level0_Lobby");
+        SyncTransCust2 sync = Find<SyncTransCust2>("Jeep");
+        sync.isRawSync = false;
+        sync.isLerpSync = true;
+        sync.transform.parent = new GameObject("JeepCarrier").transform;
+        sync.transform.parent.rotation = Quaternion.Euler(0f, 90f, 0f);
+        Host.Step();
+
+        sync.NetworkRot = new Vector3(0f, 30f, 0f);
+        Host.Run(1f);
+        Assert.Equal(30f, sync.transform.localEulerAngles.y, 1);
+    }
+
+    [Fact]
     public void E1_OverHeadNameFacesTheCameraEveryTwoSeconds()
     {
         HostLevel();
