@@ -63,9 +63,9 @@ public class ParaCrate : NetworkBehaviour {
 
 	void Update () {
 
-		// Only the server detects landing. Once isLanded is set, the box check stops and the chute
-		// keeps being pushed until CancelPush.
-		if (!isServer)
+		// Only the server detects landing. Once isLanded is set (on clients by RpcHasLanded), the box
+		// check stops and the chute keeps being pushed until CancelPush.
+		if (!isServer && !isLanded)
 			return;
 
 		if (isLanded == true)
