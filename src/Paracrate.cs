@@ -284,7 +284,7 @@ public class ParaCrate : NetworkBehaviour {
 	[ClientRpc]
 	public void RpcSyncForNewPlayer(Vector3 _pos, bool _isLanded)
 	{
-		if (_isLanded)
+		if (_isLanded && !isLanded)
 		{
 			CrateLands ();
 			DestroyChute ();
