@@ -146,7 +146,7 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
 			if(isSyncingPos)
 			{
 				// A zero vector is read as "no value received yet" and skipped. This also skips a
-				// real origin position or a zero velocity.
+				// real origin position.
 				if(Pos != Vector3.zero)
 				transToSync.position = Pos;
 			}
@@ -159,7 +159,7 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
 
 			if(isSyncingVel)
 			{
-				if(rbToSync != null && Vel != Vector3.zero)
+				if(rbToSync != null)
 				{
 					rbToSync.velocity = Vel;
 				}
