@@ -110,7 +110,7 @@ public class ProcedurallyMovePlatformArray : NetworkBehaviour
             {
                 platScript.targetPos = this.transform.position + new Vector3(id, Random.Range(0, Mathf.RoundToInt(id / yDifference)), Random.Range(-1, 1));
                 platScript.isMovingTowardsTarget = true;
-                if (adjustSpeedBasedOnTargetDistFromObj)
+                if (adjustSpeedBasedOnTargetDistFromObj && setNewTargetsEveryXSeconds != 0)
                 {
                     float dist = Vector3.Distance(platScript.transform.position, platScript.targetPos);
                     // Speed scales so the trip fits one refresh period. For example, speed 1,
@@ -143,7 +143,7 @@ public class ProcedurallyMovePlatformArray : NetworkBehaviour
             {
                 platScript.targetPos = this.transform.position + new Vector3(Random.Range(randDistMin.x, randDistMax.x), Random.Range(randDistMin.y, randDistMax.y), Random.Range(randDistMin.z, randDistMax.z));
                 platScript.isMovingTowardsTarget = true;
-                if (adjustSpeedBasedOnTargetDistFromObj)
+                if (adjustSpeedBasedOnTargetDistFromObj && setNewTargetsEveryXSeconds != 0)
                 {
                     float dist = Vector3.Distance(platScript.transform.position, platScript.targetPos);
                     platScript.platformMoveSpeed = Mathf.Clamp(platformMoveSpeed * (dist / setNewTargetsEveryXSeconds), platformMoveSpeed, dist / setNewTargetsEveryXSeconds);
@@ -174,7 +174,7 @@ public class ProcedurallyMovePlatformArray : NetworkBehaviour
             {
                 platScript.targetPos = this.transform.position + Random.insideUnitSphere * insideRandSphereRadius;
                 platScript.isMovingTowardsTarget = true;
-                if (adjustSpeedBasedOnTargetDistFromObj)
+                if (adjustSpeedBasedOnTargetDistFromObj && setNewTargetsEveryXSeconds != 0)
                 {
                     float dist = Vector3.Distance(platScript.transform.position, platScript.targetPos);
                     platScript.platformMoveSpeed = Mathf.Clamp(platformMoveSpeed * (dist / setNewTargetsEveryXSeconds), platformMoveSpeed, dist / setNewTargetsEveryXSeconds);
@@ -206,7 +206,7 @@ public class ProcedurallyMovePlatformArray : NetworkBehaviour
             {
                 platScript.targetPos = this.transform.position + Random.onUnitSphere * outsideRandSphereRadius;
                 platScript.isMovingTowardsTarget = true;
-                if (adjustSpeedBasedOnTargetDistFromObj)
+                if (adjustSpeedBasedOnTargetDistFromObj && setNewTargetsEveryXSeconds != 0)
                 {
                     float dist = Vector3.Distance(platScript.transform.position, platScript.targetPos);
                     platScript.platformMoveSpeed = Mathf.Clamp(platformMoveSpeed * (dist / setNewTargetsEveryXSeconds), platformMoveSpeed, dist / setNewTargetsEveryXSeconds);
