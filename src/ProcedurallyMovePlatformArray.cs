@@ -250,6 +250,7 @@ public class ProcedurallyMovePlatformArray : NetworkBehaviour
         // clients.
         if (!isStarted)
         {
+            seed = _seed;
             SetNumOfPlatforms(numOfPlatforms, formaion, snapToPosTargetOnStart);
             isStarted = true;
         }
