@@ -44,9 +44,9 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 
 	void FixedUpdate () {
 
-		// Per-step displacement scaled by 16.7, so 0.1 per step gives 1.67. Riders read this on
+		// Per-step displacement over the step, so 0.1 per 0.02 s step gives 5. Riders read this on
 		// entry and exit.
-		platformVelocity = (objectToMove.transform.position - lastPosForVelCal) * 16.7f;
+		platformVelocity = (objectToMove.transform.position - lastPosForVelCal) / Time.fixedDeltaTime;
 		lastPosForVelCal = objectToMove.transform.position;
 
 		MovePlatformFixed ();
