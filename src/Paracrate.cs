@@ -63,9 +63,9 @@ public class ParaCrate : NetworkBehaviour {
 
 	void Update () {
 
-		// Only the server detects landing. Once isLanded is set, the box check stops and the chute
-		// keeps being pushed until CancelPush.
-		if (!isServer)
+		// Only the server detects landing. Once isLanded is set (on clients by RpcHasLanded), the box
+		// check stops and the chute keeps being pushed until CancelPush.
+		if (!isServer && !isLanded)
 			return;
 
 		if (isLanded == true)
@@ -284,7 +284,7 @@ public class ParaCrate : NetworkBehaviour {
 	[ClientRpc]
 	public void RpcSyncForNewPlayer(Vector3 _pos, bool _isLanded)
 	{
-		if (_isLanded)
+		if (_isLanded && !isLanded)
 		{
 			CrateLands ();
 			DestroyChute ();

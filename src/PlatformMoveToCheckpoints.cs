@@ -44,9 +44,9 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 
 	void FixedUpdate () {
 
-		// Per-step displacement scaled by 16.7, so 0.1 per step gives 1.67. Riders read this on
+		// Per-step displacement over the step, so 0.1 per 0.02 s step gives 5. Riders read this on
 		// entry and exit.
-		platformVelocity = (objectToMove.transform.position - lastPosForVelCal) * 16.7f;
+		platformVelocity = (objectToMove.transform.position - lastPosForVelCal) / Time.fixedDeltaTime;
 		lastPosForVelCal = objectToMove.transform.position;
 
 		MovePlatformFixed ();
@@ -83,12 +83,13 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 			i++;
 
 
-			// After the last checkpoint, the index returns to 0 and the target is cleared, so the
-			// lift stops. StartLift therefore always sends index 0.
+			// After the last checkpoint, the index returns to 0 and the target and isStarted are
+			// cleared, so the lift stops until started again. StartLift therefore always sends index 0.
 			if (i == checkpointTransfrorms.Length)
 			{
 				i = 0;
 				moveToTargetTrans = null;
+				isStarted = false;
 				
 				return;
 			}

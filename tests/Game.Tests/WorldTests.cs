@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -85,11 +86,19 @@ public class WorldTests : LobbyTest
             Host.Step();
         }
         Assert.Equal(8f, lift.transform.position.y, 1);
+        // The rider steps off at the top: a rider still on the stopped lift starts it again.
+        me.transform.position = new Vector3(0f, 1f, -10f);
         Host.Run(8f / 7f + 0.1f);
 
         Assert.Equal(0f, lift.transform.position.y, 1);
         Assert.Null(lift.moveToTargetTrans);
         Host.Run(3f);
+        Assert.Equal(0f, lift.transform.position.y, 1);
+
+        // A player joining now finds the lift stopped where it is.
+        lift.SyncForNewPlayer();
+        Host.Run(1f);
+        Assert.Null(lift.moveToTargetTrans);
         Assert.Equal(0f, lift.transform.position.y, 1);
     }
 
@@ -141,6 +150,20 @@ public class WorldTests : LobbyTest
         Assert.Equal(10, Count("ProceduralPlatform(Clone)"));
         Assert.All(array.platformsTrans, p => Assert.InRange(p.position.y, 2f, 8f));
         Assert.All(array.platformsScript, p => Assert.InRange(p.targetPos.x, 50f, 70f));
+    }
+
+    [Fact]
+    public void C6_ClientBuildsAutoStartedPlatformsOnTheFirstFormation()
+    {
+        Host.LoadScene("Level0_Lobby");
+        ProcedurallyMovePlatformArray array = Find<ProcedurallyMovePlatformArray>("ProceduralPlatforms");
+        array.isStarted = true;
+        Host.Step();
+
+        typeof(ProcedurallyMovePlatformArray).GetMethod("RpcFormation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(array, new object[] { 42 });
+
+        Assert.Equal(10, Count("ProceduralPlatform(Clone)"));
+        Assert.All(array.platformsScript, p => Assert.InRange(p.targetPos.y, 2f, 8f));
     }
 
     [Theory]
@@ -289,6 +312,22 @@ public class WorldTests : LobbyTest
         sync.NetworkPos = Vector3.zero;
         Host.Step();
         Assert.Equal(new Vector3(5f, 0f, 7f), sync.transform.position);
+    }
+
+    [Fact]
+    public void S1_ClientLerpsToTheReceivedLocalRotation()
+    {
+        Host.LoadScene("Level0_Lobby");
+        SyncTransCust2 sync = Find<SyncTransCust2>("Jeep");
+        sync.isRawSync = false;
+        sync.isLerpSync = true;
+        sync.transform.parent = new GameObject("JeepCarrier").transform;
+        sync.transform.parent.rotation = Quaternion.Euler(0f, 90f, 0f);
+        Host.Step();
+
+        sync.NetworkRot = new Vector3(0f, 30f, 0f);
+        Host.Run(1f);
+        Assert.Equal(30f, sync.transform.localEulerAngles.y, 1);
     }
 
     [Fact]
