@@ -703,16 +703,24 @@ public partial class MainMenu : MonoBehaviour
     /// <summary>
     /// Async receive callback on a worker thread: it stores the sender's address of the first
     /// multicast packet and does not start another receive, so only one packet is ever read.
+    /// Closing the listener at destroy ends a pending receive here, with nothing read.
     /// </summary>
     public void ServerLookup(System.IAsyncResult ar)
     {
-        Byte[] tempBytes = udp_client.EndReceive(ar, ref remote_end);
-        server_ip = remote_end.Address.ToString();
+        try
+        {
+            Byte[] tempBytes = udp_client.EndReceive(ar, ref remote_end);
+            server_ip = remote_end.Address.ToString();
+        }
+        catch (ObjectDisposedException)
+        {
+        }
     }
 
     /// <summary>
     /// Joins the multicast group on startup_port (5100) to hear a local server's announcement.
-    /// The port is shared, so every visit to the menu listens, beside earlier listeners.
+    /// The port is shared with other listeners on the machine; OnDestroy closes this one when
+    /// the menu is left.
     /// </summary>
     public void StartGameClient()
     {
@@ -729,6 +737,14 @@ public partial class MainMenu : MonoBehaviour
             udp_client.JoinMulticastGroup(group_address);
 
             udp_client.BeginReceive(new AsyncCallback(ServerLookup), null);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (udp_client != null)
+        {
+            udp_client.Close();
         }
     }
 

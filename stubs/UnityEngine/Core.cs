@@ -423,8 +423,13 @@ namespace UnityEngine
 
         public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
+        // A script that was awake hears OnDestroy as it goes.
         internal override void MarkDestroyed()
         {
+            if (awoken)
+            {
+                Engine.Send(this, Msg.OnDestroy);
+            }
             base.MarkDestroyed();
             Engine.Unregister(this);
         }
@@ -451,7 +456,7 @@ namespace UnityEngine
 
     internal enum Msg
     {
-        Awake, Start, Update, FixedUpdate, OnGUI, OnAnimatorIK, OnTriggerEnter, OnTriggerExit, OnCollisionEnter, OnCollisionStay
+        Awake, Start, Update, FixedUpdate, OnGUI, OnAnimatorIK, OnTriggerEnter, OnTriggerExit, OnCollisionEnter, OnCollisionStay, OnDestroy
     }
 
     // Per script type: the message methods and named (Invoke) methods, compiled once.
@@ -460,7 +465,7 @@ namespace UnityEngine
         static readonly Dictionary<Type, ScriptType> cache = new Dictionary<Type, ScriptType>();
         static readonly Type[] argTypes =
         {
-            null, null, null, null, null, typeof(int), typeof(Collider), typeof(Collider), typeof(Collision), typeof(Collision)
+            null, null, null, null, null, typeof(int), typeof(Collider), typeof(Collider), typeof(Collision), typeof(Collision), null
         };
 
         readonly Type type;

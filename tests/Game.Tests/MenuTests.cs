@@ -312,6 +312,20 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void M9_LeavingTheMenuFreesItsPort()
+    {
+        MainMenu menu = Open();
+        Host.Run(0.2f);
+        Host.Click(menu.hostButtonFirst);
+        Host.Click(menu.buttonHost);
+        Host.Step();
+
+        // A socket that does not share the port binds it only once no listener is left there.
+        using UdpClient other = new UdpClient(5100);
+        Assert.Equal("Level0_Lobby", Application.loadedLevelName);
+    }
+
+    [Fact]
     public void M10_RunsAsDedicatedServer()
     {
         MainMenu menu = Open();
