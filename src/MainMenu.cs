@@ -680,9 +680,10 @@ public partial class MainMenu : MonoBehaviour
         }
 
         // Escape in the main menu ends the process immediately, without the normal application
-        // quit.
+        // quit, so the preferences are written to disk first.
         if (Application.loadedLevelName == "MainMenu" && Input.GetKeyDown(KeyCode.Escape))
         {
+            PlayerPrefs.Save();
             System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
 
@@ -941,6 +942,7 @@ public partial class MainMenu : MonoBehaviour
 
     void ButtonQuit()
     {
+        PlayerPrefs.Save();
         System.Diagnostics.Process.GetCurrentProcess().Kill();
     }
 

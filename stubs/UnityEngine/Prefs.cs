@@ -73,7 +73,7 @@ namespace UnityEngine
         }
 
         // One line per key: type (i, f, s), key, value; tab, newline and backslash escaped.
-        static void Save()
+        public static void Save()
         {
             if (file == null)
             {
