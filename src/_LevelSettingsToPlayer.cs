@@ -1407,7 +1407,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             return;
         }
 
-        if (spawnPointBiplane1 != null || spawnPointBiplane2 != null) {
+        if (spawnPointBiplane1 != null && spawnPointBiplane2 != null) {
             Biplane[] biplaneCount = FindObjectsOfType<Biplane>();
             if (biplaneCount.Length >= MaxNumOfBiplanes) {
                 return;
@@ -1443,6 +1443,9 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             if (biplaneCount.Length >= MaxNumOfBiplanes) {
                 return;
             }
+            if (biplaneCount.Length == 0) {
+                CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
+            }
 
             foreach (var item in biplaneCount) {
                 double dist = Vector3.Distance(item.transform.position, spawnPointBiplane1.position);
@@ -1458,6 +1461,9 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             Biplane[] biplaneCount = FindObjectsOfType<Biplane>();
             if (biplaneCount.Length >= MaxNumOfBiplanes) {
                 return;
+            }
+            if (biplaneCount.Length == 0) {
+                CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
             }
 
             foreach (var item in biplaneCount) {

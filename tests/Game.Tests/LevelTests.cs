@@ -523,7 +523,7 @@ public class LevelTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void L19_BiplanesRespawnOnlyWhileOneIsLeft()
+    public void L19_BiplanesRespawnEvenWhenAllAreGone()
     {
         HostLevel();
         _LevelSettingsToPlayer level = Level();
@@ -539,7 +539,26 @@ public class LevelTests : GameTest, IDisposable
             UnityEngine.Object.Destroy(plane.gameObject);
         }
         Host.Run(5.1f);
-        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Biplane>());
+        planes = UnityEngine.Object.FindObjectsOfType<Biplane>();
+        Assert.Equal(2, planes.Length);
+        Assert.Contains(planes, p => Vector3.Distance(p.transform.position, level.spawnPointBiplane1.position) < 1f);
+        Assert.Contains(planes, p => Vector3.Distance(p.transform.position, level.spawnPointBiplane2.position) < 1f);
+    }
+
+    [Fact]
+    public void L19_OneSpawnPointKeepsRespawningThere()
+    {
+        HostLevel();
+        _LevelSettingsToPlayer level = Level();
+        Vector3 point = level.spawnPointBiplane1.position;
+        level.spawnPointBiplane2 = null;
+        for (int i = 0; i < 2; i++)
+        {
+            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectsOfType<Biplane>().First(p => Vector3.Distance(p.transform.position, point) < 1f).gameObject);
+            Host.Run(5.1f);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Biplane>(), p => Vector3.Distance(p.transform.position, point) < 1f);
+        }
+        Assert.False(Logged("Error"));
     }
 
     [Fact]
