@@ -539,7 +539,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
 
         if (PlayerPrefs.GetInt("RestartClientCheckMemUseage") == 0) {
-            InvokeRepeating("", 5f, 5f);
+            InvokeRepeating("RestartClientCheckMemUseage", 5f, 5f);
         }
     }
     //use these limit the rate at which messges are sent "if (Mathf.Abs (Time.time - lastMessageSentTime) > 1.0 / maxMessagesSentEachSec) {""
@@ -1225,6 +1225,11 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         byte[] msg = Encoding.ASCII.GetBytes("GameServer");
         this.udp_client.Send(msg, msg.Length, remote_end);
     }
+    void OnDestroy() {
+        if (udp_client != null) {
+            udp_client.Close();
+        }
+    }
     void CallClientSceneReady() {
         ClientScene.Ready(NetworkManager.singleton.client.connection);
     }
@@ -1321,7 +1326,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
     }
     private void OnCOOPEnemiesKilledCountChange(int _kill) {
-        NetworkCOOPEnemiesKilledCount = COOPEnemiesKilledCount + 1;
+        NetworkCOOPEnemiesKilledCount = _kill;
         COOP_EnemiesKilledText.text = (COOPEnemiesKilledCount.ToString());
     }
     public void KillTextUpdate(int _numOfKillsToAdd) {
@@ -2325,6 +2330,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
                 _bool = true;
             }
         }
+        sr.Close();
 
         return _bool;
     }
