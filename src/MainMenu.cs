@@ -704,7 +704,8 @@ public partial class MainMenu : MonoBehaviour
     /// <summary>
     /// Async receive callback on a worker thread: it stores the sender's address of the first
     /// multicast packet and does not start another receive, so only one packet is ever read.
-    /// Closing the listener at destroy ends a pending receive here, with nothing read.
+    /// Closing the listener at destroy ends a pending receive here (disposed or aborted), with
+    /// nothing read.
     /// </summary>
     public void ServerLookup(System.IAsyncResult ar)
     {
@@ -714,6 +715,9 @@ public partial class MainMenu : MonoBehaviour
             server_ip = remote_end.Address.ToString();
         }
         catch (ObjectDisposedException)
+        {
+        }
+        catch (SocketException e) when (e.SocketErrorCode == SocketError.OperationAborted)
         {
         }
     }
