@@ -680,9 +680,10 @@ public partial class MainMenu : MonoBehaviour
         }
 
         // Escape in the main menu ends the process immediately, without the normal application
-        // quit.
+        // quit, so the preferences are written to disk first.
         if (Application.loadedLevelName == "MainMenu" && Input.GetKeyDown(KeyCode.Escape))
         {
+            PlayerPrefs.Save();
             System.Diagnostics.Process.GetCurrentProcess().Kill();
         }
 
@@ -703,16 +704,28 @@ public partial class MainMenu : MonoBehaviour
     /// <summary>
     /// Async receive callback on a worker thread: it stores the sender's address of the first
     /// multicast packet and does not start another receive, so only one packet is ever read.
+    /// Closing the listener at destroy ends a pending receive here (disposed or aborted), with
+    /// nothing read.
     /// </summary>
     public void ServerLookup(System.IAsyncResult ar)
     {
-        Byte[] tempBytes = udp_client.EndReceive(ar, ref remote_end);
-        server_ip = remote_end.Address.ToString();
+        try
+        {
+            Byte[] tempBytes = udp_client.EndReceive(ar, ref remote_end);
+            server_ip = remote_end.Address.ToString();
+        }
+        catch (ObjectDisposedException)
+        {
+        }
+        catch (SocketException e) when (e.SocketErrorCode == SocketError.OperationAborted)
+        {
+        }
     }
 
     /// <summary>
     /// Joins the multicast group on startup_port (5100) to hear a local server's announcement.
-    /// The port is shared, so every visit to the menu listens, beside earlier listeners.
+    /// The port is shared with other listeners on the machine; OnDestroy closes this one when
+    /// the menu is left.
     /// </summary>
     public void StartGameClient()
     {
@@ -729,6 +742,14 @@ public partial class MainMenu : MonoBehaviour
             udp_client.JoinMulticastGroup(group_address);
 
             udp_client.BeginReceive(new AsyncCallback(ServerLookup), null);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (udp_client != null)
+        {
+            udp_client.Close();
         }
     }
 
@@ -925,6 +946,7 @@ public partial class MainMenu : MonoBehaviour
 
     void ButtonQuit()
     {
+        PlayerPrefs.Save();
         System.Diagnostics.Process.GetCurrentProcess().Kill();
     }
 

@@ -539,7 +539,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
 
         if (PlayerPrefs.GetInt("RestartClientCheckMemUseage") == 0) {
-            InvokeRepeating("", 5f, 5f);
+            InvokeRepeating("RestartClientCheckMemUseage", 5f, 5f);
         }
     }
     //use these limit the rate at which messges are sent "if (Mathf.Abs (Time.time - lastMessageSentTime) > 1.0 / maxMessagesSentEachSec) {""
@@ -1225,6 +1225,11 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         byte[] msg = Encoding.ASCII.GetBytes("GameServer");
         this.udp_client.Send(msg, msg.Length, remote_end);
     }
+    void OnDestroy() {
+        if (udp_client != null) {
+            udp_client.Close();
+        }
+    }
     void CallClientSceneReady() {
         ClientScene.Ready(NetworkManager.singleton.client.connection);
     }
@@ -1321,7 +1326,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
     }
     private void OnCOOPEnemiesKilledCountChange(int _kill) {
-        NetworkCOOPEnemiesKilledCount = COOPEnemiesKilledCount + 1;
+        NetworkCOOPEnemiesKilledCount = _kill;
         COOP_EnemiesKilledText.text = (COOPEnemiesKilledCount.ToString());
     }
     public void KillTextUpdate(int _numOfKillsToAdd) {
@@ -1407,7 +1412,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             return;
         }
 
-        if (spawnPointBiplane1 != null || spawnPointBiplane2 != null) {
+        if (spawnPointBiplane1 != null && spawnPointBiplane2 != null) {
             Biplane[] biplaneCount = FindObjectsOfType<Biplane>();
             if (biplaneCount.Length >= MaxNumOfBiplanes) {
                 return;
@@ -1443,6 +1448,9 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             if (biplaneCount.Length >= MaxNumOfBiplanes) {
                 return;
             }
+            if (biplaneCount.Length == 0) {
+                CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
+            }
 
             foreach (var item in biplaneCount) {
                 double dist = Vector3.Distance(item.transform.position, spawnPointBiplane1.position);
@@ -1458,6 +1466,9 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             Biplane[] biplaneCount = FindObjectsOfType<Biplane>();
             if (biplaneCount.Length >= MaxNumOfBiplanes) {
                 return;
+            }
+            if (biplaneCount.Length == 0) {
+                CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
             }
 
             foreach (var item in biplaneCount) {
@@ -2319,6 +2330,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
                 _bool = true;
             }
         }
+        sr.Close();
 
         return _bool;
     }
