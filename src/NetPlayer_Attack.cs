@@ -39,7 +39,7 @@ public class NetPlayer_Attack : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdDamagePlayer);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_targetPlayerID);
@@ -51,9 +51,8 @@ public class NetPlayer_Attack : NetworkBehaviour
 
     static NetPlayer_Attack()
     {
-        int num = -1155069590;
-        kCmdCmdDamagePlayer = num;
-        RegisterCommandDelegate(typeof(NetPlayer_Attack), num, new CmdDelegate(InvokeCmdCmdDamagePlayer));
+        kCmdCmdDamagePlayer = -1155069590;
+        RegisterCommandDelegate(typeof(NetPlayer_Attack), kCmdCmdDamagePlayer, new CmdDelegate(InvokeCmdCmdDamagePlayer));
         NetworkCRC.RegisterBehaviour("NetPlayer_Attack", 0);
     }
 

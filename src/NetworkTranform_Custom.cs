@@ -86,7 +86,7 @@ public class NetworkTranform_Custom : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSetTransToSyncVarsForClientStart);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         this.SendRPCInternal(networkWriter, 0, "RpcSetTransToSyncVarsForClientStart");
@@ -94,9 +94,8 @@ public class NetworkTranform_Custom : NetworkBehaviour
 
     static NetworkTranform_Custom()
     {
-        int num = -1966735841;
-        kRpcRpcSetTransToSyncVarsForClientStart = num;
-        RegisterRpcDelegate(typeof(NetworkTranform_Custom), num, new CmdDelegate(InvokeRpcRpcSetTransToSyncVarsForClientStart));
+        kRpcRpcSetTransToSyncVarsForClientStart = -1966735841;
+        RegisterRpcDelegate(typeof(NetworkTranform_Custom), kRpcRpcSetTransToSyncVarsForClientStart, new CmdDelegate(InvokeRpcRpcSetTransToSyncVarsForClientStart));
         NetworkCRC.RegisterBehaviour("NetworkTranform_Custom", 0);
     }
 

@@ -225,7 +225,7 @@ public class Player_2DScaling : NetworkBehaviour {
 
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short)0);
-        writer.Write((short)MsgType.Command);
+        writer.Write(MsgType.Command);
         writer.WritePackedUInt32((uint)kCmdCmdChangeScale);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(_scale);
@@ -253,7 +253,7 @@ public class Player_2DScaling : NetworkBehaviour {
 
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short)0);
-        writer.Write((short)MsgType.Rpc);
+        writer.Write(MsgType.Rpc);
         writer.WritePackedUInt32((uint)kRpcRpcChangeScale);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(_scale);

@@ -57,7 +57,7 @@ public class Player_Admin : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSpank);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         this.SendRPCInternal(networkWriter, 0, "RpcSpank");
@@ -65,9 +65,8 @@ public class Player_Admin : NetworkBehaviour
 
     static Player_Admin()
     {
-        int num = 1665053122;
-        kRpcRpcSpank = num;
-        RegisterRpcDelegate(typeof(Player_Admin), num, new CmdDelegate(InvokeRpcRpcSpank));
+        kRpcRpcSpank = 1665053122;
+        RegisterRpcDelegate(typeof(Player_Admin), kRpcRpcSpank, new CmdDelegate(InvokeRpcRpcSpank));
         NetworkCRC.RegisterBehaviour("Player_Admin", 0);
     }
 

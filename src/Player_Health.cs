@@ -92,7 +92,7 @@ public class Player_Health : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdSuicide);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         this.SendCommandInternal(networkWriter, 0, "CmdSuicide");
@@ -100,9 +100,8 @@ public class Player_Health : NetworkBehaviour
 
     static Player_Health()
     {
-        int num = 1435400212;
-        kCmdCmdSuicide = num;
-        RegisterCommandDelegate(typeof(Player_Health), num, new CmdDelegate(InvokeCmdCmdSuicide));
+        kCmdCmdSuicide = 1435400212;
+        RegisterCommandDelegate(typeof(Player_Health), kCmdCmdSuicide, new CmdDelegate(InvokeCmdCmdSuicide));
         NetworkCRC.RegisterBehaviour("Player_Health", 0);
     }
 

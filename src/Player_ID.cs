@@ -86,7 +86,7 @@ public class Player_ID : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdTellServerToSayIJoined);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         this.SendCommandInternal(networkWriter, 0, "CmdTellServerToSayIJoined");
@@ -101,7 +101,7 @@ public class Player_ID : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSayIJoined);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerName);
@@ -110,12 +110,10 @@ public class Player_ID : NetworkBehaviour
 
     static Player_ID()
     {
-        int num = 1634410576;
-        kCmdCmdTellServerToSayIJoined = num;
-        RegisterCommandDelegate(typeof(Player_ID), num, new CmdDelegate(InvokeCmdCmdTellServerToSayIJoined));
-        int num2 = -1554091798;
-        kRpcRpcSayIJoined = num2;
-        RegisterRpcDelegate(typeof(Player_ID), num2, new CmdDelegate(InvokeRpcRpcSayIJoined));
+        kCmdCmdTellServerToSayIJoined = 1634410576;
+        RegisterCommandDelegate(typeof(Player_ID), kCmdCmdTellServerToSayIJoined, new CmdDelegate(InvokeCmdCmdTellServerToSayIJoined));
+        kRpcRpcSayIJoined = -1554091798;
+        RegisterRpcDelegate(typeof(Player_ID), kRpcRpcSayIJoined, new CmdDelegate(InvokeRpcRpcSayIJoined));
         NetworkCRC.RegisterBehaviour("Player_ID", 0);
     }
 

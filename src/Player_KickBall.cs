@@ -42,7 +42,7 @@ public class Player_KickBall : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdKickBall);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_ballName);
@@ -52,9 +52,8 @@ public class Player_KickBall : NetworkBehaviour
 
     static Player_KickBall()
     {
-        int num = 1523768776;
-        kCmdCmdKickBall = num;
-        RegisterCommandDelegate(typeof(Player_KickBall), num, new CmdDelegate(InvokeCmdCmdKickBall));
+        kCmdCmdKickBall = 1523768776;
+        RegisterCommandDelegate(typeof(Player_KickBall), kCmdCmdKickBall, new CmdDelegate(InvokeCmdCmdKickBall));
         NetworkCRC.RegisterBehaviour("Player_KickBall", 0);
     }
 

@@ -77,7 +77,7 @@ public class Player_Meshes : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdTellServerOfModelChange);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerName);
@@ -87,9 +87,8 @@ public class Player_Meshes : NetworkBehaviour
 
     static Player_Meshes()
     {
-        int num = 1178850660;
-        kCmdCmdTellServerOfModelChange = num;
-        RegisterCommandDelegate(typeof(Player_Meshes), num, new CmdDelegate(InvokeCmdCmdTellServerOfModelChange));
+        kCmdCmdTellServerOfModelChange = 1178850660;
+        RegisterCommandDelegate(typeof(Player_Meshes), kCmdCmdTellServerOfModelChange, new CmdDelegate(InvokeCmdCmdTellServerOfModelChange));
         NetworkCRC.RegisterBehaviour("Player_Meshes", 0);
     }
 

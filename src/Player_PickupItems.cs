@@ -154,7 +154,7 @@ public class Player_PickupItems : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdEquipItemsForNewlySpawnedCharacter);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_weapon);
@@ -175,7 +175,7 @@ public class Player_PickupItems : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdSupTreeSeeds);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_numOfSeeds);
@@ -196,7 +196,7 @@ public class Player_PickupItems : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdItemShotOutOfHands);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_holderName);
@@ -214,7 +214,7 @@ public class Player_PickupItems : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEquipItem);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_item);
@@ -223,18 +223,14 @@ public class Player_PickupItems : NetworkBehaviour
 
     static Player_PickupItems()
     {
-        int num = 2004249412;
-        kCmdCmdEquipItemsForNewlySpawnedCharacter = num;
-        RegisterCommandDelegate(typeof(Player_PickupItems), num, new CmdDelegate(InvokeCmdCmdEquipItemsForNewlySpawnedCharacter));
-        int num2 = -2138737353;
-        kCmdCmdSupTreeSeeds = num2;
-        RegisterCommandDelegate(typeof(Player_PickupItems), num2, new CmdDelegate(InvokeCmdCmdSupTreeSeeds));
-        int num3 = -1662260101;
-        kCmdCmdItemShotOutOfHands = num3;
-        RegisterCommandDelegate(typeof(Player_PickupItems), num3, new CmdDelegate(InvokeCmdCmdItemShotOutOfHands));
-        int num4 = -930447871;
-        kRpcRpcEquipItem = num4;
-        RegisterRpcDelegate(typeof(Player_PickupItems), num4, new CmdDelegate(InvokeRpcRpcEquipItem));
+        kCmdCmdEquipItemsForNewlySpawnedCharacter = 2004249412;
+        RegisterCommandDelegate(typeof(Player_PickupItems), kCmdCmdEquipItemsForNewlySpawnedCharacter, new CmdDelegate(InvokeCmdCmdEquipItemsForNewlySpawnedCharacter));
+        kCmdCmdSupTreeSeeds = -2138737353;
+        RegisterCommandDelegate(typeof(Player_PickupItems), kCmdCmdSupTreeSeeds, new CmdDelegate(InvokeCmdCmdSupTreeSeeds));
+        kCmdCmdItemShotOutOfHands = -1662260101;
+        RegisterCommandDelegate(typeof(Player_PickupItems), kCmdCmdItemShotOutOfHands, new CmdDelegate(InvokeCmdCmdItemShotOutOfHands));
+        kRpcRpcEquipItem = -930447871;
+        RegisterRpcDelegate(typeof(Player_PickupItems), kRpcRpcEquipItem, new CmdDelegate(InvokeRpcRpcEquipItem));
         NetworkCRC.RegisterBehaviour("Player_PickupItems", 0);
     }
 

@@ -63,7 +63,7 @@ public class Player_RideOstrich : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEnter);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_ostrichName);
@@ -72,9 +72,8 @@ public class Player_RideOstrich : NetworkBehaviour
 
     static Player_RideOstrich()
     {
-        int num = 391422822;
-        kRpcRpcEnter = num;
-        RegisterRpcDelegate(typeof(Player_RideOstrich), num, new CmdDelegate(InvokeRpcRpcEnter));
+        kRpcRpcEnter = 391422822;
+        RegisterRpcDelegate(typeof(Player_RideOstrich), kRpcRpcEnter, new CmdDelegate(InvokeRpcRpcEnter));
         NetworkCRC.RegisterBehaviour("Player_RideOstrich", 0);
     }
 

@@ -561,7 +561,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdTellServerWhoWasShot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_shooterName);
@@ -585,7 +585,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdHeadOff);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerHitName);
@@ -607,7 +607,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdKnockOverPlayerAndApplyForce);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerHitName);
@@ -630,7 +630,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdCharacterBloodEffect);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localPos);
@@ -654,7 +654,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdBulletHoles);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localPos);
@@ -678,7 +678,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdAddForceByName);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_objName);
@@ -700,7 +700,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdMetalHitEffect);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_point);
@@ -722,7 +722,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdBreakableObjectGeneric);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_objName);
@@ -745,7 +745,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdDamageTree);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_treeName);
@@ -767,7 +767,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdTellServerBiplaneWasShot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_vehicleName);
@@ -789,7 +789,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdShootAIPlayer);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_aiName);
@@ -807,7 +807,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcHeadOff);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerHitName);
@@ -824,7 +824,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcKnockOverPlayer);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerHitName);
@@ -840,7 +840,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcCharacterBloodEffect);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localPos);
@@ -859,7 +859,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcBulletHoles);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localPos);
@@ -878,7 +878,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcAddForceByName);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_objName);
@@ -895,7 +895,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcMetalHitEffect);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_point);
@@ -912,7 +912,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcBreakableObjectGeneric);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_objName);
@@ -930,7 +930,7 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcShootAIPlayer);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_aiName);
@@ -941,63 +941,44 @@ public class Player_Shoot_secondAttempt : NetworkBehaviour
 
     static Player_Shoot_secondAttempt()
     {
-        int num = 1025674612;
-        kCmdCmdTellServerWhoWasShot = num;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num, new CmdDelegate(InvokeCmdCmdTellServerWhoWasShot));
-        int num2 = 2022199156;
-        kCmdCmdHeadOff = num2;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num2, new CmdDelegate(InvokeCmdCmdHeadOff));
-        int num3 = -1455130586;
-        kCmdCmdKnockOverPlayerAndApplyForce = num3;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num3, new CmdDelegate(InvokeCmdCmdKnockOverPlayerAndApplyForce));
-        int num4 = 1437093213;
-        kCmdCmdCharacterBloodEffect = num4;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num4, new CmdDelegate(InvokeCmdCmdCharacterBloodEffect));
-        int num5 = 1536870742;
-        kCmdCmdBulletHoles = num5;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num5, new CmdDelegate(InvokeCmdCmdBulletHoles));
-        int num6 = 286306119;
-        kCmdCmdAddForceByName = num6;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num6, new CmdDelegate(InvokeCmdCmdAddForceByName));
-        int num7 = 570300440;
-        kCmdCmdMetalHitEffect = num7;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num7, new CmdDelegate(InvokeCmdCmdMetalHitEffect));
-        int num8 = 413977754;
-        kCmdCmdBreakableObjectGeneric = num8;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num8, new CmdDelegate(InvokeCmdCmdBreakableObjectGeneric));
-        int num9 = -988170872;
-        kCmdCmdDamageTree = num9;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num9, new CmdDelegate(InvokeCmdCmdDamageTree));
-        int num10 = 413592413;
-        kCmdCmdTellServerBiplaneWasShot = num10;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num10, new CmdDelegate(InvokeCmdCmdTellServerBiplaneWasShot));
-        int num11 = -328523123;
-        kCmdCmdShootAIPlayer = num11;
-        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), num11, new CmdDelegate(InvokeCmdCmdShootAIPlayer));
-        int num12 = 496520926;
-        kRpcRpcHeadOff = num12;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num12, new CmdDelegate(InvokeRpcRpcHeadOff));
-        int num13 = 676039992;
-        kRpcRpcKnockOverPlayer = num13;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num13, new CmdDelegate(InvokeRpcRpcKnockOverPlayer));
-        int num14 = 312748595;
-        kRpcRpcCharacterBloodEffect = num14;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num14, new CmdDelegate(InvokeRpcRpcCharacterBloodEffect));
-        int num15 = -261553216;
-        kRpcRpcBulletHoles = num15;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num15, new CmdDelegate(InvokeRpcRpcBulletHoles));
-        int num16 = -1139776355;
-        kRpcRpcAddForceByName = num16;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num16, new CmdDelegate(InvokeRpcRpcAddForceByName));
-        int num17 = -855782034;
-        kRpcRpcMetalHitEffect = num17;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num17, new CmdDelegate(InvokeRpcRpcMetalHitEffect));
-        int num18 = -2044408848;
-        kRpcRpcBreakableObjectGeneric = num18;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num18, new CmdDelegate(InvokeRpcRpcBreakableObjectGeneric));
-        int num19 = -2037093769;
-        kRpcRpcShootAIPlayer = num19;
-        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), num19, new CmdDelegate(InvokeRpcRpcShootAIPlayer));
+        kCmdCmdTellServerWhoWasShot = 1025674612;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdTellServerWhoWasShot, new CmdDelegate(InvokeCmdCmdTellServerWhoWasShot));
+        kCmdCmdHeadOff = 2022199156;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdHeadOff, new CmdDelegate(InvokeCmdCmdHeadOff));
+        kCmdCmdKnockOverPlayerAndApplyForce = -1455130586;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdKnockOverPlayerAndApplyForce, new CmdDelegate(InvokeCmdCmdKnockOverPlayerAndApplyForce));
+        kCmdCmdCharacterBloodEffect = 1437093213;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdCharacterBloodEffect, new CmdDelegate(InvokeCmdCmdCharacterBloodEffect));
+        kCmdCmdBulletHoles = 1536870742;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdBulletHoles, new CmdDelegate(InvokeCmdCmdBulletHoles));
+        kCmdCmdAddForceByName = 286306119;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdAddForceByName, new CmdDelegate(InvokeCmdCmdAddForceByName));
+        kCmdCmdMetalHitEffect = 570300440;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdMetalHitEffect, new CmdDelegate(InvokeCmdCmdMetalHitEffect));
+        kCmdCmdBreakableObjectGeneric = 413977754;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdBreakableObjectGeneric, new CmdDelegate(InvokeCmdCmdBreakableObjectGeneric));
+        kCmdCmdDamageTree = -988170872;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdDamageTree, new CmdDelegate(InvokeCmdCmdDamageTree));
+        kCmdCmdTellServerBiplaneWasShot = 413592413;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdTellServerBiplaneWasShot, new CmdDelegate(InvokeCmdCmdTellServerBiplaneWasShot));
+        kCmdCmdShootAIPlayer = -328523123;
+        RegisterCommandDelegate(typeof(Player_Shoot_secondAttempt), kCmdCmdShootAIPlayer, new CmdDelegate(InvokeCmdCmdShootAIPlayer));
+        kRpcRpcHeadOff = 496520926;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcHeadOff, new CmdDelegate(InvokeRpcRpcHeadOff));
+        kRpcRpcKnockOverPlayer = 676039992;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcKnockOverPlayer, new CmdDelegate(InvokeRpcRpcKnockOverPlayer));
+        kRpcRpcCharacterBloodEffect = 312748595;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcCharacterBloodEffect, new CmdDelegate(InvokeRpcRpcCharacterBloodEffect));
+        kRpcRpcBulletHoles = -261553216;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcBulletHoles, new CmdDelegate(InvokeRpcRpcBulletHoles));
+        kRpcRpcAddForceByName = -1139776355;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcAddForceByName, new CmdDelegate(InvokeRpcRpcAddForceByName));
+        kRpcRpcMetalHitEffect = -855782034;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcMetalHitEffect, new CmdDelegate(InvokeRpcRpcMetalHitEffect));
+        kRpcRpcBreakableObjectGeneric = -2044408848;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcBreakableObjectGeneric, new CmdDelegate(InvokeRpcRpcBreakableObjectGeneric));
+        kRpcRpcShootAIPlayer = -2037093769;
+        RegisterRpcDelegate(typeof(Player_Shoot_secondAttempt), kRpcRpcShootAIPlayer, new CmdDelegate(InvokeRpcRpcShootAIPlayer));
         NetworkCRC.RegisterBehaviour("Player_Shoot_secondAttempt", 0);
     }
 

@@ -64,7 +64,7 @@ public class Player_TestForConnection : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdConnPass);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         this.SendCommandInternal(networkWriter, 0, "CmdConnPass");
@@ -79,7 +79,7 @@ public class Player_TestForConnection : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcTestConn);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         this.SendRPCInternal(networkWriter, 0, "RpcTestConn");
@@ -87,12 +87,10 @@ public class Player_TestForConnection : NetworkBehaviour
 
     static Player_TestForConnection()
     {
-        int num = 1426650701;
-        kCmdCmdConnPass = num;
-        RegisterCommandDelegate(typeof(Player_TestForConnection), num, new CmdDelegate(InvokeCmdCmdConnPass));
-        int num2 = -1404326473;
-        kRpcRpcTestConn = num2;
-        RegisterRpcDelegate(typeof(Player_TestForConnection), num2, new CmdDelegate(InvokeRpcRpcTestConn));
+        kCmdCmdConnPass = 1426650701;
+        RegisterCommandDelegate(typeof(Player_TestForConnection), kCmdCmdConnPass, new CmdDelegate(InvokeCmdCmdConnPass));
+        kRpcRpcTestConn = -1404326473;
+        RegisterRpcDelegate(typeof(Player_TestForConnection), kRpcRpcTestConn, new CmdDelegate(InvokeRpcRpcTestConn));
         NetworkCRC.RegisterBehaviour("Player_TestForConnection", 0);
     }
 

@@ -73,7 +73,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdExplodeBletGrenade);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_shooterName);
@@ -90,7 +90,7 @@ public class Player_ThrowGrenade : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcExplodeBletGrenade);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_shooterName);
@@ -100,12 +100,10 @@ public class Player_ThrowGrenade : NetworkBehaviour
 
     static Player_ThrowGrenade()
     {
-        int num = -326710534;
-        kCmdCmdExplodeBletGrenade = num;
-        RegisterCommandDelegate(typeof(Player_ThrowGrenade), num, new CmdDelegate(InvokeCmdCmdExplodeBletGrenade));
-        int num2 = -77601456;
-        kRpcRpcExplodeBletGrenade = num2;
-        RegisterRpcDelegate(typeof(Player_ThrowGrenade), num2, new CmdDelegate(InvokeRpcRpcExplodeBletGrenade));
+        kCmdCmdExplodeBletGrenade = -326710534;
+        RegisterCommandDelegate(typeof(Player_ThrowGrenade), kCmdCmdExplodeBletGrenade, new CmdDelegate(InvokeCmdCmdExplodeBletGrenade));
+        kRpcRpcExplodeBletGrenade = -77601456;
+        RegisterRpcDelegate(typeof(Player_ThrowGrenade), kRpcRpcExplodeBletGrenade, new CmdDelegate(InvokeRpcRpcExplodeBletGrenade));
         NetworkCRC.RegisterBehaviour("Player_ThrowGrenade", 0);
     }
 

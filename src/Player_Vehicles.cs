@@ -85,7 +85,7 @@ public class Player_Vehicles : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEnterVehicle);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerName);
@@ -102,7 +102,7 @@ public class Player_Vehicles : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEnterVehicleCoPilot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerName);
@@ -112,12 +112,10 @@ public class Player_Vehicles : NetworkBehaviour
 
     static Player_Vehicles()
     {
-        int num = 939947547;
-        kRpcRpcEnterVehicle = num;
-        RegisterRpcDelegate(typeof(Player_Vehicles), num, new CmdDelegate(InvokeRpcRpcEnterVehicle));
-        int num2 = -1796606815;
-        kRpcRpcEnterVehicleCoPilot = num2;
-        RegisterRpcDelegate(typeof(Player_Vehicles), num2, new CmdDelegate(InvokeRpcRpcEnterVehicleCoPilot));
+        kRpcRpcEnterVehicle = 939947547;
+        RegisterRpcDelegate(typeof(Player_Vehicles), kRpcRpcEnterVehicle, new CmdDelegate(InvokeRpcRpcEnterVehicle));
+        kRpcRpcEnterVehicleCoPilot = -1796606815;
+        RegisterRpcDelegate(typeof(Player_Vehicles), kRpcRpcEnterVehicleCoPilot, new CmdDelegate(InvokeRpcRpcEnterVehicleCoPilot));
         NetworkCRC.RegisterBehaviour("Player_Vehicles", 0);
     }
 

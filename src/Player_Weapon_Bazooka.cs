@@ -63,7 +63,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdShootLiveRocketOutOfAir);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_rocketName);
@@ -80,7 +80,7 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcShootLiveRocketOutOfAir);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_rocketName);
@@ -90,12 +90,10 @@ public class Player_Weapon_Bazooka : NetworkBehaviour
 
     static Player_Weapon_Bazooka()
     {
-        int num = -494994376;
-        kCmdCmdShootLiveRocketOutOfAir = num;
-        RegisterCommandDelegate(typeof(Player_Weapon_Bazooka), num, new CmdDelegate(InvokeCmdCmdShootLiveRocketOutOfAir));
-        int num2 = 604432290;
-        kRpcRpcShootLiveRocketOutOfAir = num2;
-        RegisterRpcDelegate(typeof(Player_Weapon_Bazooka), num2, new CmdDelegate(InvokeRpcRpcShootLiveRocketOutOfAir));
+        kCmdCmdShootLiveRocketOutOfAir = -494994376;
+        RegisterCommandDelegate(typeof(Player_Weapon_Bazooka), kCmdCmdShootLiveRocketOutOfAir, new CmdDelegate(InvokeCmdCmdShootLiveRocketOutOfAir));
+        kRpcRpcShootLiveRocketOutOfAir = 604432290;
+        RegisterRpcDelegate(typeof(Player_Weapon_Bazooka), kRpcRpcShootLiveRocketOutOfAir, new CmdDelegate(InvokeRpcRpcShootLiveRocketOutOfAir));
         NetworkCRC.RegisterBehaviour("Player_Weapon_Bazooka", 0);
     }
 

@@ -1068,7 +1068,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdRestartServerDisplayText);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(text);
@@ -1092,7 +1092,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kRpcRpcRestartServerDisplayText);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(text);
@@ -1121,7 +1121,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdLoadLevelLobby);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         SendCommandInternal(networkWriter, 0, "CmdLoadLevelLobby");
@@ -1149,7 +1149,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdLoadLevelDesertTownCTF);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         SendCommandInternal(networkWriter, 0, "CmdLoadLevelDesertTownCTF");
@@ -1391,7 +1391,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdSpawnBiplane);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_spawnPos);
@@ -1506,7 +1506,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdSpawnCloud);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         SendCommandInternal(networkWriter, 0, "CmdSpawnCloud");
@@ -1559,7 +1559,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdSpawnParaCrate);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         SendCommandInternal(networkWriter, 0, "CmdSpawnParaCrate");
@@ -1777,7 +1777,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdBackToLobby);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         SendCommandInternal(networkWriter, 0, "CmdBackToLobby");
@@ -1806,7 +1806,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdEndGame);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_winner);
@@ -1830,7 +1830,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kRpcRpcEndGame);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_winner);
@@ -1903,7 +1903,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdChangePlayerName);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_custName);
@@ -2010,7 +2010,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdEmail);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_textMsg);
@@ -2047,7 +2047,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdDedServerLog);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_playerID);
@@ -2088,7 +2088,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kCmdCmdSyncSceneForNewClients);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         SendCommandInternal(networkWriter, 0, "CmdSyncSceneForNewClients");
@@ -2148,7 +2148,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)_LevelSettingsToPlayer.kRpcRpcSyncHUDServerSettingsForNewClients);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_minRemaining);

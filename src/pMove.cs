@@ -392,9 +392,9 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         // Two shorts form the message header: the first is a placeholder and the second is the
-        // message type, 5 for commands and 2 for RPCs below.
+        // message type.
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdSendPos);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localpos);
@@ -416,7 +416,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdSendRot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localeular);
@@ -437,7 +437,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdSendXRot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localeular);
@@ -458,7 +458,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdAnimPlay);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_animID);
@@ -479,7 +479,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)5);
+        networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdAnimStop);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_animID);
@@ -548,7 +548,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendPos);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localpos);
@@ -564,7 +564,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendRot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localeular);
@@ -580,7 +580,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendXRot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(_localeular);
@@ -596,7 +596,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcAnimPlay);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_animID);
@@ -612,7 +612,7 @@ public class pMove : NetworkBehaviour
         }
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
-        networkWriter.Write((short)2);
+        networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcAnimStop);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_animID);
@@ -625,36 +625,26 @@ public class pMove : NetworkBehaviour
     /// </summary>
     static pMove()
     {
-        int num = -596334133;
-        kCmdCmdSendPos = num;
-        RegisterCommandDelegate(typeof(pMove), num, new CmdDelegate(InvokeCmdCmdSendPos));
-        int num2 = -596332210;
-        kCmdCmdSendRot = num2;
-        RegisterCommandDelegate(typeof(pMove), num2, new CmdDelegate(InvokeCmdCmdSendRot));
-        int num3 = -1306278488;
-        kCmdCmdSendXRot = num3;
-        RegisterCommandDelegate(typeof(pMove), num3, new CmdDelegate(InvokeCmdCmdSendXRot));
-        int num4 = 945424550;
-        kCmdCmdAnimPlay = num4;
-        RegisterCommandDelegate(typeof(pMove), num4, new CmdDelegate(InvokeCmdCmdAnimPlay));
-        int num5 = 945522036;
-        kCmdCmdAnimStop = num5;
-        RegisterCommandDelegate(typeof(pMove), num5, new CmdDelegate(InvokeCmdCmdAnimStop));
-        int num6 = -2122012363;
-        kRpcRpcSendPos = num6;
-        RegisterRpcDelegate(typeof(pMove), num6, new CmdDelegate(InvokeRpcRpcSendPos));
-        int num7 = -2122010440;
-        kRpcRpcSendRot = num7;
-        RegisterRpcDelegate(typeof(pMove), num7, new CmdDelegate(InvokeRpcRpcSendRot));
-        int num8 = -1357663362;
-        kRpcRpcSendXRot = num8;
-        RegisterRpcDelegate(typeof(pMove), num8, new CmdDelegate(InvokeRpcRpcSendXRot));
-        int num9 = 894039676;
-        kRpcRpcAnimPlay = num9;
-        RegisterRpcDelegate(typeof(pMove), num9, new CmdDelegate(InvokeRpcRpcAnimPlay));
-        int num10 = 894137162;
-        kRpcRpcAnimStop = num10;
-        RegisterRpcDelegate(typeof(pMove), num10, new CmdDelegate(InvokeRpcRpcAnimStop));
+        kCmdCmdSendPos = -596334133;
+        RegisterCommandDelegate(typeof(pMove), kCmdCmdSendPos, new CmdDelegate(InvokeCmdCmdSendPos));
+        kCmdCmdSendRot = -596332210;
+        RegisterCommandDelegate(typeof(pMove), kCmdCmdSendRot, new CmdDelegate(InvokeCmdCmdSendRot));
+        kCmdCmdSendXRot = -1306278488;
+        RegisterCommandDelegate(typeof(pMove), kCmdCmdSendXRot, new CmdDelegate(InvokeCmdCmdSendXRot));
+        kCmdCmdAnimPlay = 945424550;
+        RegisterCommandDelegate(typeof(pMove), kCmdCmdAnimPlay, new CmdDelegate(InvokeCmdCmdAnimPlay));
+        kCmdCmdAnimStop = 945522036;
+        RegisterCommandDelegate(typeof(pMove), kCmdCmdAnimStop, new CmdDelegate(InvokeCmdCmdAnimStop));
+        kRpcRpcSendPos = -2122012363;
+        RegisterRpcDelegate(typeof(pMove), kRpcRpcSendPos, new CmdDelegate(InvokeRpcRpcSendPos));
+        kRpcRpcSendRot = -2122010440;
+        RegisterRpcDelegate(typeof(pMove), kRpcRpcSendRot, new CmdDelegate(InvokeRpcRpcSendRot));
+        kRpcRpcSendXRot = -1357663362;
+        RegisterRpcDelegate(typeof(pMove), kRpcRpcSendXRot, new CmdDelegate(InvokeRpcRpcSendXRot));
+        kRpcRpcAnimPlay = 894039676;
+        RegisterRpcDelegate(typeof(pMove), kRpcRpcAnimPlay, new CmdDelegate(InvokeRpcRpcAnimPlay));
+        kRpcRpcAnimStop = 894137162;
+        RegisterRpcDelegate(typeof(pMove), kRpcRpcAnimStop, new CmdDelegate(InvokeRpcRpcAnimStop));
         // The behaviour is registered with 0 channels for the CRC check, which has to agree with
         // the peer build.
         NetworkCRC.RegisterBehaviour("pMove", 0);
