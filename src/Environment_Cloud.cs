@@ -98,48 +98,48 @@ public class Environment_Cloud : NetworkBehaviour
             writer.Write(cloudSpeed);
             return true;
         }
-        bool flag = false;
+        bool wroteSyncVar = false;
         if ((base.syncVarDirtyBits & 1u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.WritePackedUInt32((uint)cloudScaleX);
         }
         if ((base.syncVarDirtyBits & 2u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.WritePackedUInt32((uint)cloudScaleY);
         }
         if ((base.syncVarDirtyBits & 4u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.WritePackedUInt32((uint)cloudScaleZ);
         }
         if ((base.syncVarDirtyBits & 8u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.Write(cloudSpeed);
         }
-        if (!flag)
+        if (!wroteSyncVar)
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteSyncVar;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -152,20 +152,20 @@ public class Environment_Cloud : NetworkBehaviour
             cloudSpeed = reader.ReadSingle();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             cloudScaleX = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 2) != 0)
+        if ((dirtyBits & 2) != 0)
         {
             cloudScaleY = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 4) != 0)
+        if ((dirtyBits & 4) != 0)
         {
             cloudScaleZ = (int)reader.ReadPackedUInt32();
         }
-        if ((num & 8) != 0)
+        if ((dirtyBits & 8) != 0)
         {
             cloudSpeed = reader.ReadSingle();
         }

@@ -107,30 +107,30 @@ public class NetworkTranform_Custom : NetworkBehaviour
             writer.Write(syncRot);
             return true;
         }
-        bool flag = false;
+        bool wroteSyncVar = false;
         if ((base.syncVarDirtyBits & 1u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.Write(syncPos);
         }
         if ((base.syncVarDirtyBits & 2u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.Write(syncRot);
         }
-        if (!flag)
+        if (!wroteSyncVar)
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteSyncVar;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -141,12 +141,12 @@ public class NetworkTranform_Custom : NetworkBehaviour
             syncRot = reader.ReadQuaternion();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             syncPos = reader.ReadVector3();
         }
-        if ((num & 2) != 0)
+        if ((dirtyBits & 2) != 0)
         {
             syncRot = reader.ReadQuaternion();
         }

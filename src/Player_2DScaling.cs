@@ -285,9 +285,7 @@ public class Player_2DScaling : NetworkBehaviour {
 
 
 
-        bool flag = default(bool);
-
-        return flag;
+        return false;
     }
 
 

@@ -114,21 +114,21 @@ public class Player_Health : NetworkBehaviour
             writer.WritePackedUInt32((uint)health);
             return true;
         }
-        bool flag = false;
+        bool wroteSyncVar = false;
         if ((base.syncVarDirtyBits & 1u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.WritePackedUInt32((uint)health);
         }
-        if (!flag)
+        if (!wroteSyncVar)
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteSyncVar;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -138,8 +138,8 @@ public class Player_Health : NetworkBehaviour
             health = (int)reader.ReadPackedUInt32();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             health = (int)reader.ReadPackedUInt32();
         }

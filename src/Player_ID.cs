@@ -124,21 +124,21 @@ public class Player_ID : NetworkBehaviour
             writer.Write(playerCustomName);
             return true;
         }
-        bool flag = false;
+        bool wroteSyncVar = false;
         if ((base.syncVarDirtyBits & 1u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.Write(playerCustomName);
         }
-        if (!flag)
+        if (!wroteSyncVar)
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteSyncVar;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -148,8 +148,8 @@ public class Player_ID : NetworkBehaviour
             playerCustomName = reader.ReadString();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             playerCustomName = reader.ReadString();
         }

@@ -99,21 +99,21 @@ public class Player_Meshes : NetworkBehaviour
             writer.Write(playerModel);
             return true;
         }
-        bool flag = false;
+        bool wroteSyncVar = false;
         if ((base.syncVarDirtyBits & 1u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             writer.Write(playerModel);
         }
-        if (!flag)
+        if (!wroteSyncVar)
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteSyncVar;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -123,8 +123,8 @@ public class Player_Meshes : NetworkBehaviour
             playerModel = reader.ReadString();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             OnPlayerModelChange(reader.ReadString());
         }

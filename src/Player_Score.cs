@@ -163,13 +163,13 @@ public class Player_Score : NetworkBehaviour {
             writer.WritePackedUInt32((uint)player_score);
             return true;
         }
-        bool flag = false;
+        bool wroteSyncVar = false;
         if ((base.syncVarDirtyBits & 1u) != 0)
         {
-            if (!flag)
+            if (!wroteSyncVar)
             {
                 writer.WritePackedUInt32(base.syncVarDirtyBits);
-                flag = true;
+                wroteSyncVar = true;
             }
             // Negative scores survive the uint cast, for example -1 goes out as 4294967295 and
             // reads back as -1.
@@ -177,11 +177,11 @@ public class Player_Score : NetworkBehaviour {
         }
         // When nothing is dirty, the mask is still written so the reader always finds it first.
         // Returning false reports no change.
-        if (!flag)
+        if (!wroteSyncVar)
         {
             writer.WritePackedUInt32(base.syncVarDirtyBits);
         }
-        return flag;
+        return wroteSyncVar;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -192,8 +192,8 @@ public class Player_Score : NetworkBehaviour {
             return;
         }
         // The order must match OnSerialize: mask first, then the value.
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             // A delta update goes only to the hook. player_score is not assigned here.
             OnScoreChange((int)reader.ReadPackedUInt32());

@@ -368,18 +368,18 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
         }
 
         // Reads must follow the write order Pos, Rot, Vel, and only for the bits that are set.
-        int num = (int)reader.ReadPackedUInt32();
-        if ((num & 1) != 0)
+        int dirtyBits = (int)reader.ReadPackedUInt32();
+        if ((dirtyBits & 1) != 0)
         {
             PosSV(reader.ReadVector3());
         }
 
-        if ((num & 2) != 0)
+        if ((dirtyBits & 2) != 0)
         {
             RotSV(reader.ReadVector3());
         }
 
-        if ((num & 4) != 0)
+        if ((dirtyBits & 4) != 0)
         {
             VelSV(reader.ReadVector3());
         }
