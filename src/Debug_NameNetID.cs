@@ -5,18 +5,18 @@ using UnityEngine.UI;
 public class Debug_NameNetID : NetworkBehaviour {
 
 	public GameObject debugCanvasPrefab;
-	bool hide;
+	bool labelsShown;
 	// Update is called once per frame
 	void Update () {
 	// F7 alternates between adding labels and removing them.
 	if(Input.GetKeyDown(KeyCode.F7))
 		{
-			if(!hide){
+			if(!labelsShown){
 				AddTextNameDisplaysToNetIDObjects();	
 			}else{
 				DeleteDebugCanvases();
 			}
-			hide = !hide;
+			labelsShown = !labelsShown;
 		}	
 	}
 	void AddTextNameDisplaysToNetIDObjects()

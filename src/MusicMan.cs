@@ -13,14 +13,14 @@ public class MusicMan : MonoBehaviour {
     // Update is called once per frame
     void Update () {
 
-        float val = 0.6f;
+        float armPumpSpeed = 0.6f;
 
         //arm is going down
         if (isArmPumpUp == false) {
 
             if (musicMansArmsTrans.localScale.y > 0.780f) {
 
-                musicMansArmsTrans.localScale -= new Vector3(0, (val * Time.deltaTime), 0);
+                musicMansArmsTrans.localScale -= new Vector3(0, (armPumpSpeed * Time.deltaTime), 0);
 
             } else {
                 //arm is now up
@@ -32,7 +32,7 @@ public class MusicMan : MonoBehaviour {
 
             if (musicMansArmsTrans.localScale.y < 1.050f) {
 
-                musicMansArmsTrans.localScale += new Vector3(0, (val * Time.deltaTime), 0);
+                musicMansArmsTrans.localScale += new Vector3(0, (armPumpSpeed * Time.deltaTime), 0);
 
             } else {
                 //arm is down now

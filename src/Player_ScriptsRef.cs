@@ -183,8 +183,7 @@ public class Player_ScriptsRef : NetworkBehaviour {
     /// </summary>
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool result = default(bool);
-        return result;
+        return false;
     }
 
     /// <summary>

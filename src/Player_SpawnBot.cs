@@ -23,7 +23,7 @@ public class Player_SpawnBot : NetworkBehaviour
     [Command]
     void CmdSpawnAIPlayer()
     {
-        GameObject myAIGo = Instantiate(aiPlayerPrefab, transform.position + new Vector3(0f, 3f, 0f), transform.rotation) as GameObject;
+        GameObject myAIGo = Instantiate(aiPlayerPrefab, transform.position + new Vector3(0f, 3f, 0f), transform.rotation);
         myAIGo.GetComponent<AI_Player_Movement>().moveToTargetTrans = transform;
         myAIGo.GetComponent<AI_Player_Movement>().NetworknameOfTransToFollow = transform.name;
        

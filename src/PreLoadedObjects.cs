@@ -92,7 +92,7 @@ public class PreLoadedObjects : MonoBehaviour
         lazerBlastsLocalPlayer = new GameObject[numOfLazerBlastsLocalPlayer];
         lazerBlastsServerBots = new GameObject[numOfLazerBlastsServerBots];
         id = 0;
-        foreach (GameObject bullet in lazerBlastsDummys)
+        foreach (GameObject blast in lazerBlastsDummys)
         {
             GameObject newProjectile = Instantiate(lazerBlastPrefab, Vector3.zero, Quaternion.Euler(Vector3.zero));
             newProjectile.GetComponent<ploProjectileLazerBlast>().isDummy = true;
@@ -101,7 +101,7 @@ public class PreLoadedObjects : MonoBehaviour
             id++;
         }
         id = 0;
-        foreach (GameObject bullet in lazerBlastsLocalPlayer)
+        foreach (GameObject blast in lazerBlastsLocalPlayer)
         {
             GameObject newProjectile = Instantiate(lazerBlastPrefab, Vector3.zero, Quaternion.Euler(Vector3.zero));
             newProjectile.GetComponent<ploProjectileLazerBlast>().isDummy = false;
@@ -110,7 +110,7 @@ public class PreLoadedObjects : MonoBehaviour
             id++;
         }
         id = 0;
-        foreach (GameObject bullet in lazerBlastsServerBots)
+        foreach (GameObject blast in lazerBlastsServerBots)
         {
             GameObject newProjectile = Instantiate(lazerBlastPrefab, Vector3.zero, Quaternion.Euler(Vector3.zero));
             newProjectile.GetComponent<ploProjectileLazerBlast>().isDummy = false;
