@@ -42,14 +42,13 @@ public class Player_Meshes : NetworkBehaviour
         [param: In]
         set
         {
-            uint dirtyBit = 1u;
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
             {
                 base.syncVarHookGuard = true;
                 OnPlayerModelChange(value);
                 base.syncVarHookGuard = false;
             }
-            SetSyncVar(value, ref playerModel, dirtyBit);
+            SetSyncVar(value, ref playerModel, 1u);
         }
     }
 

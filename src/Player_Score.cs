@@ -141,7 +141,6 @@ public class Player_Score : NetworkBehaviour {
         {
             // Bit 1 is this variable's only dirty bit, and OnSerialize and OnDeserialize test the
             // same bit.
-            uint dirtyBit = 1u;
             // On a host the client never gets its own update, so the hook is called here. The
             // guard stops a hook that sets this property again from re-entering.
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
@@ -150,7 +149,7 @@ public class Player_Score : NetworkBehaviour {
                 OnScoreChange(value);
                 base.syncVarHookGuard = false;
             }
-            SetSyncVar(value, ref player_score, dirtyBit);
+            SetSyncVar(value, ref player_score, 1u);
         }
     }
 

@@ -235,7 +235,6 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
 			}
         [param: In]
 		set {
-			Vector3 LocalPos = value;
             // On a host the hook runs locally. The guard stops the hook's own call back into this
             // setter from running the hook again.
             if (NetworkServer.localClientActive && !syncVarHookGuard)
@@ -258,7 +257,6 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
 			}
         [param: In]
 		set {
-			Vector3 LocalRot = value;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
@@ -277,7 +275,6 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
 			}
         [param: In]
 		set {
-			Vector3 LocalVel = value;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;

@@ -733,7 +733,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            SetSyncVar(value, ref gameMode, 1);
+            SetSyncVar(value, ref gameMode, 1u);
         }
     }
     public int NetworkflagCapsToWin
@@ -742,15 +742,13 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            var newValue = value;
-            var dirtyBit = (uint)2;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
                 flagCapsToWinSV(value);
                 syncVarHookGuard = false;
             }
-            SetSyncVar(newValue, ref flagCapsToWin, dirtyBit);
+            SetSyncVar(value, ref flagCapsToWin, 2u);
         }
     }
     public int NetworkCTF_SCORE_TEAM1
@@ -759,15 +757,13 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            var newValue = value;
-            var dirtyBit = (uint)4;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
                 OnTeam1Score(value);
                 syncVarHookGuard = false;
             }
-            SetSyncVar(newValue, ref CTF_SCORE_TEAM1, dirtyBit);
+            SetSyncVar(value, ref CTF_SCORE_TEAM1, 4u);
         }
     }
     public int NetworkCTF_SCORE_TEAM2
@@ -776,15 +772,13 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            var newValue = value;
-            var dirtyBit = (uint)8;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
                 OnTeam2Score(value);
                 syncVarHookGuard = false;
             }
-            SetSyncVar(newValue, ref CTF_SCORE_TEAM2, dirtyBit);
+            SetSyncVar(value, ref CTF_SCORE_TEAM2, 8u);
         }
     }
     public int NetworkCOOPEnemiesKilledCount
@@ -793,15 +787,13 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            var newValue = value;
-            var dirtyBit = (uint)16;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
                 OnCOOPEnemiesKilledCountChange(value);
                 syncVarHookGuard = false;
             }
-            SetSyncVar(newValue, ref COOPEnemiesKilledCount, dirtyBit);
+            SetSyncVar(value, ref COOPEnemiesKilledCount, 16u);
         }
     }
     public string NetworkplayerName
@@ -810,15 +802,13 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            var newValue = value;
-            var dirtyBit = (uint)32;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
                 playerNameSV(value);
                 syncVarHookGuard = false;
             }
-            SetSyncVar(newValue, ref playerName, dirtyBit);
+            SetSyncVar(value, ref playerName, 32u);
         }
     }
     public bool NetworkfriendlyFire
@@ -827,15 +817,13 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            var newValue = value;
-            var dirtyBit = (uint)64;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
                 friendlyFireSV(value);
                 syncVarHookGuard = false;
             }
-            SetSyncVar(newValue, ref friendlyFire, dirtyBit);
+            SetSyncVar(value, ref friendlyFire, 64u);
         }
     }
     public float NetworkmaxNetUpdatesSentEachSec
@@ -844,15 +832,13 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         [param: In]
         set
         {
-            var newValue = value;
-            var dirtyBit = (uint)128;
             if (NetworkServer.localClientActive && !syncVarHookGuard)
             {
                 syncVarHookGuard = true;
                 maxNetUpdatesSentEachSecSV(value);
                 syncVarHookGuard = false;
             }
-            SetSyncVar(newValue, ref maxNetUpdatesSentEachSec, dirtyBit);
+            SetSyncVar(value, ref maxNetUpdatesSentEachSec, 128u);
         }
     }
     private static int kCmdCmdRestartServerDisplayText;
