@@ -231,18 +231,18 @@ public class ParaCrate : NetworkBehaviour {
 	private void CmdSpawnItemInCrate()
 	{
 		//Spawn Cats
-		int ss = Random.Range (0, 100);
-		if (ss == 5)
+		int catRoll = Random.Range (0, 100);
+		if (catRoll == 5)
 		{
 			RpcSpawnCats ();
 		}
 
 		// Either 0 or 1, choosing between prefab 0 and prefab 3. Both need a Rigidbody to inherit
 		// the crate's velocity.
-		int i = Random.Range (0, 2);
-		if (i == 0)
+		int itemChoice = Random.Range (0, 2);
+		if (itemChoice == 0)
 		{
-			GameObject spawnedItem = (GameObject)Instantiate (SpawnPrefabsAray[0], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), 0), SpawnTransM4.rotation);
+			GameObject spawnedItem = Instantiate (SpawnPrefabsAray[0], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), 0), SpawnTransM4.rotation);
 			spawnedItem.GetComponent <Rigidbody>().velocity = CrateStatic.GetComponent <Rigidbody> ().velocity;
 			NetworkServer.Spawn (spawnedItem);
 
@@ -251,23 +251,23 @@ public class ParaCrate : NetworkBehaviour {
 			{
 
 
-				GameObject spawnedItem2 = (GameObject)Instantiate (SpawnPrefabsAray[2], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f)), SpawnTransM4.rotation);
-				NetworkServer.Spawn (spawnedItem2);
+				GameObject extraItem = Instantiate (SpawnPrefabsAray[2], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f)), SpawnTransM4.rotation);
+				NetworkServer.Spawn (extraItem);
 			}
 
 
 		}
-		if (i == 1)
+		if (itemChoice == 1)
 		{
-			GameObject spawnedItem = (GameObject)Instantiate (SpawnPrefabsAray[3], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), 0), SpawnTransM4.rotation);
+			GameObject spawnedItem = Instantiate (SpawnPrefabsAray[3], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), 0), SpawnTransM4.rotation);
 			spawnedItem.GetComponent <Rigidbody>().velocity = CrateStatic.GetComponent <Rigidbody> ().velocity;
 			NetworkServer.Spawn (spawnedItem);
 
 			for (int a = 0, count = Random.Range (2, 4); a < count; a++)
 			{
 
-				GameObject spawnedItem2 = (GameObject)Instantiate (SpawnPrefabsAray[2], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f)), SpawnTransM4.rotation);
-				NetworkServer.Spawn (spawnedItem2);
+				GameObject extraItem = Instantiate (SpawnPrefabsAray[2], SpawnTransM4.position + new Vector3 (Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f), Random.Range (-0.01f, 0.01f)), SpawnTransM4.rotation);
+				NetworkServer.Spawn (extraItem);
 			}
 		}
 	}
@@ -303,7 +303,7 @@ public class ParaCrate : NetworkBehaviour {
 	{
 		for (int i = 0, count = Random.Range (50, 75); i < count; i++)
 		{
-			GameObject spawnedItem = (GameObject)Instantiate (SpawnPrefabsAray[4], SpawnTransM4.position + new Vector3 (Random.Range (-0.2f, 0.2f), Random.Range (-0.21f, 0.2f), 0), Random.rotation);
+			GameObject spawnedItem = Instantiate (SpawnPrefabsAray[4], SpawnTransM4.position + new Vector3 (Random.Range (-0.2f, 0.2f), Random.Range (-0.21f, 0.2f), 0), Random.rotation);
 			spawnedItem.GetComponent <Rigidbody>().velocity = new Vector3(Random.Range (-10, 10), Random.Range (0, 10), Random.Range (-10, 10));
 			Destroy(spawnedItem, 15);
 		}

@@ -22,7 +22,7 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 	public Transform moveToTargetTrans;
 	public GameObject objectToMove;
 
-	int i;
+	int checkpointIndex;
 
 	public bool loop;
 	public bool autoStart = false;
@@ -80,14 +80,14 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 			(objectToMove.transform.position, moveToTargetTrans.position) < 0.001f)
 
 		{
-			i++;
+			checkpointIndex++;
 
 
 			// After the last checkpoint, the index returns to 0 and the target and isStarted are
 			// cleared, so the lift stops until started again. StartLift therefore always sends index 0.
-			if (i == checkpointTransfrorms.Length)
+			if (checkpointIndex == checkpointTransfrorms.Length)
 			{
-				i = 0;
+				checkpointIndex = 0;
 				moveToTargetTrans = null;
 				isStarted = false;
 				
@@ -102,9 +102,9 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 
 	void NextCheckpointSetting()
 	{
-		moveToTargetTrans = checkpointTransfrorms [i];
+		moveToTargetTrans = checkpointTransfrorms [checkpointIndex];
 
-		RpcChangeTarget (i, objectToMove.transform.position);
+		RpcChangeTarget (checkpointIndex, objectToMove.transform.position);
 	}
 	void SetIsDelayingForPauseFalse()
 	{
@@ -163,18 +163,18 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 	#region Networking
 
 	[ClientRpc]
-	void RpcChangeTarget(int _i, Vector3 _pos)
+	void RpcChangeTarget(int _checkpointIndex, Vector3 _pos)
 	{
 		// Snaps to the server's position to cancel drift before moving on.
 		objectToMove.transform.position = _pos;
-		moveToTargetTrans = checkpointTransfrorms [_i];
+		moveToTargetTrans = checkpointTransfrorms [_checkpointIndex];
 	}
 
 	public void StartLift()
 	{
 		moveToTargetTrans = checkpointTransfrorms [0];
 		isStarted = true;
-		RpcChangeTarget (i, objectToMove.transform.position);
+		RpcChangeTarget (checkpointIndex, objectToMove.transform.position);
 	}
 
 	/// <summary>
@@ -184,7 +184,7 @@ public class PlatformMoveToCheckpoints : NetworkBehaviour {
 	{
 		if (isStarted)
 		{
-			RpcChangeTarget (i, objectToMove.transform.position);
+			RpcChangeTarget (checkpointIndex, objectToMove.transform.position);
 		} else
 		{
 			RpcSyncPosForNewPlayer (objectToMove.transform.position);

@@ -108,7 +108,7 @@ public class Player_2DScaling : NetworkBehaviour {
     {
         pScripts.pScale = 1.0f;
         pScripts.rb.mass = pScripts.playerMovementScript.PlayerWeight;
-        transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+        transform.localScale = Vector3.one;
         isScaling = false;
 
     }

@@ -68,7 +68,7 @@ public class Player_Score : NetworkBehaviour {
     }
 
     //score change hook
-    public void OnScoreChange(int _scoreChange)
+    public void OnScoreChange(int _newScore)
     {
         //if its the owner
         if (isLocalPlayer == true)
@@ -77,7 +77,7 @@ public class Player_Score : NetworkBehaviour {
             pscript.levelSettingsToPlayerScript.KillTextUpdate(1);
                                                      
             //the synced value is the new total, not a change
-            Networkplayer_score = _scoreChange;
+            Networkplayer_score = _newScore;
         }
     }
 

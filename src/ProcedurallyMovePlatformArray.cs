@@ -54,11 +54,11 @@ public class ProcedurallyMovePlatformArray : NetworkBehaviour
         int id = 0;
         foreach (Transform plat in platformsTrans)
         {
-            GameObject newProjectile = Instantiate(platformPrefab, Vector3.zero, Quaternion.Euler(Vector3.zero));
+            GameObject newPlatform = Instantiate(platformPrefab, Vector3.zero, Quaternion.Euler(Vector3.zero));
             // New platforms spawn at the master's position, before any formation moves them.
-            newProjectile.transform.position = this.transform.position;
-            platformsTrans[id] = newProjectile.transform;
-            platformsScript[id] = newProjectile.GetComponent<ProceduralPlatform>();
+            newPlatform.transform.position = this.transform.position;
+            platformsTrans[id] = newPlatform.transform;
+            platformsScript[id] = newPlatform.GetComponent<ProceduralPlatform>();
             platformsScript[id].platformMoveSpeed = platformMoveSpeed;
             id++;
         }

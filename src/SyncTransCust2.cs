@@ -202,19 +202,19 @@ public class SyncTransCust2 : NetworkBehaviour // Synchronize all SyncVars from 
 	/// Hooks run when a value arrives and store it through the property so that it lands in the
 	/// field.
 	/// </summary>
-	void PosSV(Vector3 vec3)
+	void PosSV(Vector3 _pos)
 	{
-		NetworkPos = vec3;
+		NetworkPos = _pos;
 	}
 
-	void RotSV(Vector3 vec3)
+	void RotSV(Vector3 _rot)
 	{
-		NetworkRot = vec3;
+		NetworkRot = _rot;
 	}
 
-	void VelSV(Vector3 vec3)
+	void VelSV(Vector3 _vel)
 	{
-		NetworkVel = vec3;
+		NetworkVel = _vel;
 	}
 
 	bool LimitMaxUpdatesSentPerSecond()

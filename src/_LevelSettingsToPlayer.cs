@@ -516,7 +516,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
 
         //cloud spawner
         if (isSpawningClounds && QualitySettings.GetQualityLevel() > 1) {
-            GameObject cloudObj = Instantiate(cloudPrefab, new Vector3(0f, 0f, 0f), Quaternion.Euler(0, 0, 0));
+            GameObject cloudObj = Instantiate(cloudPrefab, Vector3.zero, Quaternion.identity);
         }
 
 
@@ -1195,7 +1195,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         escapePressed = false;
         DisplayEscapeMenu(escapePressed);
-        inputFieldPlayerName.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+        inputFieldPlayerName.GetComponent<RectTransform>().localScale = Vector3.one;
     }
     private void SetIsFirstTimeLoadingFalse() {
         isFirstTimeLoading = false;

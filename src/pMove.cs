@@ -11,7 +11,7 @@ public class pMove : NetworkBehaviour
 
     Vector3 netLocalPos = Vector3.zero;
     Vector3 netLocalRotEAngles = Vector3.zero;
-    Vector3 netXRotLocalEularAngles = Vector3.zero;
+    Vector3 netXRotEulerAngles = Vector3.zero;
 
     float rotateSpeed = 50f;
 
@@ -53,7 +53,7 @@ public class pMove : NetworkBehaviour
             // they move in steps at the send rate.
             pmScript.PIPScript.trans.localPosition = netLocalPos;
             pmScript.PIPScript.trans.localEulerAngles = netLocalRotEAngles;
-            pmScript.PIPScript.ploPlayerMoveScript.RotateX_Trans.eulerAngles = netXRotLocalEularAngles;
+            pmScript.PIPScript.ploPlayerMoveScript.RotateX_Trans.eulerAngles = netXRotEulerAngles;
         }
     }
 
@@ -234,19 +234,19 @@ public class pMove : NetworkBehaviour
 
     //syns x spine rot
     [Command]
-    void CmdSendXRot(Vector3 _localeular)
+    void CmdSendXRot(Vector3 _eulerAngles)
     {
-        CallRpcSendXRot(_localeular);
+        CallRpcSendXRot(_eulerAngles);
     }
 
     [ClientRpc]
-    void RpcSendXRot(Vector3 _localeular)
+    void RpcSendXRot(Vector3 _eulerAngles)
     {
         if (isLocalPlayer)
         {
             return;
         }
-        netXRotLocalEularAngles = _localeular;
+        netXRotEulerAngles = _eulerAngles;
     }
 
     //sync anim
@@ -423,7 +423,7 @@ public class pMove : NetworkBehaviour
         this.SendCommandInternal(networkWriter, 0, "CmdSendRot");
     }
 
-    public void CallCmdSendXRot(Vector3 _localeular)
+    public void CallCmdSendXRot(Vector3 _eulerAngles)
     {
         if (!NetworkClient.active)
         {
@@ -432,7 +432,7 @@ public class pMove : NetworkBehaviour
         }
         if (isServer)
         {
-            CmdSendXRot(_localeular);
+            CmdSendXRot(_eulerAngles);
             return;
         }
         NetworkWriter networkWriter = new NetworkWriter();
@@ -440,7 +440,7 @@ public class pMove : NetworkBehaviour
         networkWriter.Write(MsgType.Command);
         networkWriter.WritePackedUInt32((uint)kCmdCmdSendXRot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
-        networkWriter.Write(_localeular);
+        networkWriter.Write(_eulerAngles);
         this.SendCommandInternal(networkWriter, 0, "CmdSendXRot");
     }
 
@@ -571,7 +571,7 @@ public class pMove : NetworkBehaviour
         this.SendRPCInternal(networkWriter, 0, "RpcSendRot");
     }
 
-    public void CallRpcSendXRot(Vector3 _localeular)
+    public void CallRpcSendXRot(Vector3 _eulerAngles)
     {
         if (!NetworkServer.active)
         {
@@ -583,7 +583,7 @@ public class pMove : NetworkBehaviour
         networkWriter.Write(MsgType.Rpc);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendXRot);
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
-        networkWriter.Write(_localeular);
+        networkWriter.Write(_eulerAngles);
         this.SendRPCInternal(networkWriter, 0, "RpcSendXRot");
     }
 
