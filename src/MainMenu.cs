@@ -641,7 +641,7 @@ public partial class MainMenu : MonoBehaviour
         {
         }
 
-        Vector3 _vec = Vector3.zero;
+        Vector3 _musicManTargetPos = Vector3.zero;
 
 
 
@@ -650,16 +650,16 @@ public partial class MainMenu : MonoBehaviour
         // motion to 3 units per second.
         if (musicManVolumeSlider.value > 0.1f)
         {
-            _vec = Vector3.Lerp(musicManOnScreenBackTrans.position, musicManOnScreenTrans.position, musicManVolumeSlider.value);
+            _musicManTargetPos = Vector3.Lerp(musicManOnScreenBackTrans.position, musicManOnScreenTrans.position, musicManVolumeSlider.value);
         }
         else
         {
-            _vec = musicManOffScreenTrans.position;
+            _musicManTargetPos = musicManOffScreenTrans.position;
         }
 
         // musicManMoveToTargetTrans is set in several places but the position here comes only from
         // the slider value.
-        musicMan.position = Vector3.MoveTowards(musicMan.position, _vec, 3f * Time.deltaTime);
+        musicMan.position = Vector3.MoveTowards(musicMan.position, _musicManTargetPos, 3f * Time.deltaTime);
 
 
         LightingChange();
@@ -711,7 +711,7 @@ public partial class MainMenu : MonoBehaviour
     {
         try
         {
-            Byte[] tempBytes = udp_client.EndReceive(ar, ref remote_end);
+            udp_client.EndReceive(ar, ref remote_end);
             server_ip = remote_end.Address.ToString();
         }
         catch (ObjectDisposedException)
@@ -757,7 +757,7 @@ public partial class MainMenu : MonoBehaviour
     /// The argument is ignored and the dropdown's own value is read; index 0 is DM and 1 is CTF,
     /// matching Start.
     /// </summary>
-    void OnDropdownGameModeChange(int test)
+    void OnDropdownGameModeChange(int _index)
     {
         if (dropdownGameMode.value == 0)
         {

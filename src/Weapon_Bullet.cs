@@ -240,7 +240,7 @@ public class Weapon_Bullet : MonoBehaviour
 
 
                         //spawn some blood 
-                        GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                        GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                         if (pScripts.levelSettingsToPlayerScript.bloodEffects)
                         { tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn + 1), bloodPartcleForceMultiplier); }
                         tempBloodHit.transform.parent = hit.collider.transform; //Set player as parent, it should rotate with player.
@@ -278,7 +278,7 @@ public class Weapon_Bullet : MonoBehaviour
 
 
                         //spawn some blood 
-                        GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                        GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                         if (pScripts.levelSettingsToPlayerScript.bloodEffects)
                         {tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn + 1), bloodPartcleForceMultiplier);}
                         tempBloodHit.transform.parent = hit.collider.transform; //Set hit object as parent, it should rotate with it.
@@ -348,8 +348,8 @@ public class Weapon_Bullet : MonoBehaviour
                     else
                     {
 
-                        ShootLiveRocketOutOfAir gm = hit.collider.GetComponent<ShootLiveRocketOutOfAir>();
-                        pScripts.playerBazookaScript.CallCmdShootLiveRocketOutOfAir(gm.RocketGM.name, gm.pScripts.name);
+                        ShootLiveRocketOutOfAir liveRocket = hit.collider.GetComponent<ShootLiveRocketOutOfAir>();
+                        pScripts.playerBazookaScript.CallCmdShootLiveRocketOutOfAir(liveRocket.RocketGM.name, liveRocket.pScripts.name);
                     }
 
                     this.transform.position = hit.point;
@@ -403,7 +403,7 @@ public class Weapon_Bullet : MonoBehaviour
                     {
                         Player.GetComponent<Player_PickupItems>().CallCmdItemShotOutOfHands(hit.collider.GetComponentInParent<PlayerMovement>().gameObject.name, this.transform.forward * 50f * forceMultiplier, hit.point);
 
-                        GameObject tempImpactMetalNotDecal = Instantiate(metalHitEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                        Instantiate(metalHitEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                         ShootersPlayerScript.CallCmdMetalHitEffect(hit.point, hit.normal);
 
                     }
@@ -433,7 +433,7 @@ public class Weapon_Bullet : MonoBehaviour
                         //BBreakPiece = This building piece can be damaged and eventually destroyed
                         hit.collider.GetComponent<Envi_BreakBuildingPiece>().DamagePiece(damage);
                         ShootersPlayerScript.CallCmdBreakableObjectGeneric(hit.collider.name, damage, 0);
-                        GameObject tempBulletFrags = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                        GameObject tempBulletFrags = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 
                         float randomScale = Random.Range(0.8f, 1.2f);
                         float randomRot = Random.Range(-200f, 200f);
@@ -442,7 +442,7 @@ public class Weapon_Bullet : MonoBehaviour
                         {
 
 
-                            GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                            GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
                             tempBulletHole.transform.parent = hit.collider.transform;
                             tempBulletHole.transform.localScale += new Vector3(randomScale, randomScale, randomScale);
                             tempBulletHole.transform.localEulerAngles += new Vector3(0f, 0f, randomRot);
@@ -454,7 +454,7 @@ public class Weapon_Bullet : MonoBehaviour
                         else
                         {
 
-                            GameObject tempBulletHole = Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                            GameObject tempBulletHole = Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                             tempBulletHole.transform.parent = hit.collider.transform;
                             tempBulletHole.transform.localScale += new Vector3(randomScale, randomScale, randomScale);
                             tempBulletHole.transform.localEulerAngles += new Vector3(0f, 0f, randomRot);
@@ -483,8 +483,8 @@ public class Weapon_Bullet : MonoBehaviour
                     if (isServerBullet) {} //No Server Bullet
                     else
                     {
-                        GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
-                        GameObject tempBulletFrags = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                        GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                        GameObject tempBulletFrags = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
 
                         tempBulletHole.transform.parent = hit.collider.transform;
                         ShootersPlayerScript.CallCmdBulletHoles(tempBulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, true);
@@ -549,7 +549,7 @@ public class Weapon_Bullet : MonoBehaviour
                         {
                             //hit something like a wall or rock
 
-                            GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                            GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
                             tempBulletHole.transform.parent = hit.collider.transform; //Set collider as parent 
                             tempBulletHole.transform.localScale += new Vector3(randomScale, randomScale, randomScale);
                             tempBulletHole.transform.localEulerAngles += new Vector3(0f, 0f, randomRot);
@@ -559,7 +559,7 @@ public class Weapon_Bullet : MonoBehaviour
                         {
                             //hit something like a wall or rock
 
-                            GameObject tempBulletHole = Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                            GameObject tempBulletHole = Instantiate(BulletHoleNoSoundPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                             tempBulletHole.transform.parent = hit.collider.transform; //Set collider as parent 
                             tempBulletHole.transform.localScale += new Vector3(randomScale, randomScale, randomScale);
                             tempBulletHole.transform.localEulerAngles += new Vector3(0f, 0f, randomRot);
@@ -567,7 +567,7 @@ public class Weapon_Bullet : MonoBehaviour
                         }
 
                         //Bullet effect dirt and inpacts likes explosive
-                        GameObject tempBulletFrags = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                        GameObject tempBulletFrags = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                         tempBulletFrags.transform.localScale += new Vector3(randomScale, randomScale, randomScale);
                         tempBulletFrags.transform.localEulerAngles += new Vector3(0f, 0f, randomRot);
 
@@ -671,7 +671,7 @@ public class Weapon_Bullet : MonoBehaviour
                 {
                     //Means this side of character has been shot and we don't need to render exit hole. 
                     //spawn dome more blood 
-                    GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                    GameObject tempBloodHit = Instantiate(bloodCharacterHitPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                     if (pScripts.levelSettingsToPlayerScript.bloodEffects)
                     {tempBloodHit.GetComponent<Player_bloodHitEffect>().SpawnBloodBubbles(Random.Range(minBloodParticlesToSpawn, maxBloodParticlesToSpawn + 1), bloodPartcleForceMultiplier);}
                     tempBloodHit.transform.parent = hit.collider.transform; //Set project decal as parent, it should rotate with player skin.
@@ -689,8 +689,8 @@ public class Weapon_Bullet : MonoBehaviour
                 }
                 else
                 {
-                    GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
-                    GameObject tempBulletHoleDirt = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal)) as GameObject;
+                    GameObject tempBulletHole = Instantiate(BulletHolePrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                    GameObject tempBulletHoleDirt = Instantiate(ImpactFragmentsPrefab, hit.point, Quaternion.LookRotation(hit.normal));
                     tempBulletHole.transform.parent = hit.collider.transform;
                     ShootersPlayerScript.CallCmdBulletHoles(tempBulletHole.transform.localPosition, hit.normal, hit.collider.transform.name, false);
 

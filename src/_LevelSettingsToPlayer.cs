@@ -516,7 +516,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
 
         //cloud spawner
         if (isSpawningClounds && QualitySettings.GetQualityLevel() > 1) {
-            GameObject cloudObj = Instantiate(cloudPrefab, Vector3.zero, Quaternion.identity);
+            Instantiate(cloudPrefab, Vector3.zero, Quaternion.identity);
         }
 
 
@@ -1311,8 +1311,8 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
 
         }
     }
-    private void OnCOOPEnemiesKilledCountChange(int _kill) {
-        NetworkCOOPEnemiesKilledCount = _kill;
+    private void OnCOOPEnemiesKilledCountChange(int _killCount) {
+        NetworkCOOPEnemiesKilledCount = _killCount;
         COOP_EnemiesKilledText.text = (COOPEnemiesKilledCount.ToString());
     }
     public void KillTextUpdate(int _numOfKillsToAdd) {
@@ -1390,7 +1390,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         if (!isServer) {
             return;
         }
-        GameObject AirPlaneBiplane = (GameObject)Instantiate(biplanePrefab, _spawnPos, _spawnRot);
+        GameObject AirPlaneBiplane = Instantiate(biplanePrefab, _spawnPos, _spawnRot);
         NetworkServer.Spawn(AirPlaneBiplane);
     }
     void ShouldServerRespawnAnotherAirplane() {
@@ -1399,27 +1399,27 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
 
         if (spawnPointBiplane1 != null && spawnPointBiplane2 != null) {
-            Biplane[] biplaneCount = FindObjectsOfType<Biplane>();
-            if (biplaneCount.Length >= MaxNumOfBiplanes) {
+            Biplane[] biplanes = FindObjectsOfType<Biplane>();
+            if (biplanes.Length >= MaxNumOfBiplanes) {
                 return;
             }
             if (biplaneLastSpawn1or2 == 1) {
-                foreach (var item in biplaneCount) {
+                foreach (var item in biplanes) {
                     double dist = Vector3.Distance(item.transform.position, spawnPointBiplane2.position);
                     if (dist > 10) {
-                        biplaneCount = FindObjectsOfType<Biplane>();
-                        if (biplaneCount.Length < MaxNumOfBiplanes) {
+                        biplanes = FindObjectsOfType<Biplane>();
+                        if (biplanes.Length < MaxNumOfBiplanes) {
                             CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
                             biplaneLastSpawn1or2 = 2;
                         }
                     }
                 }
             } else {
-                foreach (var item in biplaneCount) {
+                foreach (var item in biplanes) {
                     double dist = Vector3.Distance(item.transform.position, spawnPointBiplane1.position);
                     if (dist > 10) {
-                        biplaneCount = FindObjectsOfType<Biplane>();
-                        if (biplaneCount.Length < MaxNumOfBiplanes) {
+                        biplanes = FindObjectsOfType<Biplane>();
+                        if (biplanes.Length < MaxNumOfBiplanes) {
                             CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
                             biplaneLastSpawn1or2 = 1;
                         }
@@ -1430,38 +1430,38 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
 
         if (spawnPointBiplane1 != null) {
-            Biplane[] biplaneCount = FindObjectsOfType<Biplane>();
-            if (biplaneCount.Length >= MaxNumOfBiplanes) {
+            Biplane[] biplanes = FindObjectsOfType<Biplane>();
+            if (biplanes.Length >= MaxNumOfBiplanes) {
                 return;
             }
-            if (biplaneCount.Length == 0) {
+            if (biplanes.Length == 0) {
                 CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
             }
 
-            foreach (var item in biplaneCount) {
+            foreach (var item in biplanes) {
                 double dist = Vector3.Distance(item.transform.position, spawnPointBiplane1.position);
                 if (dist > 10) {
-                    biplaneCount = FindObjectsOfType<Biplane>();
-                    if (biplaneCount.Length < MaxNumOfBiplanes) {
+                    biplanes = FindObjectsOfType<Biplane>();
+                    if (biplanes.Length < MaxNumOfBiplanes) {
                         CallCmdSpawnBiplane(spawnPointBiplane1.position, spawnPointBiplane1.rotation);
                     }
                 }
             }
         }
         if (spawnPointBiplane2 != null) {
-            Biplane[] biplaneCount = FindObjectsOfType<Biplane>();
-            if (biplaneCount.Length >= MaxNumOfBiplanes) {
+            Biplane[] biplanes = FindObjectsOfType<Biplane>();
+            if (biplanes.Length >= MaxNumOfBiplanes) {
                 return;
             }
-            if (biplaneCount.Length == 0) {
+            if (biplanes.Length == 0) {
                 CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
             }
 
-            foreach (var item in biplaneCount) {
+            foreach (var item in biplanes) {
                 double dist = Vector3.Distance(item.transform.position, spawnPointBiplane2.position);
                 if (dist > 10) {
-                    biplaneCount = FindObjectsOfType<Biplane>();
-                    if (biplaneCount.Length < MaxNumOfBiplanes) {
+                    biplanes = FindObjectsOfType<Biplane>();
+                    if (biplanes.Length < MaxNumOfBiplanes) {
                         CallCmdSpawnBiplane(spawnPointBiplane2.position, spawnPointBiplane2.rotation);
                     }
                 }
@@ -1931,8 +1931,8 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             Vector3 start = new Vector3(UnityEngine.Random.Range(minX, maxX), maxY, UnityEngine.Random.Range(minZ, maxZ));
             RaycastHit hit;
             if (Physics.Raycast(start, -transform.up, out hit, rayCastMaxDist)) {
-                if (!Physics.CheckBox(hit.point + new Vector3(0, 1, 0), new Vector3(0.5f, 0.5f, 0.5f), Quaternion.Euler(Vector3.zero))) {
-                    return hit.point + new Vector3(0, 1, 0);
+                if (!Physics.CheckBox(hit.point + Vector3.up, new Vector3(0.5f, 0.5f, 0.5f), Quaternion.Euler(Vector3.zero))) {
+                    return hit.point + Vector3.up;
                 }
             }
         }
@@ -2125,7 +2125,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
         ((_LevelSettingsToPlayer)obj).RpcSyncHUDServerSettingsForNewClients((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadBoolean(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadSingle());
     }
-    public void CallRpcSyncHUDServerSettingsForNewClients(int _minRemaining, int _seconds, int _floatCapsTOWin, bool _FF, int ctfScoreTeam1, int ctfScoreTeam2, float _maxNetUpdatesASecond)
+    public void CallRpcSyncHUDServerSettingsForNewClients(int _minRemaining, int _seconds, int _flagCapsToWin, bool _FF, int ctfScoreTeam1, int ctfScoreTeam2, float _maxNetUpdatesASecond)
     {
         if (!NetworkServer.active)
         {
@@ -2139,7 +2139,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)_minRemaining);
         networkWriter.WritePackedUInt32((uint)_seconds);
-        networkWriter.WritePackedUInt32((uint)_floatCapsTOWin);
+        networkWriter.WritePackedUInt32((uint)_flagCapsToWin);
         networkWriter.Write(_FF);
         networkWriter.WritePackedUInt32((uint)ctfScoreTeam1);
         networkWriter.WritePackedUInt32((uint)ctfScoreTeam2);
@@ -2147,7 +2147,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         SendRPCInternal(networkWriter, 0, "RpcSyncHUDServerSettingsForNewClients");
     }
     [ClientRpc]
-    void RpcSyncHUDServerSettingsForNewClients(int _minRemaining, int _seconds, int _floatCapsTOWin, bool _FF, int ctfScoreTeam1, int ctfScoreTeam2, float _maxNetUpdatesASecond) {
+    void RpcSyncHUDServerSettingsForNewClients(int _minRemaining, int _seconds, int _flagCapsToWin, bool _FF, int ctfScoreTeam1, int ctfScoreTeam2, float _maxNetUpdatesASecond) {
         if (isServer) {
             return;
         }
@@ -2157,8 +2157,8 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         NetworkfriendlyFire = _FF;
         secondsCounter = _seconds;
         minutesRemaining = _minRemaining;
-        CTF_CAPSTOWIN = _floatCapsTOWin;
-        flagsToWinText.text = (_floatCapsTOWin.ToString() + " Flags To Win");
+        CTF_CAPSTOWIN = _flagCapsToWin;
+        flagsToWinText.text = (_flagCapsToWin.ToString() + " Flags To Win");
         NetworkmaxNetUpdatesSentEachSec = _maxNetUpdatesASecond;
         if (isCTF) {
             ToolTip("Capture " + flagCapsToWin.ToString() + " flags to win!", 5f, 1, true);
@@ -2263,14 +2263,14 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
             }
             if (QualitySettings.GetQualityLevel() >= (int)QualityLevel.Beautiful) {
 
-                if (QualitySettings.shadowDistance != (float)(70f)) {
-                    QualitySettings.shadowDistance = (float)(70f);
+                if (QualitySettings.shadowDistance != 70f) {
+                    QualitySettings.shadowDistance = 70f;
                 }
             }
         } else {//put back to high
             if (QualitySettings.GetQualityLevel() >= (int)QualityLevel.Beautiful) {
-                if (QualitySettings.shadowDistance != (float)(120f)) {
-                    QualitySettings.shadowDistance = (float)(120f);
+                if (QualitySettings.shadowDistance != 120f) {
+                    QualitySettings.shadowDistance = 120f;
                 }
             }
 
@@ -2298,7 +2298,7 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
         }
     }
     public bool CheckIPsMatch(string _ip) {
-        bool _bool = false;
+        bool ipIsListed = false;
 
         string dataPath = Application.dataPath;
         if (Application.platform == RuntimePlatform.OSXPlayer) {
@@ -2313,12 +2313,12 @@ public class _LevelSettingsToPlayer : NetworkBehaviour {
 
         while ((ip = sr.ReadLine()) != null) {
             if (ip == _ip) {
-                _bool = true;
+                ipIsListed = true;
             }
         }
         sr.Close();
 
-        return _bool;
+        return ipIsListed;
     }
     void UNetVersion() { }
 }
