@@ -13,7 +13,7 @@ public class MoveToCheckpointsArray : MonoBehaviour
     //set by the platform's trigger when a player steps on
     public bool StartPlatform;
 
-    int i;
+    int checkpointIndex;
 
     void FixedUpdate()
     {
@@ -22,16 +22,16 @@ public class MoveToCheckpointsArray : MonoBehaviour
             return;
         }
 
-        transform.position = Vector3.MoveTowards(transform.position, checkpointTransforms[i].position, speed * Time.fixedDeltaTime);
+        transform.position = Vector3.MoveTowards(transform.position, checkpointTransforms[checkpointIndex].position, speed * Time.fixedDeltaTime);
 
-        if (Vector3.Distance(transform.position, checkpointTransforms[i].position) < 0.001f)
+        if (Vector3.Distance(transform.position, checkpointTransforms[checkpointIndex].position) < 0.001f)
         {
-            i++;
+            checkpointIndex++;
 
             // After the last checkpoint the index returns to 0 and the platform waits for the next start.
-            if (i == checkpointTransforms.Length)
+            if (checkpointIndex == checkpointTransforms.Length)
             {
-                i = 0;
+                checkpointIndex = 0;
                 StartPlatform = false;
             }
         }
