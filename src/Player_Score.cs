@@ -139,8 +139,6 @@ public class Player_Score : NetworkBehaviour {
         [param: In]
         set
         {
-            // Bit 1 is this variable's only dirty bit, and OnSerialize and OnDeserialize test the
-            // same bit.
             // On a host the client never gets its own update, so the hook is called here. The
             // guard stops a hook that sets this property again from re-entering.
             if (NetworkServer.localClientActive && !base.syncVarHookGuard)
@@ -149,6 +147,8 @@ public class Player_Score : NetworkBehaviour {
                 OnScoreChange(value);
                 base.syncVarHookGuard = false;
             }
+            // Bit 1 is this variable's only dirty bit, and OnSerialize and OnDeserialize test the
+            // same bit.
             SetSyncVar(value, ref player_score, 1u);
         }
     }
